@@ -113,3 +113,20 @@ namespace WelroTo
         }
     }
 }
+
+namespace WelroTo
+{
+    public enum DateInterval
+    {
+        Year,
+        Month,
+        Day,
+        DayOfYear,
+        Hour,
+        Minute,
+        Second,
+        Weekday,
+        WeekOfYear,
+        Quarter
+    }
+}

@@ -8,12 +8,9 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using Android.Locations;
-using Signature_Pad;
 using Android.Graphics;
 
 using Mono.Data.Sqlite;
-using Android.Graphics.Drawables;
 using Android.Content.PM;
 
 

@@ -10,13 +10,7 @@ using Android.Content;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
-using Android.Media;
-using Android.Support.Design.Widget;
 using Android.Widget;
-using Android.Support.V4.App;
-using Android.Util;
-using Android.Provider;
-using Android.Database;
 
 namespace WelroTo
 {

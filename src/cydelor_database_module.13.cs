@@ -13,9 +13,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using Android.Database;
-using Android.Media;
-using Android.Net;
 
 namespace WelroTo
 {

@@ -4,15 +4,12 @@ using System.Data;
 using System.Security.Cryptography;
 
 using Android.Content;
-using Android.Util;
 using Android.App;
 using Android.Views;
 using Android.Runtime;
 using Android.OS;
-using Android.Speech.Tts;
 using Mono.Data.Sqlite;
 
-using Android.Telephony;
 
 
 namespace WelroTo
@@ -20,9 +17,8 @@ namespace WelroTo
 	/*
 	 This class handles the database interactions for the Cydelor application.
 	*/
-	public class cydelor_database_module
+	public partial class cydelor_database_module
 	{
-		public static string Database_File_Name {get; set;}
 
 
 		//This method loads the stored login preferences and prepares the user's credentials and default settings.

@@ -3,7 +3,6 @@ using System.IO;
 using System.Data;
 using Android.Content;
 using Android.Graphics;
-using Android.Database;
 using Android.Views;
 using Android.App;
 using Android.OS;
@@ -20,6 +19,11 @@ namespace WelroTo
 		private static string m_Syncronisation_Function_Status = "";
 		private static int m_Syncronisation_Function_Total_Records = 0;
 		private static int m_Syncronisation_Function_Current_Record = 0;
+
+		public static string Database_File_Name { get { return m_Database_File_Name; } set { m_Database_File_Name = value; } }
+		public static string Syncronisation_Function_Status { get { return m_Syncronisation_Function_Status; } set { m_Syncronisation_Function_Status = value; } }
+		public static int Syncronisation_Function_Total_Records { get { return m_Syncronisation_Function_Total_Records; } set { m_Syncronisation_Function_Total_Records = value; } }
+		public static int Syncronisation_Function_Current_Record { get { return m_Syncronisation_Function_Current_Record; } set { m_Syncronisation_Function_Current_Record = value; } }
 
 		// ******************************************************
 		//'Notification Process

@@ -6,12 +6,7 @@ namespace WelroTo
     using Android.Views;
     using Android.Widget;
     using Android.OS;
-    using Android.Util;
     using Android.Content;
-    using Android.Provider;
-    using Java.Util;
-    using Java.Util.Zip;
-    using Android.Locations;
     using Android.Graphics;
     using SQLite = Mono.Data.Sqlite;
 

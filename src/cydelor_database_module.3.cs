@@ -2,14 +2,12 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
-using Android.Util;
 
 
 using System;
 using System.Linq;
 using System.IO;
 using System.Net.Mail;
-using Java.Lang;
 using System.Timers;
 using System.Xml;
 using Mono.Data.Sqlite;

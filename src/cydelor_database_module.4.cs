@@ -5,16 +5,10 @@ using System.IO;
 
 using Android.App;
 using Android.Content;
-using Android.Database;
 using Android.Graphics;
-using Android.Graphics.Drawables;
 using Android.OS;
-using Android.Provider;
 using Android.Runtime;
-using Android.Util;
 using Android.Views;
-using Android.Views.InputMethods;
-using Android.Webkit;
 using Android.Widget;
 
 using Mono.Data.Sqlite;

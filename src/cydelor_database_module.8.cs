@@ -8,10 +8,8 @@ using System.Xml;
 
 using Android.App;
 using Android.Content;
-using Android.Database;
 using Android.Graphics;
 using Android.OS;
-using Android.Util;
 using Android.Views;
 using Android.Widget;
 
@@ -19,10 +17,8 @@ using Mono.Data.Sqlite;
 
 namespace WelroTo
 {
-	public class cydelor_database_module
+	public partial class cydelor_database_module
 	{
-		public static string Database_File_Name { get; set; }
-		public static string Syncronisation_Function_Status { get; set; }
 
 		private static string sql_number(string value)
 		{

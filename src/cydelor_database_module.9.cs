@@ -11,10 +11,6 @@ using Android.Content;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using Android.Media;
-using Android.Hardware;
-using Android.Telephony;
-using Android.Database;
 using Mono.Data.Sqlite;
 
 namespace WelroTo
@@ -105,13 +101,13 @@ namespace WelroTo
 							  + "quote_text_header_revised_by, " 
 							  + "record_syncronise) " 
 							  + " VALUES (" 
-							  + sql_numeric_value(id[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(id[j].InnerText) + ", " 
 							  + "'" + cydelor_module.check_sql_string(quote_text_header_name[j].InnerText) + "', " 
-							  + sql_numeric_value(quote_text_header_created_date[j].InnerText) + ", " 
-							  + sql_numeric_value(quote_text_header_created_by[j].InnerText) + ", " 
-							  + sql_numeric_value(quote_text_header_revised_date[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(quote_text_header_created_date[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(quote_text_header_created_by[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(quote_text_header_revised_date[j].InnerText) + ", " 
                     
-							  + sql_numeric_value(quote_text_header_revised_by[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(quote_text_header_revised_by[j].InnerText) + ", " 
 							  + " 0)";
                     
                     
@@ -207,14 +203,14 @@ namespace WelroTo
 							  + "product_catagory_revised_by, " 
 							  + "record_syncronise) " 
 							  + " VALUES (" 
-							  + sql_numeric_value(id[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(id[j].InnerText) + ", " 
 							  + "'" + cydelor_module.check_sql_string(product_catagory_name[j].InnerText) + "', " 
 							  + "'" + cydelor_module.check_sql_string(product_catagory_description[j].InnerText) + "', " 
 							  + "'" + cydelor_module.check_sql_string(product_catagory_type[j].InnerText) + "', " 
-							  + sql_numeric_value(product_catagory_created_date[j].InnerText) + ", " 
-							  + sql_numeric_value(product_catagory_created_by[j].InnerText) + ", " 
-							  + sql_numeric_value(product_catagory_revised_date[j].InnerText) + ", " 
-							  + sql_numeric_value(product_catagory_revised_by[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(product_catagory_created_date[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(product_catagory_created_by[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(product_catagory_revised_date[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(product_catagory_revised_by[j].InnerText) + ", " 
 							  + " 0)";
                     
                     
@@ -293,10 +289,10 @@ namespace WelroTo
 							  + "product_id, " 
 							  + "product_catagory_order) " 
 							  + " VALUES (" 
-							  + sql_numeric_value(id[j].InnerText) + ", " 
-							  + sql_numeric_value(product_catagory_id[j].InnerText) + ", " 
-							  + sql_numeric_value(product_id[j].InnerText) + ", " 
-							  + sql_numeric_value(product_catagory_order[j].InnerText) + ") ";
+							  + sql_numeric_value_strict(id[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(product_catagory_id[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(product_id[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(product_catagory_order[j].InnerText) + ") ";
                     
                     
 					sqltextv[j] = sqltext;
@@ -368,9 +364,9 @@ namespace WelroTo
                         + "product_id, " 
                         + "product_sub_id) " 
                         + " VALUES (" 
-                        + sql_numeric_value(id[j].InnerText) + ", " 
-                        + sql_numeric_value(product_id[j].InnerText) + ", " 
-                        + sql_numeric_value(product_sub_id[j].InnerText) + ") ");
+                        + sql_numeric_value_strict(id[j].InnerText) + ", " 
+                        + sql_numeric_value_strict(product_id[j].InnerText) + ", " 
+                        + sql_numeric_value_strict(product_sub_id[j].InnerText) + ") ");
                     
 				}//for j in product sub item link count
 			}
@@ -532,13 +528,13 @@ namespace WelroTo
 							  + "alarm_type_revised_by, " 
 							  + "record_syncronise) " 
 							  + " VALUES (" 
-							  + sql_numeric_value(id[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(id[j].InnerText) + ", " 
 							  + "'" + cydelor_module.check_sql_string(alarm_type[j].InnerText) + "', " 
 							  + "'" + cydelor_module.check_sql_string(alarm_make[j].InnerText) + "', " 
 							  + "'" + cydelor_module.check_sql_string(alarm_model[j].InnerText) + "', " 
                     
-							  + sql_numeric_value(alarm_can_monitor[j].InnerText) + ", " 
-							  + sql_numeric_value(alarm_handover_pdf[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(alarm_can_monitor[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(alarm_handover_pdf[j].InnerText) + ", " 
 							  + "'" + cydelor_module.check_sql_string(alarm_model_type_array_start[j].InnerText) + "', " 
 							  + "'" + cydelor_module.check_sql_string(alarm_model_type_array_seperator[j].InnerText) + "', " 
 							  + "'" + cydelor_module.check_sql_string(alarm_model_type_array_end[j].InnerText) + "', " 
@@ -556,15 +552,15 @@ namespace WelroTo
                     
 							  + "'" + cydelor_module.check_sql_string(alarm_pricelist_username[j].InnerText) + "', " 
 							  + "'" + cydelor_module.check_sql_string(alarm_pricelist_password[j].InnerText) + "', " 
-							  + sql_numeric_value(alarm_installer_doc_id[j].InnerText) + ", " 
-							  + sql_numeric_value(alarm_user_doc_id[j].InnerText) + ", " 
-							  + sql_numeric_value(alarm_installer_file_id[j].InnerText) + ", " 
-							  + sql_numeric_value(alarm_user_file_id[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(alarm_installer_doc_id[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(alarm_user_doc_id[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(alarm_installer_file_id[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(alarm_user_file_id[j].InnerText) + ", " 
                     
-							  + sql_numeric_value(alarm_type_created_date[j].InnerText) + ", " 
-							  + sql_numeric_value(alarm_type_created_by[j].InnerText) + ", " 
-							  + sql_numeric_value(alarm_type_revised_date[j].InnerText) + ", " 
-							  + sql_numeric_value(alarm_type_revised_by[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(alarm_type_created_date[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(alarm_type_created_by[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(alarm_type_revised_date[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(alarm_type_revised_by[j].InnerText) + ", " 
 							  + " 0)";
                     
                     
@@ -672,18 +668,18 @@ namespace WelroTo
 							  + "edit_form_label_priority, " 
 							  + "edit_form_label_disable_simple) " 
 							  + " VALUES (" 
-							  + sql_numeric_value(alarm_type[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(alarm_type[j].InnerText) + ", " 
 							  + "'" + cydelor_module.check_sql_string(edit_form_label_key[j].InnerText) + "', " 
 							  + "'" + cydelor_module.check_sql_string(edit_form_label_key_value[j].InnerText) + "', " 
 							  + "'" + cydelor_module.check_sql_string(edit_form_label_hidden[j].InnerText) + "', " 
                     
-							  + sql_numeric_value(edit_form_label_read_only[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(edit_form_label_read_only[j].InnerText) + ", " 
 							  + "'" + cydelor_module.check_sql_string(edit_form_label_default_value[j].InnerText) + "', " 
-							  + sql_numeric_value(id[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(id[j].InnerText) + ", " 
                     
-							  + sql_numeric_value(edit_form_label_required[j].InnerText) + ", " 
-							  + sql_numeric_value(edit_form_label_priority[j].InnerText) + ", " 
-							  + sql_numeric_value(edit_form_label_disable_simple[j].InnerText) + ")";
+							  + sql_numeric_value_strict(edit_form_label_required[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(edit_form_label_priority[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(edit_form_label_disable_simple[j].InnerText) + ")";
                     
 					sqltextv[j] = sqltext;
                     
@@ -763,10 +759,10 @@ namespace WelroTo
 							  + "alarm_zone_type, " 
 							  + "alarm_zone_sort_order) " 
 							  + " VALUES (" 
-							  + sql_numeric_value(id[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(id[j].InnerText) + ", " 
 							  + "'" + cydelor_module.check_sql_string(alarm_type[j].InnerText) + "', " 
 							  + "'" + cydelor_module.check_sql_string(alarm_zone_type[j].InnerText) + "', " 
-							  + sql_numeric_value(alarm_zone_sort_order[j].InnerText) +")";
+							  + sql_numeric_value_strict(alarm_zone_sort_order[j].InnerText) +")";
                     
                     
 					sqltextv[j] = sqltext;
@@ -868,18 +864,18 @@ namespace WelroTo
 							  + "receiver_revised_by, " 
 							  + "record_syncronise) " 
 							  + " VALUES (" 
-							  + sql_numeric_value(id[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(id[j].InnerText) + ", " 
 							  + "'" + cydelor_module.check_sql_string(receiver_name[j].InnerText) + "', " 
 							  + "'" + cydelor_module.check_sql_string(receiver_phone_number[j].InnerText) + "', " 
-							  + sql_numeric_value(ip_receiver_port[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(ip_receiver_port[j].InnerText) + ", " 
 							  + "'" + cydelor_module.check_sql_string(ip_receiver_password[j].InnerText) + "', " 
                     
 							  + "'" + cydelor_module.check_sql_string(receiver_phone_number_sec[j].InnerText) + "', " 
-							  + sql_numeric_value(ip_receiver_port_2[j].InnerText) + ", " 
-							  + sql_numeric_value(receiver_created_date[j].InnerText) + ", " 
-							  + sql_numeric_value(receiver_created_by[j].InnerText) + ", " 
-							  + sql_numeric_value(receiver_revised_date[j].InnerText) + ", " 
-							  + sql_numeric_value(receiver_revised_by[j].InnerText) + ", 0)";
+							  + sql_numeric_value_strict(ip_receiver_port_2[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(receiver_created_date[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(receiver_created_by[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(receiver_revised_date[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(receiver_revised_by[j].InnerText) + ", 0)";
                     
 					sqltextv[j] = sqltext;
                     
@@ -997,24 +993,24 @@ namespace WelroTo
 							  + "contact_id_revised_by, " 
 							  + "record_syncronise) " 
 							  + " VALUES (" 
-							  + sql_numeric_value(id[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(id[j].InnerText) + ", " 
 							  + "'" + cydelor_module.check_sql_string(contact_id_event[j].InnerText) + "', " 
-							  + sql_numeric_value(contact_id_code[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(contact_id_code[j].InnerText) + ", " 
 							  + "'" + cydelor_module.check_sql_string(contact_id_code_description[j].InnerText) + "', " 
                     
-							  + sql_numeric_value(code_priority[j].InnerText) + ", " 
-							  + sql_numeric_value(requires_response[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(code_priority[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(requires_response[j].InnerText) + ", " 
 							  + "'" + cydelor_module.check_sql_string(sound_file[j].InnerText) + "', " 
                     
-							  + sql_numeric_value(opn_cls_status[j].InnerText) + ", " 
-							  + sql_numeric_value(activation_type_id[j].InnerText) + ", " 
-							  + sql_numeric_value(zone_user_type[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(opn_cls_status[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(activation_type_id[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(zone_user_type[j].InnerText) + ", " 
 							  + "'" + cydelor_module.check_sql_string(operator_instructions[j].InnerText) + "', " 
                     
-							  + sql_numeric_value(contact_id_created_date[j].InnerText) + ", " 
-							  + sql_numeric_value(contact_id_created_by[j].InnerText) + ", " 
-							  + sql_numeric_value(contact_id_revised_date[j].InnerText) + ", " 
-							  + sql_numeric_value(contact_id_revised_by[j].InnerText) + ", 0)";
+							  + sql_numeric_value_strict(contact_id_created_date[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(contact_id_created_by[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(contact_id_revised_date[j].InnerText) + ", " 
+							  + sql_numeric_value_strict(contact_id_revised_by[j].InnerText) + ", 0)";
                     
 					sqltextv[j] = sqltext;
 				}//for j in contact_id_code_id count
@@ -1249,10 +1245,10 @@ namespace WelroTo
                             + "site_id, " 
                             + "sales_schedule_id) " 
                             + " VALUES (" 
-                            + sql_numeric_value(id[j].InnerText) + ", " 
-                            + sql_numeric_value(person_id[j].InnerText) + ", " 
-                            + sql_numeric_value(site_id[j].InnerText) + ", " 
-                            + sql_numeric_value(sales_schedule_id_sched[j].InnerText) + ")";
+                            + sql_numeric_value_strict(id[j].InnerText) + ", " 
+                            + sql_numeric_value_strict(person_id[j].InnerText) + ", " 
+                            + sql_numeric_value_strict(site_id[j].InnerText) + ", " 
+                            + sql_numeric_value_strict(sales_schedule_id_sched[j].InnerText) + ")";
 
                         // Inserts are only collected here and are written in one batch after the
                         // loop.
@@ -1283,7 +1279,7 @@ namespace WelroTo
 		///<summary>
 		///Returns the value for an unquoted numeric SQL column, or throws if it is not a number.
 		///</summary>
-		private static string sql_numeric_value(string value)
+		private static string sql_numeric_value_strict(string value)
 		{
 			// Accepts a decimal in invariant-culture form or the literal NULL, in any case, and
 			// passes it through unquoted. For example "12.5" and "-3" pass, while "1,5" or an

@@ -582,6 +582,25 @@ namespace WelroTo
 		}
 
 		/// <summary>
+		/// Store a configuration value in the local database's bb_config table
+		/// </summary>
+		public static void update_config (string configuration_name, string configuration_value)
+		{
+			string database_path = Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.Personal), cydelor_database_module.Database_File_Name);
+			using (var dbconnection = new Mono.Data.Sqlite.SqliteConnection ("Data Source=" + database_path))
+			using (var dbcommand = dbconnection.CreateCommand ()) {
+				dbcommand.CommandText = "UPDATE bb_config SET config_value = @config_value WHERE config_name = @config_name";
+				dbcommand.Parameters.AddWithValue ("@config_name", configuration_name);
+				dbcommand.Parameters.AddWithValue ("@config_value", configuration_value);
+				dbconnection.Open ();
+				if (dbcommand.ExecuteNonQuery () == 0) {
+					dbcommand.CommandText = "INSERT INTO bb_config (config_name, config_value) VALUES (@config_name, @config_value)";
+					dbcommand.ExecuteNonQuery ();
+				}
+			}
+		}
+
+		/// <summary>
 		/// Get GPS distance from two locations in K, N, M
 		/// </summary>
 		public static double GET_gps_distance (double lat1, double lon1, double lat2, double lon2, char unit)

@@ -7,12 +7,6 @@ using Android.Views;
 using Android.Widget;
 using Android.OS;
 using Android.Graphics;
-using Android.Database;
-using Android.Net;
-using Android.Hardware;
-using Android.Provider;
-using Android.Media;
-using Android.Text;
 using System.IO;
 using System.Threading;
 
@@ -39,12 +33,12 @@ namespace WelroTo
 		{
 			base.OnCreate (savedInstanceState);
 
-			SetContentView (Resource.Layout.main_login);
+			SetContentView (Resource.Layout.login_layout);
 			
-			login_username_txt=FindViewById<EditText>(Resource.Id.login_username);
-			login_password_txt=FindViewById<EditText>(Resource.Id.login_password);
-			cydelor_host_txt=FindViewById<EditText>(Resource.Id.cydelor_host);
-			remember_me_checkbox=FindViewById<CheckBox>(Resource.Id.remember_me_checkbox);
+			login_username_txt=FindViewById<EditText>(Resource.Id.login_username_txt);
+			login_password_txt=FindViewById<EditText>(Resource.Id.login_password_txt);
+			cydelor_host_txt=FindViewById<EditText>(Resource.Id.cydelor_host_txt);
+			remember_me_checkbox=FindViewById<CheckBox>(Resource.Id.remember_me_button);
 			login_progress_bar=FindViewById<ProgressBar>(Resource.Id.login_progress_bar);
 			login_button=FindViewById<Button>(Resource.Id.login_button);
 			
