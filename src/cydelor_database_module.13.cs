@@ -186,7 +186,7 @@ namespace WelroTo
                         cydelor_module.OPERATOR_HEARTBEAT_TIMEOUT = System.Convert.ToInt16(HB_Opr_Timeout[i].InnerText);
                         cydelor_module.TERMINAL_HEARTBEAT_TIMEOUT = System.Convert.ToInt16(HB_Proactive_Timeout[i].InnerText);
                         cydelor_module.OPERATOR_INACTIVE_ACTION_TIME = System.Convert.ToInt16(HB_Term_Timeout[i].InnerText);
-                        cydelor_module.RECEIVER_HEARTBEAT_TIMEOUT = System.Convert.ToByte(HB_Receiver_Timeout[i].InnerText);
+                        cydelor_module.RECEIVER_HEARTBEAT_TIMEOUT = System.Convert.ToInt16(HB_Receiver_Timeout[i].InnerText);
                         cydelor_module.BOOKMARK_ITEMS = System.Convert.ToInt16(BMItems[i].InnerText);
                         cydelor_module.TIMEOUT_PRI_1 = System.Convert.ToInt16(I_TimeoutPri1[i].InnerText);
                         cydelor_module.TIMEOUT_PRI_2 = System.Convert.ToInt16(I_TimeoutPri2[i].InnerText);
@@ -249,6 +249,11 @@ namespace WelroTo
                         {
                             execute_database_command("UPDATE bb_users SET username='" + cydelor_module.check_sql_string(nodeUsername[i].InnerText) + "', user_password='" + cydelor_module.USER_PASSWORD + "', user_level=" + cydelor_module.check_sql_string(nodeUserLevel[i].InnerText) + ", user_popup_pm=" + cydelor_module.check_sql_string(nodePopupPM[i].InnerText) + ", user_person_id=" + cydelor_module.check_sql_string(nodePersonId[i].InnerText) + ", user_speech_on=" + cydelor_module.check_sql_string(nodeSpeechOn[i].InnerText) + ", user_beep_on=" + cydelor_module.check_sql_string(nodeBeepOn[i].InnerText) + ", user_date_format_short='" + cydelor_module.check_sql_string(nodeDisplayShortDate[i].InnerText) + "', user_date_format_medium='" + cydelor_module.check_sql_string(nodeDisplayMediumDate[i].InnerText) + "', user_date_format_long='" + cydelor_module.check_sql_string(nodeDisplayLongDate[i].InnerText) + "', jobnet_job_status='" + cydelor_module.check_sql_string(nodeJobStatus[i].InnerText) + "', jobnet_enquiry_type='" + cydelor_module.check_sql_string(nodeEnquiryType[i].InnerText) + "', jobnet_enquiry_status='" + cydelor_module.check_sql_string(nodeEnquiryStatus[i].InnerText) + "', user_list_lines=" + cydelor_module.check_sql_string(nodeListLines[i].InnerText) + ", user_advanced_options=" + cydelor_module.check_sql_string(nodeAdvanced[i].InnerText) + ", user_kick=" + cydelor_module.check_sql_string(nodeKick[i].InnerText) + ", monitoring_multi_select=" + cydelor_module.check_sql_string(nodeMultiSelect[i].InnerText) + ", user_activity_monitored=" + cydelor_module.check_sql_string(nodeUserActivity[i].InnerText) + ", beuro_id=" + cydelor_module.check_sql_string(nodeUserBureau[i].InnerText) + ", user_view_job_invoice=" + cydelor_module.check_sql_string(I_ViewJobInvoiceInfo[i].InnerText) + ", user_view_full_schedule=" + cydelor_module.check_sql_string(CM_ViewFullSchedule[i].InnerText) + ", user_can_complete_jobs=" + cydelor_module.check_sql_string(I_CanCompleteJobs[i].InnerText) + ", record_syncronise=" + 0 + " WHERE user_id=" + cydelor_module.check_sql_string(System.Convert.ToString(nodeUserIDs[i].InnerText)));
                         }	      
+                    }
+                    // A reply that holds no user means the login details were refused.
+                    if (nodeUserIDs.Count == 0)
+                    {
+                        ReturnCode = -1;
                     }
                 }
                 catch (Exception e)

@@ -26,7 +26,7 @@ namespace WelroTo
 		{
 			bool success = true;
 
-			ISharedPreferences myPreferences = Android.App.Application.Context.GetSharedPreferences("CydeLor", FileCreationMode.Private);
+			ISharedPreferences myPreferences = Android.App.Application.Context.GetSharedPreferences("zalmeNix", FileCreationMode.Private);
 
 			cydelor_module.USER_NAME = myPreferences.GetString("username", null);
 			cydelor_module.SERVER_URL = "secure.service-portal.example";
@@ -188,13 +188,13 @@ namespace WelroTo
 						cydelor_module.USER_LEVEL = Convert.ToByte (reader ["user_level"]);
 						cydelor_module.USER_POPUP_PM = Convert.ToInt32 (reader ["user_popup_pm"]);
 						cydelor_module.USER_SPEECH_ON = Convert.ToByte (reader ["user_speech_on"]);
-						cydelor_module.USER_SPEECH_ON = Convert.ToByte (reader ["user_beep_on"]);
+						cydelor_module.USER_BEEP_ON = Convert.ToByte (reader ["user_beep_on"]);
 						cydelor_module.USER_LIST_LINES = Convert.ToByte (reader ["user_list_lines"]);
 						cydelor_module.USER_PERSON_ID = Convert.ToInt16 (reader ["user_person_id"]);
 						cydelor_module.ADVANCED_OPTIONS = Convert.ToByte(reader["user_advanced_options"]);
 						cydelor_module.MONITORING_MULTI_SELECT = Convert.ToByte (reader ["monitoring_multi_select"]);
 						cydelor_module.USER_ACTIVITY_MONITORED = Convert.ToByte (reader ["user_activity_monitored"]);
-						Convert.ToByte (reader ["user_kick"]);
+						cydelor_module.user_kick = Convert.ToByte (reader ["user_kick"]);
 						cydelor_module.DATE_FORMAT_SHORT = Convert.ToString(reader ["user_date_format_short"]);
 
 						cydelor_module.DATE_FORMAT_MEDIUM = Convert.ToString (reader ["user_date_format_medium"]);
