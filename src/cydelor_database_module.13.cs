@@ -302,7 +302,7 @@ namespace WelroTo
 
             if (username != "")
             {
-                System.Version version = System.Reflection.Assembly.GetEntryAssembly().GetName().Version;
+                System.Version version = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
                 string CM_MS_update_Version = Convert.ToString(version.Major) + Convert.ToString(version.Minor);
 
                 try

@@ -467,7 +467,7 @@ namespace Android.Views
 		{
 			Type layouts = ResourceClass ("Layout");
 			FieldInfo field = layouts.GetFields ().First (f => f.IsLiteral && (int)f.GetRawConstantValue () == resource);
-			string path = Path.Combine (Path.GetDirectoryName (layouts.Assembly.Location), "Resources", "layout", field.Name + ".axml");
+			string path = Path.Combine (AppDomain.CurrentDomain.BaseDirectory, "Resources", "layout", field.Name + ".axml");
 			var doc = new XmlDocument ();
 			doc.Load (path);
 			return Build (doc.DocumentElement, ResourceClass ("Id"));

@@ -1,0 +1,3 @@
+-- Sample store for the server replacement: one user, tech / password (pw is the upper-case MD5 hex).
+CREATE TABLE users (id INTEGER PRIMARY KEY, un TEXT, pw TEXT, uk, pi, ds, dm, dl, bp, bi, sp, ll, ms, ua, am, lv, jb, es, et, ao, pm, sn, co, st, sy, hb1, hb2, hb3, hb4, hb5, hb6, hb7, hb8, hb9, ht1, ht2, ht6, ht7, bm, t1, t2, t3, t4, t5, p1, p2, mw, fs, vi, cj);
+INSERT INTO users VALUES (7, 'tech', '5F4DCC3B5AA765D61D8327DEB882CF99', 0, 42, 'dd MMM', 'dd/MM/yy', 'ddd dd/MMM/yyyy', 1, 3, 0, 2, 1, 1, 0, 2, 'Job Is Active', 'Show All', 'Show All', 0, 1, 'Central', 'Australia', 'NSW', 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 360, 360, 360, 30, 0, 30, 30, 30, 30, 30, 86, 84, 5, 1, 0, 1);
