@@ -207,9 +207,9 @@ namespace WelroTo
 
 		public static void create_job_schedule_alert (string job_id, string job_schedule_id, string schedule_time, int schedule_date, int schedule_person_id, string site_name)
 		{
-			// Unlike the sales alert, this compares against USER_ID, not USER_PERSON_ID, and only
-			// dates after today qualify, so appointments later today get no alert.
-			if (schedule_person_id == cydelor_module.USER_ID) {
+			// As in the sales alert, only the signed-in person's visits qualify, and only dates
+			// after today, so appointments later today get no alert.
+			if (schedule_person_id == cydelor_module.USER_PERSON_ID) {
 				if (schedule_date > cydelor_module.todays_date ()) {
 					DateTime alert_date_time = cydelor_module.epoch_date (schedule_date);
 					// The date is rebuilt from its formatted year, month and day plus the same
@@ -242,6 +242,17 @@ namespace WelroTo
 		//    ' Local Phone Notification Item
 		public static void create_notification (DateTime alert_date_time, string alert_body, string alert_action)
 		{
+			Context context = Android.App.Application.Context;
+			Notification.Builder builder = new Notification.Builder (context);
+			builder.SetSmallIcon (Resource.Drawable.Icon);
+			builder.SetContentTitle (context.ApplicationInfo.NonLocalizedLabel.ToString ());
+			builder.SetContentText (alert_body);
+			builder.SetWhen ((long)(alert_date_time.ToUniversalTime () - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds);
+			builder.SetShowWhen (true);
+			builder.AddAction (0, alert_action, null);
+			// The same alert for the same time replaces the earlier one rather than adding another.
+			NotificationManager manager = (NotificationManager)context.GetSystemService (Context.NotificationService);
+			manager.Notify ((alert_body + alert_date_time.ToString ("s")).GetHashCode (), builder.Build ());
 		}
 
 		// ******************************************************

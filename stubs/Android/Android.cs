@@ -201,6 +201,15 @@ namespace Android.Content
 			return context;
 		}
 
+		public const string NotificationService = "notification";
+
+		public object GetSystemService (string name)
+		{
+			if (name != NotificationService)
+				throw new NotSupportedException (name);
+			return new Android.App.NotificationManager (this);
+		}
+
 		public ISharedPreferences GetSharedPreferences (string name, FileCreationMode mode)
 		{
 			return new SharedPreferences (name);
@@ -342,6 +351,82 @@ namespace Android.App
 				context.Record ("Alert: " + title + ": " + message);
 				return new AlertDialog ();
 			}
+		}
+	}
+
+	public class PendingIntent
+	{
+	}
+
+	public class Notification
+	{
+		public string Title { get; private set; }
+		public string Text { get; private set; }
+		public long When { get; private set; }
+		public List<string> Actions { get; } = new List<string> ();
+
+		public class Builder
+		{
+			private readonly Notification notification = new Notification ();
+
+			public Builder (Context context)
+			{
+			}
+
+			public Builder SetSmallIcon (int icon)
+			{
+				return this;
+			}
+
+			public Builder SetContentTitle (string title)
+			{
+				notification.Title = title;
+				return this;
+			}
+
+			public Builder SetContentText (string text)
+			{
+				notification.Text = text;
+				return this;
+			}
+
+			public Builder SetWhen (long when)
+			{
+				notification.When = when;
+				return this;
+			}
+
+			public Builder SetShowWhen (bool show)
+			{
+				return this;
+			}
+
+			public Builder AddAction (int icon, string title, PendingIntent intent)
+			{
+				notification.Actions.Add (title);
+				return this;
+			}
+
+			public Notification Build ()
+			{
+				return notification;
+			}
+		}
+	}
+
+	public class NotificationManager
+	{
+		private readonly Context context;
+
+		public NotificationManager (Context context)
+		{
+			this.context = context;
+		}
+
+		public void Notify (int id, Notification notification)
+		{
+			DateTime when = new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds (notification.When).ToLocalTime ();
+			context.Record ("Notification: " + when.ToString ("yyyy-MM-dd HH:mm:ss") + ": " + notification.Title + ": " + notification.Text + " [" + string.Join (", ", notification.Actions) + "]");
 		}
 	}
 
