@@ -147,6 +147,8 @@ namespace WelroTo
 "DROP TABLE IF EXISTS bb_job_description_issue",
 "DROP TABLE IF EXISTS bb_job_schedule",
 "DROP TABLE IF EXISTS bb_job_schedule_employee",
+"DROP TABLE IF EXISTS bb_generic_schedule",
+"DROP TABLE IF EXISTS bb_generic_schedule_employee",
 "DROP TABLE IF EXISTS bb_receiver_details",
 "DROP TABLE IF EXISTS bb_contact_id_codes",
 "DROP TABLE IF EXISTS bb_draw_images",
@@ -1068,6 +1070,32 @@ namespace WelroTo
 "job_schedule_created_by INTEGER, " +
 "job_schedule_revised_date INTEGER, " +
 "job_schedule_revised_by INTEGER, " +
+"record_syncronise TINYINT) ",
+
+"CREATE TABLE bb_generic_schedule (generic_schedule_id INTEGER PRIMARY KEY, " +
+"site_id INTEGER, " +
+"generic_schedule_start_date INTEGER, " +
+"generic_schedule_start_time VARCHAR(8), " +
+"generic_schedule_end_date INTEGER, " +
+"generic_schedule_end_time VARCHAR(8), " +
+"generic_schedule_confirmed TINYINT, " +
+"generic_schedule_description TEXT, " +
+"generic_schedule_created_by INTEGER, " +
+"generic_schedule_created_date INTEGER, " +
+"generic_schedule_revised_by INTEGER, " +
+"generic_schedule_revised_date INTEGER, " +
+"record_syncronise TINYINT) ",
+
+"CREATE TABLE bb_generic_schedule_employee (generic_schedule_employee_id INTEGER PRIMARY KEY, " +
+"person_id INTEGER, " +
+"site_id INTEGER, " +
+"generic_schedule_id INTEGER, " +
+"generic_schedule_employee_start_time VARCHAR(8), " +
+"generic_schedule_employee_end_time VARCHAR(8), " +
+"generic_schedule_employee_created_date INTEGER, " +
+"generic_schedule_employee_created_by INTEGER, " +
+"generic_schedule_employee_revised_date INTEGER, " +
+"generic_schedule_employee_revised_by INTEGER, " +
 "record_syncronise TINYINT) ",
 
 "CREATE TABLE bb_job_schedule_employee (job_schedule_employee_id INTEGER PRIMARY KEY, " +

@@ -22,7 +22,7 @@ namespace WelroTo
         {
             int return_int = 0;
             
-            String sql_path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), cydelor_database_module.Database_File_Name);
+            String sql_path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), cydelor_database_module.Database_File_Name);
             string return_string = "";
 
             SqliteConnection connection = new SqliteConnection("Data Source=" + sql_path);
@@ -158,7 +158,7 @@ namespace WelroTo
         {
             int return_int = 0;
             
-            String sql_path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), cydelor_database_module.Database_File_Name);
+            String sql_path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), cydelor_database_module.Database_File_Name);
             string return_string = "";
 
             SqliteConnection connection = new SqliteConnection("Data Source=" + sql_path);
@@ -278,7 +278,7 @@ namespace WelroTo
         {
             int return_int = 0;
             
-            String sql_path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), cydelor_database_module.Database_File_Name);
+            String sql_path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), cydelor_database_module.Database_File_Name);
             string return_string = "";
 
             SqliteConnection connection = new SqliteConnection("Data Source=" + sql_path);
@@ -421,7 +421,7 @@ namespace WelroTo
         {
             int return_int = 0;
             
-            String sql_path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), cydelor_database_module.Database_File_Name);
+            String sql_path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), cydelor_database_module.Database_File_Name);
             string return_string = "";
 
             SqliteConnection connection = new SqliteConnection("Data Source=" + sql_path);
@@ -568,7 +568,7 @@ namespace WelroTo
         {
             int return_int = 0;
             
-            String sql_path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), cydelor_database_module.Database_File_Name);
+            String sql_path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), cydelor_database_module.Database_File_Name);
             string return_string = "";
 
             SqliteConnection connection = new SqliteConnection("Data Source=" + sql_path);
