@@ -926,7 +926,7 @@ namespace WelroTo
 				// update local database record with returned ID
 				if ((Convert.ToString(new_id_list[count]) != "0") && (new_id_list[count] != id_list[count]))
 				{
-					execute_database_command("UPDATE bb_product_sub_required SET product_sub_job_id = " + new_id_list[count] + ", record_syncronise = 0 WHERE product_sub_job_id = " + id_list[count]);
+					execute_database_command("UPDATE bb_product_sub_jobs SET product_sub_job_id = " + new_id_list[count] + ", record_syncronise = 0 WHERE product_sub_job_id = " + id_list[count]);
 				}
 				
 				count = count + 1;

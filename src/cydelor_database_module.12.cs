@@ -436,7 +436,7 @@ public static void UPLOAD_bb_super_note_description_RECORDS()
                 sql = "";
                 sql = sql + "UPDATE bb_super_note_site SET ";
                 sql = sql + "super_note_site_id = " + supernoteSite;
-                sql = sql + " WHERE super_note_id = " + record_array_local[counter] + "";
+                sql = sql + " WHERE super_note_id = " + record_array_return[counter] + "";
 
                  execute_database_command(sql);
 			}
