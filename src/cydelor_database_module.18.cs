@@ -72,7 +72,8 @@ namespace WelroTo
 		/// <summary>
 		/// Posts each row of the table that the condition selects, every column under its own name
 		/// (bytes as base64), query_mode "1" for a negative key and "2" otherwise. Returns the
-		/// server's id from &lt;OK&gt; for a new row waiting to sync, the key for an update the
+		/// server's id from &lt;OK&gt; for a new row waiting to sync (link rows, which have no flag,
+		/// always are), the key for an update the
 		/// server took, and 0 when there is no reply; with several rows, the last row's answer.
 		/// </summary>
 		private static int SEND_local_records (string server_script, string table_name, string key_column, string condition, int id, int number = 0)
@@ -105,7 +106,7 @@ namespace WelroTo
 				string return_string = SEND_cydelor_web_request (server_script, post_content_string, false);
 				if (return_string == "") {
 					return_int = 0;
-				} else if (Convert.ToString (row ["record_syncronise"]) == "1" && query_mode == "1") {
+				} else if ((!row.ContainsKey ("record_syncronise") || Convert.ToString (row ["record_syncronise"]) == "1") && query_mode == "1") {
 					try {
 						XmlDocument response_doc = new XmlDocument ();
 						response_doc.LoadXml (return_string);

@@ -15,9 +15,9 @@ namespace WelroTo.Tests
             cydelor_database_module.execute_database_command(sql);
         }
 
-        private static Dictionary<string, object> Stored(ReplacementServer server, string table, string where = "1")
+        private static Dictionary<string, string> Stored(ReplacementServer server, string table)
         {
-            return server.Query("SELECT * FROM " + table + " WHERE " + where).Single();
+            return server.Query("SELECT * FROM " + table).Single().ToDictionary(column => column.Key, column => Convert.ToString(column.Value));
         }
 
         [Fact]

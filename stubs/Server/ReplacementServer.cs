@@ -141,8 +141,12 @@ namespace CydelorServer
 			lock (store_lock) {
 				using (SqliteCommand command = new SqliteCommand (sql, store)) {
 					if (values != null)
-						foreach (var pair in values)
-							command.Parameters.AddWithValue ("@" + pair.Key, pair.Value);
+						foreach (var pair in values) {
+							// Whole numbers are bound as numbers, as the seed's numbers are stored.
+							string text = pair.Value as string;
+							bool number = text != null && System.Text.RegularExpressions.Regex.IsMatch (text, "^-?(0|[1-9][0-9]{0,17})$");
+							command.Parameters.AddWithValue ("@" + pair.Key, number ? (object)long.Parse (text) : pair.Value);
+						}
 					var rows = new List<Dictionary<string, object>> ();
 					using (SqliteDataReader reader = command.ExecuteReader ())
 						while (reader.Read ()) {
