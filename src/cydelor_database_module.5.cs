@@ -46,7 +46,7 @@ namespace WelroTo
                     XmlNodeList job_invoiced_date_list = chk_response.GetElementsByTagName("di");
                     XmlNodeList job_invoice_amount_list = chk_response.GetElementsByTagName("ia");
                     XmlNodeList job_payment_date_list = chk_response.GetElementsByTagName("da");
-                    XmlNodeList job_approved_date_list = chk_response.GetElementsByTagName("cd");
+                    XmlNodeList job_approved_date_list = chk_response.GetElementsByTagName("ad");
                     XmlNodeList job_payment_amount_list = chk_response.GetElementsByTagName("pa");
                     XmlNodeList job_completed_date_list = chk_response.GetElementsByTagName("cd");
                     XmlNodeList job_commission_sheet_list = chk_response.GetElementsByTagName("cs");

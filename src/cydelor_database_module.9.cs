@@ -465,7 +465,7 @@ namespace WelroTo
 				alarm_support_username = xmldoc.GetElementsByTagName("ns");
 				alarm_support_password = xmldoc.GetElementsByTagName("ps");
 				alarm_pricelist_url = xmldoc.GetElementsByTagName("pu");
-				alarm_pricelist_username = xmldoc.GetElementsByTagName("pu");
+				alarm_pricelist_username = xmldoc.GetElementsByTagName("un");
 				alarm_pricelist_password = xmldoc.GetElementsByTagName("pp");
 				alarm_installer_doc_id = xmldoc.GetElementsByTagName("ii");
 				alarm_user_doc_id = xmldoc.GetElementsByTagName("ui");

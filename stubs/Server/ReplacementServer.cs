@@ -82,6 +82,93 @@ namespace CydelorServer
 				"id=e.generic_schedule_employee_id; pi=e.person_id; si=e.site_id; sc=e.generic_schedule_id; st=e.generic_schedule_employee_start_time; et=e.generic_schedule_employee_end_time; " +
 				"ss=g.generic_schedule_start_time; se=g.generic_schedule_end_time; sn=s.site_name; " +
 				"c1=e.generic_schedule_employee_created_date; c2=e.generic_schedule_employee_created_by; r1=e.generic_schedule_employee_revised_date; r2=e.generic_schedule_employee_revised_by" } } },
+			{ "job_details_xml.php", new[] { new[] { "job", "bb_job_description",
+				"job_id = @job_id",
+				"id=job_id; sd=site_id; qu=quote_id; de=job_description; al=job_allocated; ia=job_invoice_amount; pa=job_payment_amount; rd=job_required_date; pr=job_priority; di=job_invoiced_date; da=job_payment_date; cd=job_completed_date; ad=job_approved_date; ad=job_approved_date; cs=commission_sheet; js=job_status; sf=job_status_flags; ts=job_scheduled_time; cn=contact_name; cb=contact_business; cp=contact_phone; co=contact_order; pd=parts_description; jc=job_completion_report; m1=job_site_address_message; m2=job_site_contact_message; dp=job_printed_date; pc=job_print_count; pp=pick_print_count; te=to_email_job; ec=job_email_count; cj=job_percent_complete; c2=job_created_by; c1=job_created_date; c3=job_created_time; r2=job_revised_by; r1=job_revised_date; r3=job_revised_time" } } },
+			{ "job_description_issue_xml.php", new[] { new[] { "issue", "bb_job_description_issue",
+				"job_id = @job_id AND (@quote_id IS NULL OR customer_quote_id = @quote_id)",
+				"id=job_issue_id; ji=job_id; qi=customer_quote_id; si=site_id; is=job_issue; fi=job_issue_findings; so=job_issue_solution; no=job_issue_notes; hr=job_issue_hours; fc=job_issue_findings_created_by; sc=job_issue_solution_created_by; c2=job_issue_created_by; c1=job_issue_created_date; c3=job_issue_created_time; r2=job_issue_revised_by; r1=job_issue_revised_date; r3=job_issue_revised_time" } } },
+			{ "site_details_xml.php", new[] { new[] { "site", "bb_site_description",
+				"site_id = @site_id",
+				"id=site_id; sn=site_name; ty=site_type; al=site_ausway_location; de=site_description; so=site_owner; no=site_street_number; ns=site_street_name; st=site_street_type; su=site_suburb; pc=site_postcode; ci=site_city; te=site_state; ld=site_location_description; pp=site_primary_phone; pf=site_primary_fax; pe=site_primary_email; pw=site_primary_website; pv=site_primary_voip; od=site_other_description; ac=site_active; cn=site_country; lo=site_gps_longitude; la=site_gps_latitude; si=site_standing_instructions; pr=site_gps_proximity; cr=site_messages_credit; cp=site_messages_credit_plan; hp=high_priority_message_limit; mr=site_message_reminder; ch=site_credit_hold; bi=beuro_id; ii=invoice_site_id; bc=site_billing_contact; be=site_billing_email; bp=site_billing_phone; pa=site_billing_bpay_crn; c2=site_created_by; c1=site_created_date; r2=site_revised_by; r1=site_revised_date" } } },
+			{ "sync_sales_roster_quotes_xml.php", new[] { new[] { "quote", "bb_site_quote_description",
+				"quote_id IN (SELECT quote_id FROM bb_sales_schedule WHERE roster_start_date >= @start AND roster_end_date <= @end)",
+				"id=quote_id; qn=quote_name; qd=quote_description; wo=quote_works; qt=quote_type; qs=quote_status; si=site_id; qa=quote_amount; al=quote_allocated_to; ex=quote_expiry_date; st=quote_sub_type; co=quote_conditions; in=quote_internal_notes; ji=job_id; so=quote_source; ca=quote_catagory; te=email_quote; ec=quote_email_count; jh=job_estimated_hours; c2=quote_created_by; c1=quote_created_date; c3=quote_created_time; r3=quote_revised_time; r2=quote_revised_by; r1=quote_revised_date" } } },
+			{ "sync_quote_product_link_records_xml.php", new[] { new[] { "product", "bb_quote_product_link",
+				"quote_id = @quote_id AND IFNULL(quote_product_revised_date, 0) >= @start",
+				"id=quote_product_id; qi=quote_id; pi=product_id; qt=quote_product_qty; pr=quote_product_price; la=quote_product_label; c2=quote_product_created_by; c1=quote_product_created_date; r2=quote_product_revised_by; r1=quote_product_revised_date" } } },
+			{ "sync_job_service_sub_product_link_records_xml.php", new[] { new[] { "product", "bb_job_service_sub_product_link",
+				"job_id = @job_id AND IFNULL(job_service_sub_product_revised_date, 0) >= @start",
+				"id=job_service_sub_product_id; ji=job_id; pi=sub_product_id; qt=job_service_sub_product_qty; pr=job_service_sub_product_price; la=job_service_sub_product_label; c2=job_service_sub_product_created_by; c1=job_service_sub_product_created_date; r2=job_service_sub_product_revised_by; r1=job_service_sub_product_revised_date" } } },
+			{ "sync_quote_payment_method_records_xml.php", new[] { new[] { "method", "bb_quote_invoice_methods",
+				"(@quote_id <> 0 AND quote_id = @quote_id) OR (@job_id <> 0 AND job_id = @job_id) OR (@site_id <> 0 AND site_id = @site_id)",
+				"id=invoice_type_id; qi=quote_id; si=site_id; ji=job_id; it=invoice_type; pn=pay_by_name; ip=immediate_payment; ps=payment_site_id; me=invoice_method_enabled; c2=invoice_method_created_by; c1=invoice_method_created_date; r2=invoice_method_revised_by; r1=invoice_method_revised_date" } } },
+			{ "sync_job_roster_xml.php", new[] { new[] { "roster", "bb_job_schedule r",
+				"roster_start_date >= @start AND roster_end_date <= @end AND (@person_id = 0 OR EXISTS (SELECT 1 FROM bb_job_schedule_employee e WHERE e.job_schedule_id = r.roster_id AND e.person_id = @person_id))",
+				"id=roster_id; ji=job_id; sd=roster_start_date; st=roster_start_time; ed=roster_end_date; et=roster_end_time; rf=roster_confirmed; rd=roster_description; c2=roster_created_by; c1=roster_created_date; r2=roster_revised_by; r1=roster_revised_date" } } },
+			{ "sync_generic_roster_xml.php", new[] { new[] { "roster", "bb_generic_schedule g",
+				"generic_schedule_start_date >= @start AND generic_schedule_end_date <= @end AND (@person_id = 0 OR EXISTS (SELECT 1 FROM bb_generic_schedule_employee e WHERE e.generic_schedule_id = g.generic_schedule_id AND e.person_id = @person_id))",
+				"id=generic_schedule_id; si=site_id; sd=generic_schedule_start_date; st=generic_schedule_start_time; ed=generic_schedule_end_date; et=generic_schedule_end_time; rf=generic_schedule_confirmed; rd=generic_schedule_description; c2=generic_schedule_created_by; c1=generic_schedule_created_date; r2=generic_schedule_revised_by; r1=generic_schedule_revised_date" } } },
+			{ "product_details_xml.php", new[] { new[] { "product", "bb_product_description",
+				"IFNULL(product_revised_date, 0) >= @sync_date",
+				"id=product_id; pn=product_name; pd=product_description; pc=product_cost; mn=product_min; mx=product_max; ps=product_supplier; pt=product_type; qp=product_quote_price; qt=product_quote_quantity; ed=product_extra_details; ty=product_qty_type; st=product_stock; ca=product_cat_number; ph=public_holiday_item; ob=obsolete_item; c1=product_created_date; c2=product_created_by; r1=product_revised_date; r2=product_revised_by" } } },
+			{ "sync_product_files_xml.php", new[] { new[] { "file", "bb_product_file_description",
+				"IFNULL(product_file_revised_date, 0) >= @sync_date AND (IFNULL(@limit_to_file_type, '') = '' OR product_file_type = @limit_to_file_type) AND (IFNULL(@limit_to_quote_products, '') IN ('', '0') OR product_id IN (SELECT product_id FROM bb_quote_product_link))",
+				"id=product_file_id" } } },
+			{ "product_file_description.php", new[] { new[] { "file", "bb_product_file_description",
+				"(@product_file_id <> 0 AND product_file_id = @product_file_id) OR (@product_file_id = 0 AND product_id = @product_id)",
+				"id=product_file_id; fi=product_id; fn=product_file_name; ft=product_file_type; dn=product_file_data_name; de=product_file_description; sz=product_file_size; ty=product_file_data_type; c1=product_file_created_date; c2=product_file_created_by; r1=product_file_revised_date; r2=product_file_revised_by" } } },
+			{ "sub_product_details_xml.php", new[] { new[] { "item", "bb_product_sub_item",
+				"IFNULL(sub_product_revised_date, 0) >= @sync_date AND (IFNULL(@include_sundry, 1) <> 0 OR IFNULL(sub_product_sundry, 0) = 0)",
+				"id=product_sub_id; pi=product_id; pn=sub_product_name; pc=sub_product_code; si=sub_product_supplier_id; su=sub_product_supplier_url; lo=sub_product_location; mq=sub_product_min_qty; qt=sub_product_qty; rq=sub_product_required_qty; oq=sub_product_ordered_qty; pb=sub_product_barcode; lt=sub_product_lead_time; ca=sub_product_catagory; cs=sub_product_sub_catagory; pd=sub_product_description; co=sub_product_cost; cd=sub_product_cost_direct; cu=sub_product_cost_direct_currency; mo=sub_product_min_order_qty; ob=sub_product_obsolete; sd=sub_product_sundry; pf=sub_product_alarm_type_id; c1=sub_product_created_date; c2=sub_product_created_by; r1=sub_product_revised_date; r2=sub_product_revised_by" } } },
+			{ "sub_product_barcode_details_xml.php", new[] { new[] { "barcode", "bb_product_sub_barcode",
+				"job_id = @job_id AND person_id = @person_id",
+				"id=product_sub_barcode_id; pi=product_sub_id; bc=product_sub_barcode; ji=job_id; ip=person_id; ai=alarm_id; oi=order_id; pc=product_sub_barcode_price; sp=product_sub_barcode_sell_price; de=product_sub_barcode_description; wd=product_sub_barcode_writeoff_date; c1=product_sub_barcode_created_date; c2=product_sub_barcode_created_by; r1=product_sub_barcode_revised_date; r2=product_sub_barcode_revised_by" } } },
+			{ "sync_site_files_xml.php", new[] { new[] { "file", "bb_file_description f JOIN bb_file_site s ON s.file_id = f.file_id LEFT JOIN bb_file_quote q ON q.file_id = f.file_id LEFT JOIN bb_file_job j ON j.file_id = f.file_id",
+				"s.site_id = @site_id AND IFNULL(f.file_revised_date, 0) >= @sync_date",
+				"id=f.file_id; si=s.file_site_id; sd=f.file_description; fn=f.file_name; ft=f.file_type; ti=f.file_title; fs=f.file_size; fh=f.file_hidden; fu=f.file_usage; fq=IFNULL(q.file_quote_id, 0); qi=IFNULL(q.quote_id, 0); eq=IFNULL(q.email_file_quote, 0); fj=IFNULL(j.file_job_id, 0); ji=IFNULL(j.job_id, 0); ej=IFNULL(j.email_file_job, 0); c1=f.file_created_date; c2=f.file_created_by; c3=f.file_created_time; r1=f.file_revised_date; r2=f.file_revised_by; r3=f.file_revised_time" } } },
+			{ "sync_product_sub_required_xml.php", new[] { new[] { "part", "bb_product_sub_required",
+				"job_id = @job_id AND (IFNULL(@technician_id, '') = '' OR technician_id = @technician_id)",
+				"id=product_sub_required_id; si=product_sub_id; ji=job_id; qi=quote_id; ti=technician_id; rq=required_qty; pq=picked_qty; rt=returned_qty; pi=product_sub_installed; de=product_sub_installed_description; c1=product_sub_required_created_date; c2=product_sub_required_created_by; c3=product_sub_required_created_time; r1=product_sub_required_revised_date; r2=product_sub_required_revised_by; r3=product_sub_required_revised_time" } } },
+			{ "sync_product_sub_allocation_xml.php", new[] { new[] { "part", "bb_product_sub_allocation",
+				"job_id = @job_id AND (IFNULL(@technician_id, 0) = 0 OR technician_id = @technician_id)",
+				"id=product_sub_allocation_id; si=product_sub_id; ar=stock_adjustment_reason; ad=stock_adjustment; ra=required_adjustment; ji=job_id; pi=purchase_id; ti=technician_id; sp=stock_level_previous; sn=stock_level_new; rp=required_level_previous; rn=required_level_new; bc=product_sub_barcode; c1=product_sub_allocation_created_date; c2=product_sub_allocation_created_by; c3=product_sub_allocation_created_time; r1=product_sub_allocation_revised_date; r2=product_sub_allocation_revised_by; r3=product_sub_allocation_revised_time" } } },
+			{ "quote_text_description_records_xml.php", new[] { new[] { "text", "bb_quote_text_description",
+				"IFNULL(quote_text_description_revised_date, 0) >= @sync_date",
+				"id=quote_text_description_id; hi=quote_text_header_id; na=quote_text_description_name; de=quote_text_description; c1=quote_text_description_created_date; c2=quote_text_description_created_by; r1=quote_text_description_revised_date; r2=quote_text_description_revised_by" } } },
+			{ "quote_text_header_records_xml.php", new[] { new[] { "header", "bb_quote_text_header",
+				"IFNULL(quote_text_header_revised_date, 0) >= @sync_date",
+				"id=quote_text_header_id; na=quote_text_header_name; c1=quote_text_header_created_date; c2=quote_text_header_created_by; r1=quote_text_header_revised_date; r2=quote_text_header_revised_by" } } },
+			{ "sync_product_catagories_xml.php", new[] { new[] { "catagory", "bb_product_catagories",
+				"IFNULL(product_catagory_revised_date, 0) >= @sync_date",
+				"id=product_catagory_id; na=product_catagory_name; de=product_catagory_description; ty=product_catagory_type; c1=product_catagory_created_date; c2=product_catagory_created_by; r1=product_catagory_revised_date; r2=product_catagory_revised_by" } } },
+			{ "sync_product_catagory_link_xml.php", new[] { new[] { "link", "bb_product_catagory_link",
+				"1",
+				"id=product_catagory_link_id; ci=product_catagory_id; pi=product_id; or=product_catagory_order" } } },
+			{ "sync_product_sub_item_link_xml.php", new[] { new[] { "link", "bb_product_sub_item_link",
+				"1",
+				"id=product_sub_item_link_id; pi=product_id; si=product_sub_id" } } },
+			{ "sync_alarm_type_details_xml.php", new[] { new[] { "type", "bb_alarm_type",
+				"IFNULL(alarm_type_revised_date, 0) >= @sync_date",
+				"id=alarm_type_id; ty=alarm_type; mk=alarm_make; mo=alarm_model; cm=alarm_can_monitor; pd=alarm_handover_pdf; st=alarm_model_type_array_start; as=alarm_model_type_array_seperator; en=alarm_model_type_array_end; de=alarm_description; uu=alarm_user_manual_url; iu=alarm_installer_manual_url; sp=alarm_person_supplier; su=alarm_person_support; us=alarm_supplier_url; up=alarm_support_url; ns=alarm_support_username; ps=alarm_support_password; pu=alarm_pricelist_url; un=alarm_pricelist_username; un=alarm_pricelist_username; pp=alarm_pricelist_password; ii=alarm_installer_doc_id; ui=alarm_user_doc_id; fi=alarm_installer_file_id; fu=alarm_user_file_id; c1=alarm_type_created_date; c2=alarm_type_created_by; r1=alarm_type_revised_date; r2=alarm_type_revised_by" } } },
+			{ "alarm_type_form_labels_xml.php", new[] { new[] { "label", "bb_alarm_type_form_labels",
+				"IFNULL(@show_hidden, 0) = 1 OR IFNULL(edit_form_label_hidden, 0) = 0 ORDER BY alarm_type_form_label_id LIMIT @limit OFFSET @start",
+				"ti=alarm_type_id; lk=edit_form_label_key; kv=edit_form_label_key_value; lh=edit_form_label_hidden; ro=edit_form_label_read_only; df=edit_form_label_default_value; id=alarm_type_form_label_id; rq=edit_form_label_required; pr=edit_form_label_priority; ds=edit_form_label_disable_simple" } } },
+			{ "alarm_type_form_zones_xml.php", new[] { new[] { "zone", "bb_alarm_type_form_zones",
+				"1",
+				"id=alarm_type_form_zones_id; at=alarm_type; zt=alarm_zone_type; so=alarm_zone_sort_order" } } },
+			{ "info_receiver_names_xml.php", new[] { new[] { "receiver", "bb_receiver_details",
+				"1",
+				"id=receiver_id; na=receiver_name; no=receiver_phone_number; po=ip_receiver_port; pw=ip_receiver_password; bn=receiver_phone_number_sec; bp=ip_receiver_port_2; c1=receiver_created_date; c2=receiver_created_by; r1=receiver_revised_date; r2=receiver_revised_by" } } },
+			{ "contactid_details_xml.php", new[] { new[] { "code", "bb_contact_id_codes",
+				"IFNULL(contact_id_revised_date, 0) >= @doc_sub_id",
+				"id=contact_id_code_id; ce=contact_id_event; cc=contact_id_code; cd=contact_id_code_description; cp=code_priority; rr=requires_response; sf=sound_file; oc=opn_cls_status; at=activation_type_id; zu=zone_user_type; in=operator_instructions; c1=contact_id_created_date; c2=contact_id_created_by; r1=contact_id_revised_date; r2=contact_id_revised_by" } } },
+			{ "draw_image_files_xml.php", new[] { new[] { "image", "bb_draw_images",
+				"IFNULL(draw_image_revised_date, 0) >= @doc_sub_id",
+				"id=draw_image_id; na=draw_image_name; c1=draw_image_created_date; c2=draw_image_created_by; r1=draw_image_revised_date; r2=draw_image_revised_by" } } },
+			{ "sync_sales_roster_employees_xml.php", new[] { new[] { "employee", "bb_sales_schedule_employee",
+				"sales_schedule_id = @sales_schedule_id",
+				"id=sales_schedule_employee_id; pi=person_id; si=site_id; sc=sales_schedule_id" } } },
 			{ "contact_details_xml.php", Contact_Tables ("person_id = @person_id") },
 			{ "site_contacts_xml.php", new[] { new[] { "bb_site_person", "bb_site_person", "site_id = @site_id", "*" } }.Concat (
 				Contact_Tables ("person_id IN (SELECT person_id FROM bb_site_person WHERE site_id = @site_id)")).ToArray () },
@@ -90,6 +177,13 @@ namespace CydelorServer
 			{ "site_alarms_xml.php", new[] { "bb_alarm_description", "bb_alarm_area", "bb_alarm_area_list", "bb_alarm_opncls_list", "bb_alarm_user_list", "bb_alarm_user_opncls_list", "bb_alarm_zone_opncls_list" }
 				.Select (table => new[] { table, table, "alarm_id IN (SELECT alarm_id FROM bb_alarm_description WHERE site_id = @site_id)" +
 					(table == "bb_alarm_description" ? " AND IFNULL(alarm_revised_date, 0) >= IFNULL(@sync_date, 0)" : ""), "*" }).ToArray () },
+		};
+
+		// Scripts that answer with a stored file's bytes: script -> store table, its file column and filter.
+		private static readonly Dictionary<string, string[]> file_scripts = new Dictionary<string, string[]> {
+			{ "product_file_download.php", new[] { "bb_product_file_description", "product_file_data", "(@product_file_id <> 0 AND product_file_id = @product_file_id) OR (@product_file_id = 0 AND product_id = @product_id)" } },
+			{ "file_download.php", new[] { "bb_file_description", "file_data", "file_id = @file_id" } },
+			{ "draw_file_download.php", new[] { "bb_draw_images", "draw_image_data", "draw_image_id = @draw_image_id" } },
 		};
 
 		private static string[][] Contact_Tables (string filter)
@@ -184,7 +278,7 @@ namespace CydelorServer
 			} catch (Exception) {
 				return;
 			}
-			string reply;
+			object reply;
 			try {
 				string body = new StreamReader (context.Request.InputStream).ReadToEnd ();
 				NameValueCollection fields = HttpUtility.ParseQueryString (body);
@@ -195,8 +289,8 @@ namespace CydelorServer
 				context.Response.StatusCode = 500;
 				reply = "<ERROR>" + SecurityElement.Escape (ex.Message) + "</ERROR>";
 			}
-			byte[] bytes = Encoding.UTF8.GetBytes (reply);
-			context.Response.ContentType = "text/xml";
+			byte[] bytes = reply as byte[] ?? Encoding.UTF8.GetBytes ((string)reply);
+			context.Response.ContentType = reply is byte[] ? "application/octet-stream" : "text/xml";
 			context.Response.ContentLength64 = bytes.Length;
 			context.Response.OutputStream.Write (bytes, 0, bytes.Length);
 			context.Response.Close ();
@@ -207,7 +301,7 @@ namespace CydelorServer
 			return "<" + name + ">" + SecurityElement.Escape (Convert.ToString (value)) + "</" + name + ">";
 		}
 
-		private string Answer (string script, NameValueCollection fields)
+		private object Answer (string script, NameValueCollection fields)
 		{
 			if (login_scripts.Contains (script)) {
 				var user = Query ("SELECT users.*, CAST(strftime('%s', 'now', 'localtime') AS INTEGER) AS tz FROM users WHERE un = @un AND pw = @pw",
@@ -223,6 +317,9 @@ namespace CydelorServer
 			string[] insert;
 			if (insert_scripts.TryGetValue (script, out insert))
 				return Store (insert [0], insert [1].Split (','), insert.Length > 2 ? insert [2] : null, fields);
+			string[] file;
+			if (file_scripts.TryGetValue (script, out file))
+				return Query ("SELECT " + file [1] + " FROM " + file [0] + " WHERE " + file [2], Values (file [2], fields)).Select (row => row [file [1]] as byte[]).FirstOrDefault () ?? new byte[0];
 			string[][] queries;
 			if (download_scripts.TryGetValue (script, out queries))
 				return "<records>" + string.Concat (queries.Select (query => Records (query, fields))) + "</records>";
@@ -233,12 +330,18 @@ namespace CydelorServer
 		{
 			string tags = query [3] == "*" ? "*" : string.Join (", ", query [3].Split (new[] { "; " }, StringSplitOptions.None)
 				.Select (tag => tag.Substring (tag.IndexOf ('=') + 1) + " AS \"" + tag.Substring (0, tag.IndexOf ('=')) + "\""));
+			return string.Concat (Query ("SELECT " + tags + " FROM " + query [1] + " WHERE " + query [2], Values (query [2] + query [3], fields)).Select (row =>
+				"<" + query [0] + ">" + string.Concat (row.Select (column => Tag (column.Key, column.Value is byte[] ? Convert.ToBase64String ((byte[])column.Value) : column.Value))) + "</" + query [0] + ">"));
+		}
+
+		/// <summary>The posted fields, with null for each @name of the SQL that wasn't posted.</summary>
+		private static Dictionary<string, string> Values (string sql, NameValueCollection fields)
+		{
 			var values = fields.AllKeys.Where (name => name != null).ToDictionary (name => name, name => fields [name]);
-			foreach (System.Text.RegularExpressions.Match parameter in System.Text.RegularExpressions.Regex.Matches (query [2], "@([a-z_]+)"))
+			foreach (System.Text.RegularExpressions.Match parameter in System.Text.RegularExpressions.Regex.Matches (sql, "@([a-z_]+)"))
 				if (!values.ContainsKey (parameter.Groups [1].Value))
 					values [parameter.Groups [1].Value] = null;
-			return string.Concat (Query ("SELECT " + tags + " FROM " + query [1] + " WHERE " + query [2], values).Select (row =>
-				"<" + query [0] + ">" + string.Concat (row.Select (column => Tag (column.Key, column.Value is byte[] ? Convert.ToBase64String ((byte[])column.Value) : column.Value))) + "</" + query [0] + ">"));
+			return values;
 		}
 
 		/// <summary>Stores the posted fields under their names: a new row for query_mode 1, the row with the key for 2.</summary>
