@@ -1,0 +1,103 @@
+using System;
+using CydelorServer;
+using WelroTo;
+using Xunit;
+
+namespace WelroTo.Tests
+{
+    /// <summary>Downloads: seeded server rows in, local rows out.</summary>
+    public class DownloadTests
+    {
+        private static int Today
+        {
+            get { return (int)cydelor_module.todays_date(); }
+        }
+
+        private static void Jobs_and_sites(ReplacementServer server)
+        {
+            TestApp.Server_Table(server, "bb_job_description", "job_id, site_id, quote_id, job_description, job_completed_date, job_approved_date", "9, 5, 0, 'Door sticks', 20100, 20050");
+            TestApp.Server_Table(server, "bb_job_description_issue", "job_issue_id, job_id, job_issue", "30, 9, 'Hinge'", "31, 8, 'Other job'");
+            TestApp.Server_Table(server, "bb_site_description", "site_id, site_name, invoice_site_id", "5, 'Depot', 6", "6, 'Head office', 0");
+        }
+
+        [Fact]
+        public void A_job_its_issues_and_its_site_with_the_invoice_site_download()
+        {
+            using (ReplacementServer server = TestApp.Signed_In(""))
+            {
+                Jobs_and_sites(server);
+                Assert.Equal(1, cydelor_database_module.GET_job_record(9));
+                Assert.Equal("Door sticks|20100|20050", TestApp.Local("SELECT job_description || '|' || job_completed_date || '|' || job_approved_date FROM bb_job_description WHERE job_id = 9"));
+                cydelor_database_module.GET_job_description_issue_record(9, 0);
+                Assert.Equal("30|Hinge", TestApp.Local("SELECT job_issue_id || '|' || job_issue FROM bb_job_description_issue"));
+                Assert.Equal(1, cydelor_database_module.GET_site_record(5));
+                Assert.Equal("Depot,Head office", TestApp.Local("SELECT group_concat(site_name) FROM (SELECT site_name FROM bb_site_description ORDER BY site_id)"));
+            }
+        }
+
+        [Fact]
+        public void A_failed_download_stores_nothing_and_returns_0()
+        {
+            TestApp.Reset();
+            cydelor_database_module.check_database_exists(false);
+            cydelor_module.SERVER_URL = "http://127.0.0.1:" + TestApp.Free_Port() + "/cydelor/";
+            Assert.Equal(0, cydelor_database_module.GET_job_record(9));
+            Assert.Equal(0, cydelor_database_module.GET_site_contact_records(5, 0));
+            Assert.Equal("0", TestApp.Local("SELECT COUNT(*) FROM bb_job_description"));
+        }
+
+        [Fact]
+        public void Schedules_for_a_range_and_person_bring_their_jobs_and_sites()
+        {
+            int from = Today, to = Today + 7;
+            using (ReplacementServer server = TestApp.Signed_In(
+                "CREATE TABLE bb_job_schedule (roster_id INTEGER PRIMARY KEY, job_id, roster_start_date, roster_start_time, roster_end_date, roster_end_time, roster_confirmed, roster_description, roster_created_by, roster_created_date, roster_revised_by, roster_revised_date);\n" +
+                "INSERT INTO bb_job_schedule VALUES (3, 9, " + (from + 1) + ", '08:00:00', " + (from + 1) + ", '10:00:00', 1, 'Door', 7, 1, 7, 1), (4, 8, " + (from + 2) + ", '08:00:00', " + (from + 2) + ", '10:00:00', 1, 'Not mine', 7, 1, 7, 1);\n" +
+                "CREATE TABLE bb_sales_schedule (roster_id INTEGER PRIMARY KEY, quote_id, roster_start_date, roster_end_date);\n"))
+            {
+                Jobs_and_sites(server);
+                TestApp.Server_Table(server, "bb_job_schedule_employee", "job_schedule_employee_id, person_id, job_id, job_schedule_id, job_schedule_date, job_schedule_employee_start_time", "70, 42, 9, 3, " + (from + 1) + ", '08:00:00'", "71, 43, 8, 4, " + (from + 2) + ", '08:00:00'");
+                TestApp.Server_Table(server, "bb_generic_schedule", "generic_schedule_id, site_id, generic_schedule_start_date, generic_schedule_end_date, generic_schedule_start_time", "4, 5, " + (from + 3) + ", " + (from + 3) + ", '13:00:00'");
+                TestApp.Server_Table(server, "bb_generic_schedule_employee", "generic_schedule_employee_id, person_id, site_id, generic_schedule_id", "80, 42, 5, 4");
+                TestApp.Server_Table(server, "bb_person_description", "person_id, person_display_name", "42, 'Sam Tech'", "44, 'Kim Owner'");
+                TestApp.Server_Table(server, "bb_person_email", "person_email_id, person_id, person_email_address", "90, 44, 'kim@example.org'");
+                TestApp.Server_Table(server, "bb_person_phone", "person_phone_id, person_id");
+                TestApp.Server_Table(server, "bb_person_address", "person_address_id, person_id");
+                TestApp.Server_Table(server, "bb_site_person", "site_person_id, site_id, person_id", "100, 5, 44");
+                TestApp.Server_Table(server, "bb_area_description", "area_id, site_id, area_description", "110, 5, 'Foyer'");
+                TestApp.Server_Table(server, "bb_automated_alarm_message_person", "alarm_message_person_id, person_id, site_id", "120, 44, 5");
+                TestApp.Server_Table(server, "bb_alarm_description", "alarm_id, site_id", "20, 5", "21, 6");
+                foreach (string table in new[] { "bb_alarm_area", "bb_alarm_area_list", "bb_alarm_opncls_list", "bb_alarm_user_list", "bb_alarm_user_opncls_list", "bb_alarm_zone_opncls_list" })
+                    TestApp.Server_Table(server, table, "alarm_id");
+                server.Query("INSERT INTO bb_alarm_user_list (alarm_id, alarm_user_number, alarm_user_name) VALUES (20, 1, 'Manager'), (20, 2, 'Cleaner')");
+                TestApp.Server_Table(server, "bb_file_description", "file_id");
+                TestApp.Server_Table(server, "bb_file_site", "file_site_id");
+                TestApp.Server_Table(server, "bb_file_quote", "file_quote_id");
+                TestApp.Server_Table(server, "bb_file_job", "file_job_id");
+
+                Assert.Equal(1, cydelor_database_module.GET_job_schedule_records(from, to, 42));
+                Assert.Equal("3|9", TestApp.Local("SELECT job_schedule_id || '|' || job_id FROM bb_job_schedule"));
+                Assert.Equal("70", TestApp.Local("SELECT job_schedule_employee_id FROM bb_job_schedule_employee"));
+                Assert.Equal(1, cydelor_database_module.GET_generic_schedule_records(from, to, 42));
+                Assert.Equal("4|5|80", TestApp.Local("SELECT g.generic_schedule_id || '|' || g.site_id || '|' || e.generic_schedule_employee_id FROM bb_generic_schedule g, bb_generic_schedule_employee e"));
+
+                Assert.Equal(1, cydelor_database_module.GET_job_description_schedule_records(from, to, 42));
+                Assert.Equal("Door sticks|Hinge", TestApp.Local("SELECT j.job_description || '|' || i.job_issue FROM bb_job_description j, bb_job_description_issue i WHERE i.job_id = j.job_id"));
+                Assert.True(cydelor_database_module.IS_person_allocated_job_site(42, 5, 0));
+                Assert.True(cydelor_database_module.IS_person_allocated_job_site(42, 0, 9));
+                Assert.False(cydelor_database_module.IS_person_allocated_job_site(43, 5, 0));
+
+                Assert.Equal(1, cydelor_database_module.GET_site_description_job_schedule_records(from, to, 42));
+                Assert.Equal("Depot", TestApp.Local("SELECT site_name FROM bb_site_description WHERE site_id = 5"));
+                Assert.Equal("Foyer", TestApp.Local("SELECT area_description FROM bb_area_description WHERE site_id = 5"));
+                Assert.Equal("20|Manager,Cleaner", TestApp.Local("SELECT d.alarm_id || '|' || (SELECT group_concat(alarm_user_name) FROM bb_alarm_user_list) FROM bb_alarm_description d"));
+                Assert.Equal("kim@example.org", TestApp.Local("SELECT e.person_email_address FROM bb_site_person s, bb_person_email e WHERE s.site_id = 5 AND e.person_id = s.person_id"));
+                Assert.Equal("44", TestApp.Local("SELECT person_id FROM bb_automated_alarm_message_person WHERE site_id = 5"));
+
+                cydelor_database_module.execute_database_command("INSERT INTO bb_sales_schedule (sales_schedule_id, site_id, sales_schedule_start_date) VALUES (1, 6, " + (from + 1) + ")");
+                Assert.Equal(1, cydelor_database_module.GET_site_description_sales_schedule_records(from, to, 42));
+                Assert.Equal("Head office", TestApp.Local("SELECT site_name FROM bb_site_description WHERE site_id = 6"));
+            }
+        }
+    }
+}
