@@ -99,5 +99,85 @@ namespace WelroTo.Tests
                 Assert.Equal("Head office", TestApp.Local("SELECT site_name FROM bb_site_description WHERE site_id = 6"));
             }
         }
+
+        [Fact]
+        public void Quotes_with_their_lines_and_payment_methods_download()
+        {
+            int from = Today, to = Today + 7;
+            using (ReplacementServer server = TestApp.Signed_In(
+                "CREATE TABLE bb_sales_schedule (roster_id INTEGER PRIMARY KEY, quote_id, roster_start_date, roster_end_date);\n" +
+                "INSERT INTO bb_sales_schedule VALUES (1, 40, " + (from + 1) + ", " + (from + 1) + "), (2, 49, " + (to + 5) + ", " + (to + 5) + ");\n" +
+                "CREATE TABLE bb_site_quote_description (quote_id INTEGER PRIMARY KEY, quote_name, quote_description, quote_works, quote_type, quote_status, site_id, quote_amount, quote_allocated_to, quote_expiry_date, quote_sub_type, quote_conditions, quote_internal_notes, job_id, quote_source, quote_catagory, email_quote, quote_email_count, job_estimated_hours, quote_created_by, quote_created_date, quote_created_time, quote_revised_time, quote_revised_by, quote_revised_date);\n" +
+                "INSERT INTO bb_site_quote_description VALUES (40, 'Cameras', 'Four cameras', 'Install', 'Sale', 'Open', 5, '1200.00', 7, 20500, 'CCTV', 'None', 'Ladder', 9, 'Phone', 'Security', 0, 0, 6, 7, 20000, '09:00:00', '09:00:00', 7, 20000), " +
+                "(49, 'Later', '', '', '', '', 5, '0', 7, 0, '', '', '', 0, '', '', 0, 0, 0, 7, 0, '', '', 7, 0);\n"))
+            {
+                TestApp.Server_Table(server, "bb_quote_product_link", "quote_product_id, quote_id, product_id, quote_product_qty", "41, 40, 400, 4");
+                TestApp.Server_Table(server, "bb_job_service_sub_product_link", "job_service_sub_product_id, job_id, sub_product_id", "51, 9, 500");
+                TestApp.Server_Table(server, "bb_quote_invoice_methods", "invoice_type_id, quote_id, job_id, site_id, pay_by_name", "61, 40, 0, 0, 'Card'", "62, 0, 0, 6, 'Other site'");
+
+                Assert.Equal(1, cydelor_database_module.GET_bb_schedule_site_quote_description_RECORDS(from, to, 42));
+                Assert.Equal("Cameras|5|0", TestApp.Local("SELECT customer_quote_name || '|' || customer_quote_site_id || '|' || record_syncronise FROM bb_site_quote_description"));
+                Assert.Equal("41|400|4", TestApp.Local("SELECT quote_product_id || '|' || product_id || '|' || quote_product_qty FROM bb_quote_product_link WHERE quote_id = 40"));
+                cydelor_database_module.execute_database_command("DELETE FROM bb_quote_product_link");
+                Assert.Equal(1, cydelor_database_module.GET_bb_quote_product_link_RECORDS(0, 40));
+                Assert.Equal(1, cydelor_database_module.GET_bb_job_service_sub_product_link_RECORDS(0, 9));
+                Assert.Equal("500", TestApp.Local("SELECT sub_product_id FROM bb_job_service_sub_product_link WHERE job_id = 9"));
+                Assert.Equal(1, cydelor_database_module.GET_bb_quote_invoice_methods_RECORDS(40, 9, 5));
+                Assert.Equal("Card", TestApp.Local("SELECT group_concat(pay_by_name) FROM bb_quote_invoice_methods"));
+            }
+        }
+
+        [Fact]
+        public void Products_their_files_sub_items_and_barcodes_download()
+        {
+            using (ReplacementServer server = TestApp.Signed_In(""))
+            {
+                TestApp.Server_Table(server, "bb_product_description", "product_id, product_name, product_revised_date", "400, 'Camera', 20000", "401, 'Old', 10");
+                TestApp.Server_Table(server, "bb_product_file_description", "product_file_id, product_id, product_file_name, product_file_data, product_file_revised_date", "450, 400, 'camera.png', X'89504E47', 20000");
+                TestApp.Server_Table(server, "bb_quote_product_link", "quote_product_id");
+                TestApp.Server_Table(server, "bb_product_sub_item", "product_sub_id, product_id, sub_product_name, sub_product_sundry, sub_product_revised_date", "500, 400, 'Bracket', 0, 20000", "501, 400, 'Screws', 1, 20000");
+                TestApp.Server_Table(server, "bb_product_sub_barcode", "product_sub_barcode_id, product_sub_id, product_sub_barcode, job_id, person_id", "600, 500, 'BC-600', 9, 42", "601, 500, 'BC-601', 9, 43");
+
+                Assert.Equal(1, cydelor_database_module.GET_product_description_records(100));
+                Assert.Equal("Camera", TestApp.Local("SELECT group_concat(product_name) FROM bb_product_description"));
+                Assert.Equal(1, cydelor_database_module.GET_product_file_records(0, "", ""));
+                Assert.Equal("camera.png|89504E47", TestApp.Local("SELECT product_file_name || '|' || hex(product_file_data) FROM bb_product_file_description WHERE product_id = 400"));
+                Assert.Equal(1, cydelor_database_module.GET_product_sub_item_records(0));
+                Assert.Equal("Bracket", TestApp.Local("SELECT group_concat(sub_product_name) FROM bb_product_sub_item"));
+                Assert.Equal(1, cydelor_database_module.GET_product_sub_barcode_records(9, 42));
+                Assert.Equal("BC-600", TestApp.Local("SELECT group_concat(product_sub_barcode) FROM bb_product_sub_barcode"));
+            }
+        }
+
+        [Fact]
+        public void Each_site_download_fills_its_own_tables()
+        {
+            using (ReplacementServer server = TestApp.Signed_In(""))
+            {
+                TestApp.Server_Table(server, "bb_person_description", "person_id, person_display_name, person_revised_date", "44, 'Kim Owner', 20000", "45, 'Lee Other', 20000");
+                TestApp.Server_Table(server, "bb_person_email", "person_email_id, person_id, person_email_address", "90, 44, 'kim@example.org'");
+                TestApp.Server_Table(server, "bb_person_phone", "person_phone_id, person_id, person_phone_number", "91, 44, '0400 000 000'");
+                TestApp.Server_Table(server, "bb_person_address", "person_address_id, person_id, person_address_city", "92, 45, 'Perth'");
+                TestApp.Server_Table(server, "bb_site_person", "site_person_id, site_id, person_id", "100, 5, 44");
+                TestApp.Server_Table(server, "bb_area_description", "area_id, site_id, area_description", "110, 5, 'Foyer'", "111, 6, 'Elsewhere'");
+                TestApp.Server_Table(server, "bb_automated_alarm_message_person", "alarm_message_person_id, person_id, site_id", "120, 44, 5");
+                TestApp.Server_Table(server, "bb_alarm_description", "alarm_id, site_id, alarm_revised_date", "20, 5, 20000");
+                TestApp.Server_Table(server, "bb_alarm_area", "alarm_id, record_number, reference_description", "20, 1, 'Zone 1'");
+                foreach (string table in new[] { "bb_alarm_area_list", "bb_alarm_opncls_list", "bb_alarm_user_list", "bb_alarm_user_opncls_list", "bb_alarm_zone_opncls_list" })
+                    TestApp.Server_Table(server, table, "alarm_id");
+
+                Assert.Equal(4, cydelor_database_module.GET_site_contact_records(5, 0));
+                Assert.Equal("Kim Owner|0400 000 000", TestApp.Local("SELECT d.person_display_name || '|' || p.person_phone_number FROM bb_person_description d, bb_person_phone p, bb_site_person s WHERE s.site_id = 5 AND d.person_id = s.person_id AND p.person_id = d.person_id"));
+                Assert.Equal(2, cydelor_database_module.GET_contact_records(45, 0));
+                Assert.Equal("Perth", TestApp.Local("SELECT person_address_city FROM bb_person_address WHERE person_id = 45"));
+                Assert.Equal(1, cydelor_database_module.GET_site_area_description_RECORDS("5"));
+                Assert.Equal("Foyer", TestApp.Local("SELECT group_concat(area_description) FROM bb_area_description"));
+                Assert.Equal(2, cydelor_database_module.GET_site_alarm_RECORDS(5, 0));
+                Assert.Equal(2, cydelor_database_module.GET_site_alarm_RECORDS(5, 0));
+                Assert.Equal("20|Zone 1|1", TestApp.Local("SELECT alarm_id || '|' || reference_description || '|' || COUNT(*) FROM bb_alarm_area"));
+                Assert.Equal(1, cydelor_database_module.GET_automated_alarm_message_person_RECORDS("5"));
+                Assert.Equal("44", TestApp.Local("SELECT person_id FROM bb_automated_alarm_message_person"));
+            }
+        }
     }
 }
