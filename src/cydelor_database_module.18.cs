@@ -174,23 +174,26 @@ namespace WelroTo
 				using (SqliteConnection connection = new SqliteConnection ("Data Source=" + local_database_path ())) {
 					connection.Open ();
 					using (SqliteTransaction transaction = connection.BeginTransaction ()) {
+						// Each local table's columns, and the ones that make its primary key.
 						var table_columns = new Dictionary<string, List<string>> ();
+						var table_keys = new Dictionary<string, List<string>> ();
 						foreach (XmlElement record in response_doc.DocumentElement.ChildNodes.OfType<XmlElement> ()) {
 							string table_name = record.LocalName;
-							List<string> keys = new List<string> ();
 							if (!table_columns.ContainsKey (table_name)) {
 								table_columns [table_name] = new List<string> ();
+								table_keys [table_name] = new List<string> ();
 								using (SqliteCommand info = new SqliteCommand ("PRAGMA table_info(" + table_name + ")", connection, transaction))
 								using (SqliteDataReader reader = info.ExecuteReader ())
-									while (reader.Read ())
-										table_columns [table_name].Add (Convert.ToString (reader ["name"]) + (Convert.ToInt32 (reader ["pk"]) > 0 ? " pk" : ""));
+									while (reader.Read ()) {
+										table_columns [table_name].Add (Convert.ToString (reader ["name"]));
+										if (Convert.ToInt32 (reader ["pk"]) > 0)
+											table_keys [table_name].Add (Convert.ToString (reader ["name"]));
+									}
+								if (table_columns [table_name].Count == 0)
+									throw new InvalidOperationException ("No local table " + table_name);
 							}
-							List<string> columns = table_columns [table_name];
-							if (columns.Count == 0)
-								throw new InvalidOperationException ("No local table " + table_name);
-							keys = record_keys.ContainsKey (table_name) ? record_keys [table_name].ToList () : columns.Where (c => c.EndsWith (" pk")).Select (c => c.Substring (0, c.Length - 3)).ToList ();
-							List<string> names = columns.Select (c => c.EndsWith (" pk") ? c.Substring (0, c.Length - 3) : c).ToList ();
-							List<XmlElement> fields = record.ChildNodes.OfType<XmlElement> ().Where (f => names.Contains (f.LocalName)).ToList ();
+							List<string> keys = record_keys.ContainsKey (table_name) ? record_keys [table_name].ToList () : table_keys [table_name];
+							List<XmlElement> fields = record.ChildNodes.OfType<XmlElement> ().Where (f => table_columns [table_name].Contains (f.LocalName)).ToList ();
 
 							using (SqliteCommand command = new SqliteCommand (connection)) {
 								command.Transaction = transaction;
