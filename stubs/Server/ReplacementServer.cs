@@ -358,7 +358,7 @@ namespace CydelorServer
 					Execute ("ALTER TABLE " + table + " ADD COLUMN " + name);
 				if (fields ["query_mode"] == "2") {
 					int changed = Query ("UPDATE " + table + " SET " + string.Join (", ", values.Keys.Select (name => name + " = @" + name)) +
-						" WHERE " + string.Join (" AND ", key.Select (name => name + " = @" + name)) + "; SELECT changes() AS changed", values).Single () ["changed"] is long changes ? (int)changes : 0;
+						" WHERE " + string.Join (" AND ", key.Select (name => name + " = @" + name)) + "; SELECT changes() AS changed", values).Select (row => Convert.ToInt32 (row ["changed"])).Single ();
 					if (changed > 0)
 						return Tag ("OK", values [key [0]]);
 				} else if (key.Length == 1) {
