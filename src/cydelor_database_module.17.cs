@@ -11,7 +11,7 @@ namespace WelroTo
 		// The schema version that check_database_exists writes into bb_config.
 		public const string local_database_version = "2.42";
 
-		private static string local_database_path ()
+		internal static string local_database_path ()
 		{
 			return Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.Personal), Database_File_Name);
 		}

@@ -586,8 +586,7 @@ namespace WelroTo
 		/// </summary>
 		public static void update_config (string configuration_name, string configuration_value)
 		{
-			string database_path = Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.Personal), cydelor_database_module.Database_File_Name);
-			using (var dbconnection = new Mono.Data.Sqlite.SqliteConnection ("Data Source=" + database_path))
+			using (var dbconnection = new Mono.Data.Sqlite.SqliteConnection ("Data Source=" + cydelor_database_module.local_database_path ()))
 			using (var dbcommand = dbconnection.CreateCommand ()) {
 				dbcommand.CommandText = "UPDATE bb_config SET config_value = @config_value WHERE config_name = @config_name";
 				dbcommand.Parameters.AddWithValue ("@config_name", configuration_name);
