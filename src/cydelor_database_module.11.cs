@@ -874,14 +874,21 @@ namespace WelroTo
 			 * Transmit the event records one at a time
 			 */
 			foreach (string site_description_id in record_id_array) {			
-				// Site ids returned by the server are collected, but no update follows. Site rows
-				// therefore keep their local id and their pending flag.
 				site_id = SEND_site_description_record ( System.Convert.ToInt32 ( site_description_id ));
 				record_id_array_new [count_2] = System.Convert.ToString ( site_id );
 				count_2 += 1;
 			}
 
+			/*
+			 * Clean Up the temporary records
+			 */
 			count_2 = 0;
+			foreach (string site_description_id in record_id_array) {			
+				if (System.Convert.ToString ( record_id_array_new[count_2] ) != "0") {
+					execute_parameter_command ( "UPDATE bb_site_description SET site_id = @new_site_id, record_syncronise = 0 WHERE site_id = @site_id", new SqliteParameter ( "@new_site_id", record_id_array_new[count_2] ), new SqliteParameter ( "@site_id", site_description_id ) );
+				}
+				count_2 += 1;
+			}
 		}
 
 		/*

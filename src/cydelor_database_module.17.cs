@@ -31,7 +31,7 @@ namespace WelroTo
 				WebRequest web_request = WebRequest.Create (cydelor_module.SERVER_URL + server_script);
 				web_request.ContentType = "application/x-www-form-urlencoded";
 				web_request.Method = "POST";
-				byte[] post_bytes = Encoding.ASCII.GetBytes (post_string);
+				byte[] post_bytes = Encoding.UTF8.GetBytes (post_string);
 				web_request.ContentLength = post_bytes.Length;
 				using (Stream request_stream = web_request.GetRequestStream ()) {
 					request_stream.Write (post_bytes, 0, post_bytes.Length);
@@ -59,7 +59,7 @@ namespace WelroTo
 			execute_parameter_command (sql_command);
 		}
 
-		/// <summary>Runs the batch in one transaction; a failing statement rolls the batch back.</summary>
+		/// <summary>Runs the batch in one transaction; a failing statement is logged and skipped.</summary>
 		public static void execute_database_commands (string[] sql_commands)
 		{
 			try {
@@ -71,8 +71,12 @@ namespace WelroTo
 								continue;
 							if (debug_show_sql_commands)
 								Console.WriteLine (sql_command);
-							using (SqliteCommand dbcommand = new SqliteCommand (sql_command, dbconnection, transaction)) {
-								dbcommand.ExecuteNonQuery ();
+							try {
+								using (SqliteCommand dbcommand = new SqliteCommand (sql_command, dbconnection, transaction)) {
+									dbcommand.ExecuteNonQuery ();
+								}
+							} catch (Exception ex) {
+								Console.WriteLine (ex.Message);
 							}
 						}
 						transaction.Commit ();

@@ -64,16 +64,17 @@ namespace WelroTo
 			return SEND_local_records ("insert_super_note_sales_schedule_record_xml.php", "bb_super_note_sales_schedule", "super_note_sales_schedule_id", "super_note_id = @id", super_note_id);
 		}
 
+		// The message's text row, under the same id, is posted with it.
 		public static int SEND_privmsgs_record (int privmsgs_id)
 		{
-			return SEND_local_records ("insert_privmsgs_record_xml.php", "bb_privmsgs", "privmsgs_id", "privmsgs_id = @id", privmsgs_id);
+			return SEND_local_records ("insert_privmsgs_record_xml.php", "bb_privmsgs LEFT JOIN bb_privmsgs_text ON privmsgs_text_id = privmsgs_id", "privmsgs_id", "privmsgs_id = @id", privmsgs_id);
 		}
 
 		/// <summary>
 		/// Posts each row of the table that the condition selects, every column under its own name
-		/// (bytes as base64), query_mode "1" for a negative key and "2" otherwise. Returns the
-		/// server's id from &lt;OK&gt; for a new row waiting to sync (link rows, which have no flag,
-		/// always are), the key for an update the
+		/// (the first table's where two share a name; bytes as base64), query_mode "1" for a
+		/// negative key and "2" otherwise. Returns the server's id from &lt;OK&gt; for a new row
+		/// waiting to sync (link rows, which have no flag, always are), the key for an update the
 		/// server took, and 0 when there is no reply; with several rows, the last row's answer.
 		/// </summary>
 		private static int SEND_local_records (string server_script, string table_name, string key_column, string condition, int id, int number = 0)
@@ -89,7 +90,8 @@ namespace WelroTo
 					while (reader.Read ()) {
 						var row = new Dictionary<string, object> ();
 						for (int column = 0; column < reader.FieldCount; column++)
-							row [reader.GetName (column)] = reader.GetValue (column);
+							if (!row.ContainsKey (reader.GetName (column)))
+								row [reader.GetName (column)] = reader.GetValue (column);
 						rows.Add (row);
 					}
 				}
@@ -159,8 +161,8 @@ namespace WelroTo
 
 		/// <summary>
 		/// Posts the filters to the script and stores each record of the reply in its local table,
-		/// updating the row with the same key or inserting it, all in one transaction. Returns the
-		/// number of records stored, 0 when there is no reply or it can't be stored.
+		/// marked synced, updating the row with the same key or inserting it, all in one
+		/// transaction. Returns the number of records stored, 0 when there is no reply or it can't be stored.
 		/// </summary>
 		private static int GET_local_records (string server_script, string post_fields)
 		{
@@ -198,7 +200,7 @@ namespace WelroTo
 							using (SqliteCommand command = new SqliteCommand (connection)) {
 								command.Transaction = transaction;
 								foreach (XmlElement field in fields)
-									command.Parameters.AddWithValue ("@" + field.LocalName, field.InnerText);
+									command.Parameters.AddWithValue ("@" + field.LocalName, field.LocalName == "record_syncronise" ? "0" : field.InnerText);
 								command.CommandText = "UPDATE " + table_name + " SET " + string.Join (", ", fields.Select (f => f.LocalName + " = @" + f.LocalName)) +
 									" WHERE " + string.Join (" AND ", keys.Select (k => k + " = @" + k));
 								if (command.ExecuteNonQuery () == 0) {

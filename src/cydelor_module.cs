@@ -540,6 +540,7 @@ namespace WelroTo
 					} else {
 						StreamReader objStreamReader = new StreamReader (objWebResponse.GetResponseStream ());
 						sErrorString = objStreamReader.ReadToEnd ().Trim ();
+						objWebResponse.Close ();
 					}
 				} catch (System.Net.WebException ex) {
 					sErrorString = "";

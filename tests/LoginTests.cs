@@ -188,8 +188,10 @@ namespace WelroTo.Tests
 
                 int bookmarks = cydelor_module.BOOKMARK_ITEMS;
                 Assert.Equal(1, cydelor_module.add_bookmark_object("0", "Front gate", "site", "12"));
-                Assert.Equal(bookmarks + 1, cydelor_module.BOOKMARK_ITEMS);
-                var bookmark = server.Query("SELECT * FROM bb_bookmarks").Single();
+                Assert.Equal(1, cydelor_module.add_bookmark_object("0", "Back gate", "site", "13"));
+                Assert.Equal(1, cydelor_module.add_bookmark_object("0", "Roof", "site", "14"));
+                Assert.Equal(bookmarks + 3, cydelor_module.BOOKMARK_ITEMS);
+                var bookmark = server.Query("SELECT * FROM bb_bookmarks").First();
                 Assert.Equal("Front gate", Convert.ToString(bookmark["bookmark_description"]));
                 Assert.Equal("7", Convert.ToString(bookmark["bookmark_created_by"]));
             }

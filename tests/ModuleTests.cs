@@ -110,15 +110,14 @@ namespace WelroTo.Tests
         }
 
         [Fact]
-        public void Execute_database_commands_runs_a_batch_in_one_transaction()
+        public void Execute_database_commands_skips_a_failing_statement_and_runs_the_rest()
         {
             cydelor_database_module.check_database_exists(false);
             cydelor_database_module.execute_database_commands(new[] {
                 "INSERT INTO bb_users (user_id, username) VALUES (1, 'one')", null,
-                "INSERT INTO no_such_table VALUES (1)" });
-            Assert.Equal(0, cydelor_database_module.check_database_record_exists("bb_users", "user_id", "", 1));
-            cydelor_database_module.execute_database_commands(new[] { "INSERT INTO bb_users (user_id, username) VALUES (1, 'one')", null });
+                "INSERT INTO no_such_table VALUES (1)", "INSERT INTO bb_users (user_id, username) VALUES (2, 'two')" });
             Assert.Equal(1, cydelor_database_module.check_database_record_exists("bb_users", "user_id", "", 1));
+            Assert.Equal(1, cydelor_database_module.check_database_record_exists("bb_users", "user_id", "", 2));
         }
 
         [Fact]

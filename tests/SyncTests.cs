@@ -44,7 +44,7 @@ namespace WelroTo.Tests
                 "CREATE TABLE bb_person_email (person_email_id INTEGER PRIMARY KEY, person_id, person_email_address); INSERT INTO bb_person_email VALUES (90, 43, 'jo@example.org');\n" +
                 "CREATE TABLE bb_person_phone (person_phone_id INTEGER PRIMARY KEY, person_id, person_phone_number);\n" +
                 "CREATE TABLE bb_person_address (person_address_id INTEGER PRIMARY KEY, person_id, person_address_city);\n";
-            using (TestApp.Signed_In(seed))
+            using (ReplacementServer server = TestApp.Signed_In(seed))
             {
                 Assert.Equal(0, cydelor_database_module.GET_super_note_records(0, 0, 0, 0));
                 Assert.Equal(1, cydelor_database_module.GET_super_note_records(5, 0, 9, 0));
@@ -56,6 +56,9 @@ namespace WelroTo.Tests
                 Assert.Equal("42|9|" + future, TestApp.Local("SELECT person_id || '|' || job_id || '|' || job_schedule_date FROM bb_job_schedule_employee WHERE job_schedule_employee_id = 70"));
                 Assert.Equal("Sam Tech", TestApp.Local("SELECT person_display_name FROM bb_person_description WHERE person_id = 42"));
                 Assert.Contains(Application.Context.Shown, shown => shown.StartsWith("Notification: " + cydelor_module.epoch_date(future).ToString("yyyy-MM-dd") + " 08:30:00: CydeLor: Scheduled to be onsite Depot"));
+                server.Query("INSERT INTO bb_job_schedule_employee VALUES (71, 43, 9, 3, '-33.8', '151.2', '13:00:00', '15:00:00', " + future + ", 1, 7, 1, 7)");
+                cydelor_database_module.GET_job_schedule_employee_records(3);
+                Assert.Equal("43", TestApp.Local("SELECT person_id FROM bb_job_schedule_employee WHERE job_schedule_employee_id = 71"));
 
                 Assert.Equal(1, cydelor_database_module.GET_generic_schedule_employee_records(4));
                 Assert.Equal("43|5|4", TestApp.Local("SELECT person_id || '|' || site_id || '|' || generic_schedule_id FROM bb_generic_schedule_employee WHERE generic_schedule_employee_id = 80"));
@@ -68,18 +71,20 @@ namespace WelroTo.Tests
         {
             using (ReplacementServer server = TestApp.Signed_In(""))
             {
-                Local("INSERT INTO bb_site_description (site_id, site_name, record_syncronise) VALUES (-1, 'New site', 1)");
+                Local("INSERT INTO bb_site_description (site_id, site_name, record_syncronise) VALUES (-1, 'Café Süd', 1)");
                 Local("INSERT INTO bb_job_description (job_id, site_id, record_syncronise) VALUES (-1, 5, 1)");
                 Local("INSERT INTO bb_job_description_issue (job_issue_id, job_id, job_issue, record_syncronise) VALUES (-1, 9, 'Leak', 1)");
                 Local("INSERT INTO bb_area_description (area_id, site_id, area_description, record_syncronise) VALUES (-1, 5, 'Roof', 1)");
                 Local("INSERT INTO bb_alarm_area (alarm_id, area_id, record_number, record_syncronise) VALUES (20, -1, 1, 0)");
 
                 cydelor_database_module.UPLOAD_bb_site_description_RECORDS();
+                cydelor_database_module.UPLOAD_bb_site_description_RECORDS();
                 cydelor_database_module.UPLOAD_bb_job_description_RECORDS();
                 cydelor_database_module.UPLOAD_bb_job_description_issue_RECORDS("", "");
                 cydelor_database_module.UPLOAD_bb_area_description_RECORDS("");
 
-                Assert.Equal("1|New site", Stored(server, "SELECT site_id, site_name FROM bb_site_description"));
+                Assert.Equal("1|Café Süd", Stored(server, "SELECT site_id, site_name FROM bb_site_description"));
+                Assert.Equal("1|0", TestApp.Local("SELECT site_id || '|' || record_syncronise FROM bb_site_description"));
                 Assert.Equal("1|5", Stored(server, "SELECT job_id, site_id FROM bb_job_description"));
                 Assert.Equal("1|0", TestApp.Local("SELECT job_id || '|' || record_syncronise FROM bb_job_description"));
                 Assert.Equal("1|Leak", Stored(server, "SELECT job_issue_id, job_issue FROM bb_job_description_issue"));
@@ -215,7 +220,7 @@ namespace WelroTo.Tests
                 Assert.Equal("1|1|5", Stored(server, "SELECT super_note_site_id, super_note_id, site_id FROM bb_super_note_site"));
                 Assert.Equal("1|1|42", Stored(server, "SELECT super_note_person_id, super_note_id, person_id FROM bb_super_note_person"));
                 Assert.Equal("1|0|1|1", TestApp.Local("SELECT d.super_note_id || '|' || d.record_syncronise || '|' || s.super_note_id || '|' || s.super_note_site_id FROM bb_super_note_description d, bb_super_note_site s"));
-                Assert.Equal("1|Parts", Stored(server, "SELECT privmsgs_id, privmsgs_subject FROM bb_privmsgs"));
+                Assert.Equal("1|Parts|Ordered", Stored(server, "SELECT privmsgs_id, privmsgs_subject, privmsgs_text FROM bb_privmsgs"));
                 Assert.Equal("1|0|1", TestApp.Local("SELECT m.privmsgs_id || '|' || m.record_syncronise || '|' || t.privmsgs_text_id FROM bb_privmsgs m, bb_privmsgs_text t"));
             }
         }
