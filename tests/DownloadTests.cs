@@ -74,6 +74,7 @@ namespace WelroTo.Tests
                 TestApp.Server_Table(server, "bb_file_site", "file_site_id");
                 TestApp.Server_Table(server, "bb_file_quote", "file_quote_id");
                 TestApp.Server_Table(server, "bb_file_job", "file_job_id");
+                TestApp.Server_Table(server, "bb_product_sub_barcode", "product_sub_barcode_id, product_sub_id, product_sub_barcode, job_id, person_id", "600, 500, 'BC-600', 9, 43");
 
                 Assert.Equal(1, cydelor_database_module.GET_job_schedule_records(from, to, 42));
                 Assert.Equal("3|9", TestApp.Local("SELECT job_schedule_id || '|' || job_id FROM bb_job_schedule"));
@@ -83,6 +84,7 @@ namespace WelroTo.Tests
 
                 Assert.Equal(1, cydelor_database_module.GET_job_description_schedule_records(from, to, 42));
                 Assert.Equal("Door sticks|Hinge", TestApp.Local("SELECT j.job_description || '|' || i.job_issue FROM bb_job_description j, bb_job_description_issue i WHERE i.job_id = j.job_id"));
+                Assert.Equal("BC-600", TestApp.Local("SELECT product_sub_barcode FROM bb_product_sub_barcode WHERE job_id = 9"));
                 Assert.True(cydelor_database_module.IS_person_allocated_job_site(42, 5, 0));
                 Assert.True(cydelor_database_module.IS_person_allocated_job_site(42, 0, 9));
                 Assert.False(cydelor_database_module.IS_person_allocated_job_site(43, 5, 0));
@@ -111,17 +113,21 @@ namespace WelroTo.Tests
                 "INSERT INTO bb_site_quote_description VALUES (40, 'Cameras', 'Four cameras', 'Install', 'Sale', 'Open', 5, '1200.00', 7, 20500, 'CCTV', 'None', 'Ladder', 9, 'Phone', 'Security', 0, 0, 6, 7, 20000, '09:00:00', '09:00:00', 7, 20000), " +
                 "(49, 'Later', '', '', '', '', 5, '0', 7, 0, '', '', '', 0, '', '', 0, 0, 0, 7, 0, '', '', 7, 0);\n"))
             {
-                TestApp.Server_Table(server, "bb_quote_product_link", "quote_product_id, quote_id, product_id, quote_product_qty", "41, 40, 400, 4");
-                TestApp.Server_Table(server, "bb_job_service_sub_product_link", "job_service_sub_product_id, job_id, sub_product_id", "51, 9, 500");
+                cydelor_database_module.execute_database_command("INSERT INTO bb_quote_product_link (quote_product_id, quote_id, product_id, quote_product_qty, quote_product_price, quote_product_label, quote_product_revised_date, record_syncronise) VALUES (-1, 40, 400, 3.5, 129.95, 'Dome camera', 20000, 1)");
+                cydelor_database_module.execute_database_command("INSERT INTO bb_job_service_sub_product_link (job_service_sub_product_id, job_id, sub_product_id, job_service_sub_product_qty, job_service_sub_product_revised_date, record_syncronise) VALUES (-1, 9, 500, 2, 20000, 1)");
+                cydelor_database_module.UPLOAD_bb_quote_product_link_RECORDS("");
+                cydelor_database_module.UPLOAD_bb_job_service_sub_product_link_RECORDS("");
+                cydelor_database_module.execute_database_command("DELETE FROM bb_quote_product_link");
+                cydelor_database_module.execute_database_command("DELETE FROM bb_job_service_sub_product_link");
                 TestApp.Server_Table(server, "bb_quote_invoice_methods", "invoice_type_id, quote_id, job_id, site_id, pay_by_name", "61, 40, 0, 0, 'Card'", "62, 0, 0, 6, 'Other site'");
 
                 Assert.Equal(1, cydelor_database_module.GET_bb_schedule_site_quote_description_RECORDS(from, to, 42));
                 Assert.Equal("Cameras|5|0", TestApp.Local("SELECT customer_quote_name || '|' || customer_quote_site_id || '|' || record_syncronise FROM bb_site_quote_description"));
-                Assert.Equal("41|400|4", TestApp.Local("SELECT quote_product_id || '|' || product_id || '|' || quote_product_qty FROM bb_quote_product_link WHERE quote_id = 40"));
+                Assert.Equal("1|400|3.5|129.95|Dome camera", TestApp.Local("SELECT quote_product_id || '|' || product_id || '|' || quote_product_qty || '|' || quote_product_price || '|' || quote_product_label FROM bb_quote_product_link WHERE quote_id = 40"));
                 cydelor_database_module.execute_database_command("DELETE FROM bb_quote_product_link");
                 Assert.Equal(1, cydelor_database_module.GET_bb_quote_product_link_RECORDS(0, 40));
                 Assert.Equal(1, cydelor_database_module.GET_bb_job_service_sub_product_link_RECORDS(0, 9));
-                Assert.Equal("500", TestApp.Local("SELECT sub_product_id FROM bb_job_service_sub_product_link WHERE job_id = 9"));
+                Assert.Equal("500|2", TestApp.Local("SELECT sub_product_id || '|' || job_service_sub_product_qty FROM bb_job_service_sub_product_link WHERE job_id = 9"));
                 Assert.Equal(1, cydelor_database_module.GET_bb_quote_invoice_methods_RECORDS(40, 9, 5));
                 Assert.Equal("Card", TestApp.Local("SELECT group_concat(pay_by_name) FROM bb_quote_invoice_methods"));
             }
@@ -159,7 +165,7 @@ namespace WelroTo.Tests
                 TestApp.Server_Table(server, "bb_person_phone", "person_phone_id, person_id, person_phone_number", "91, 44, '0400 000 000'");
                 TestApp.Server_Table(server, "bb_person_address", "person_address_id, person_id, person_address_city", "92, 45, 'Perth'");
                 TestApp.Server_Table(server, "bb_site_person", "site_person_id, site_id, person_id", "100, 5, 44");
-                TestApp.Server_Table(server, "bb_area_description", "area_id, site_id, area_description", "110, 5, 'Foyer'", "111, 6, 'Elsewhere'");
+                TestApp.Server_Table(server, "bb_area_description", "area_id, site_id, area_description, record_syncronise", "110, 5, 'Foyer', 1", "111, 6, 'Elsewhere', 1");
                 TestApp.Server_Table(server, "bb_automated_alarm_message_person", "alarm_message_person_id, person_id, site_id", "120, 44, 5");
                 TestApp.Server_Table(server, "bb_alarm_description", "alarm_id, site_id, alarm_revised_date", "20, 5, 20000");
                 TestApp.Server_Table(server, "bb_alarm_area", "alarm_id, record_number, reference_description", "20, 1, 'Zone 1'");
@@ -171,7 +177,7 @@ namespace WelroTo.Tests
                 Assert.Equal(2, cydelor_database_module.GET_contact_records(45, 0));
                 Assert.Equal("Perth", TestApp.Local("SELECT person_address_city FROM bb_person_address WHERE person_id = 45"));
                 Assert.Equal(1, cydelor_database_module.GET_site_area_description_RECORDS("5"));
-                Assert.Equal("Foyer", TestApp.Local("SELECT group_concat(area_description) FROM bb_area_description"));
+                Assert.Equal("Foyer|0", TestApp.Local("SELECT group_concat(area_description || '|' || record_syncronise) FROM bb_area_description"));
                 Assert.Equal(2, cydelor_database_module.GET_site_alarm_RECORDS(5, 0));
                 Assert.Equal(2, cydelor_database_module.GET_site_alarm_RECORDS(5, 0));
                 Assert.Equal("20|Zone 1|1", TestApp.Local("SELECT alarm_id || '|' || reference_description || '|' || COUNT(*) FROM bb_alarm_area"));

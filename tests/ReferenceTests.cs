@@ -13,15 +13,15 @@ namespace WelroTo.Tests
         {
             using (ReplacementServer server = TestApp.Signed_In(""))
             {
-                TestApp.Server_Table(server, "bb_product_file_description", "product_file_id, product_id, product_file_name, product_file_size, product_file_data", "450, 400, 'camera.png', 4, X'89504E47'");
+                TestApp.Server_Table(server, "bb_product_file_description", "product_file_id, product_id, product_file_name, product_file_size, product_file_data", "450, 400, 'camera.png', 4, X'89504E47'", "451, 400, 'spec.pdf', 3, X'255044'");
                 TestApp.Server_Table(server, "bb_file_description", "file_id, file_title, file_size, file_data, file_revised_date", "700, 'Gate', 3, X'FFD8FF', 20000", "701, 'Elsewhere', 1, X'00', 20000");
                 TestApp.Server_Table(server, "bb_file_site", "file_site_id, site_id, file_id", "710, 5, 700", "711, 6, 701");
                 TestApp.Server_Table(server, "bb_file_quote", "file_quote_id, quote_id, file_id", "720, 40, 700");
                 TestApp.Server_Table(server, "bb_file_job", "file_job_id, job_id, file_id");
                 TestApp.Server_Table(server, "bb_draw_images", "draw_image_id, draw_image_name, draw_image_data, draw_image_revised_date", "800, 'Door symbol', X'0102', 20000");
 
-                Assert.Equal(1, cydelor_database_module.GET_product_file_description_record(400, 450));
-                Assert.Equal("camera.png|89504E47", TestApp.Local("SELECT product_file_name || '|' || hex(product_file_data) FROM bb_product_file_description"));
+                Assert.Equal(1, cydelor_database_module.GET_product_file_description_record(400, 0));
+                Assert.Equal("camera.png|89504E47", TestApp.Local("SELECT group_concat(product_file_name || '|' || hex(product_file_data)) FROM bb_product_file_description"));
                 cydelor_database_module.GET_site_file_description_records(5);
                 Assert.Equal("Gate|FFD8FF|710|40", TestApp.Local("SELECT f.file_title || '|' || hex(f.file_data) || '|' || s.file_site_id || '|' || q.quote_id FROM bb_file_description f, bb_file_site s, bb_file_quote q WHERE s.file_id = f.file_id AND q.file_id = f.file_id"));
                 Assert.Equal("1", TestApp.Local("SELECT COUNT(*) FROM bb_file_description"));

@@ -57,6 +57,10 @@ namespace CydelorServer
 			{ "insert_privmsgs_record_xml.php", new[] { "bb_privmsgs", "privmsgs_id" } },
 		};
 
+		// A product file by its id, or with file id 0 the product's first file.
+		private const string one_product_file = "(@product_file_id <> 0 AND product_file_id = @product_file_id) OR " +
+			"(@product_file_id = 0 AND product_file_id = (SELECT MIN(product_file_id) FROM bb_product_file_description WHERE product_id = @product_id))";
+
 		// Scripts that answer from the store: script -> its queries, each the record's element,
 		// the store tables, the filter (@name is the posted field) and its tags, "tag=column" by
 		// "; ", or "*" for every column under its own name.
@@ -96,10 +100,10 @@ namespace CydelorServer
 				"id=quote_id; qn=quote_name; qd=quote_description; wo=quote_works; qt=quote_type; qs=quote_status; si=site_id; qa=quote_amount; al=quote_allocated_to; ex=quote_expiry_date; st=quote_sub_type; co=quote_conditions; in=quote_internal_notes; ji=job_id; so=quote_source; ca=quote_catagory; te=email_quote; ec=quote_email_count; jh=job_estimated_hours; c2=quote_created_by; c1=quote_created_date; c3=quote_created_time; r3=quote_revised_time; r2=quote_revised_by; r1=quote_revised_date" } } },
 			{ "sync_quote_product_link_records_xml.php", new[] { new[] { "product", "bb_quote_product_link",
 				"quote_id = @quote_id AND IFNULL(quote_product_revised_date, 0) >= @start",
-				"id=quote_product_id; qi=quote_id; pi=product_id; qt=quote_product_qty; pr=quote_product_price; la=quote_product_label; c2=quote_product_created_by; c1=quote_product_created_date; r2=quote_product_revised_by; r1=quote_product_revised_date" } } },
+				"id=quote_product_id; qi=quote_id; pi=product_id; qt=product_quantity; pr=product_price; la=product_label; c2=quote_product_created_by; c1=quote_product_created_date; r2=quote_product_revised_by; r1=quote_product_revised_date" } } },
 			{ "sync_job_service_sub_product_link_records_xml.php", new[] { new[] { "product", "bb_job_service_sub_product_link",
 				"job_id = @job_id AND IFNULL(job_service_sub_product_revised_date, 0) >= @start",
-				"id=job_service_sub_product_id; ji=job_id; pi=sub_product_id; qt=job_service_sub_product_qty; pr=job_service_sub_product_price; la=job_service_sub_product_label; c2=job_service_sub_product_created_by; c1=job_service_sub_product_created_date; r2=job_service_sub_product_revised_by; r1=job_service_sub_product_revised_date" } } },
+				"id=job_service_sub_product_id; ji=job_id; pi=sub_product_id; qt=job_service_sub_product_quantity; pr=job_service_sub_product_price; la=job_service_sub_product_label; c2=job_service_sub_product_created_by; c1=job_service_sub_product_created_date; r2=job_service_sub_product_revised_by; r1=job_service_sub_product_revised_date" } } },
 			{ "sync_quote_payment_method_records_xml.php", new[] { new[] { "method", "bb_quote_invoice_methods",
 				"(@quote_id <> 0 AND quote_id = @quote_id) OR (@job_id <> 0 AND job_id = @job_id) OR (@site_id <> 0 AND site_id = @site_id)",
 				"id=invoice_type_id; qi=quote_id; si=site_id; ji=job_id; it=invoice_type; pn=pay_by_name; ip=immediate_payment; ps=payment_site_id; me=invoice_method_enabled; c2=invoice_method_created_by; c1=invoice_method_created_date; r2=invoice_method_revised_by; r1=invoice_method_revised_date" } } },
@@ -116,13 +120,13 @@ namespace CydelorServer
 				"IFNULL(product_file_revised_date, 0) >= @sync_date AND (IFNULL(@limit_to_file_type, '') = '' OR product_file_type = @limit_to_file_type) AND (IFNULL(@limit_to_quote_products, '') IN ('', '0') OR product_id IN (SELECT product_id FROM bb_quote_product_link))",
 				"id=product_file_id" } } },
 			{ "product_file_description.php", new[] { new[] { "file", "bb_product_file_description",
-				"(@product_file_id <> 0 AND product_file_id = @product_file_id) OR (@product_file_id = 0 AND product_id = @product_id)",
+				one_product_file,
 				"id=product_file_id; fi=product_id; fn=product_file_name; ft=product_file_type; dn=product_file_data_name; de=product_file_description; sz=product_file_size; ty=product_file_data_type; c1=product_file_created_date; c2=product_file_created_by; r1=product_file_revised_date; r2=product_file_revised_by" } } },
 			{ "sub_product_details_xml.php", new[] { new[] { "item", "bb_product_sub_item",
 				"IFNULL(sub_product_revised_date, 0) >= @sync_date AND (IFNULL(@include_sundry, 1) <> 0 OR IFNULL(sub_product_sundry, 0) = 0)",
 				"id=product_sub_id; pi=product_id; pn=sub_product_name; pc=sub_product_code; si=sub_product_supplier_id; su=sub_product_supplier_url; lo=sub_product_location; mq=sub_product_min_qty; qt=sub_product_qty; rq=sub_product_required_qty; oq=sub_product_ordered_qty; pb=sub_product_barcode; lt=sub_product_lead_time; ca=sub_product_catagory; cs=sub_product_sub_catagory; pd=sub_product_description; co=sub_product_cost; cd=sub_product_cost_direct; cu=sub_product_cost_direct_currency; mo=sub_product_min_order_qty; ob=sub_product_obsolete; sd=sub_product_sundry; pf=sub_product_alarm_type_id; c1=sub_product_created_date; c2=sub_product_created_by; r1=sub_product_revised_date; r2=sub_product_revised_by" } } },
 			{ "sub_product_barcode_details_xml.php", new[] { new[] { "barcode", "bb_product_sub_barcode",
-				"job_id = @job_id AND person_id = @person_id",
+				"job_id = @job_id AND (IFNULL(@person_id, '') IN ('', 0) OR person_id = @person_id)",
 				"id=product_sub_barcode_id; pi=product_sub_id; bc=product_sub_barcode; ji=job_id; ip=person_id; ai=alarm_id; oi=order_id; pc=product_sub_barcode_price; sp=product_sub_barcode_sell_price; de=product_sub_barcode_description; wd=product_sub_barcode_writeoff_date; c1=product_sub_barcode_created_date; c2=product_sub_barcode_created_by; r1=product_sub_barcode_revised_date; r2=product_sub_barcode_revised_by" } } },
 			{ "sync_site_files_xml.php", new[] { new[] { "file", "bb_file_description f JOIN bb_file_site s ON s.file_id = f.file_id LEFT JOIN bb_file_quote q ON q.file_id = f.file_id LEFT JOIN bb_file_job j ON j.file_id = f.file_id",
 				"s.site_id = @site_id AND IFNULL(f.file_revised_date, 0) >= @sync_date",
@@ -181,7 +185,7 @@ namespace CydelorServer
 
 		// Scripts that answer with a stored file's bytes: script -> store table, its file column and filter.
 		private static readonly Dictionary<string, string[]> file_scripts = new Dictionary<string, string[]> {
-			{ "product_file_download.php", new[] { "bb_product_file_description", "product_file_data", "(@product_file_id <> 0 AND product_file_id = @product_file_id) OR (@product_file_id = 0 AND product_id = @product_id)" } },
+			{ "product_file_download.php", new[] { "bb_product_file_description", "product_file_data", one_product_file } },
 			{ "file_download.php", new[] { "bb_file_description", "file_data", "file_id = @file_id" } },
 			{ "draw_file_download.php", new[] { "bb_draw_images", "draw_image_data", "draw_image_id = @draw_image_id" } },
 		};
