@@ -463,11 +463,6 @@ namespace Android.Graphics
 			argb = unchecked((int)0xFF000000) | (r << 16) | (g << 8) | b;
 		}
 
-		public int ToArgb ()
-		{
-			return argb;
-		}
-
 		public override string ToString ()
 		{
 			return "#" + argb.ToString ("X8");
