@@ -269,7 +269,7 @@ namespace WelroTo
 		}
 
 		/// <summary>
-		/// This function will check for special characters ' and " in a string to replace for database insertion
+		/// This function will double the special character ' in a string for database insertion; " is kept as it is
 		/// </summary>
 		public static string check_sql_string (string check_string)
 		{
@@ -287,8 +287,6 @@ namespace WelroTo
 					tmp_position = -1;
 				}
 			}
-			check_string = check_string.Replace ("\"", "\\\"");
-			check_string = check_string.Replace (Convert.ToString ('"'), "\\\"");
 			return check_string;
 		}
 
@@ -300,7 +298,7 @@ namespace WelroTo
 			int tmp_position = 0;
 
 			tmp_position = check_string.IndexOf ("%");
-			while (tmp_position != 0 && tmp_position != -1) {
+			while (tmp_position != -1) {
 				try {
 					if (check_string.Substring (tmp_position + 1, 2) != "25") {
 						check_string = check_string.Insert (tmp_position + 1, "25");

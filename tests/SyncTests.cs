@@ -95,6 +95,24 @@ namespace WelroTo.Tests
         }
 
         [Fact]
+        public void A_leading_percent_and_a_double_quote_survive_upload_and_download()
+        {
+            using (ReplacementServer server = TestApp.Signed_In(""))
+            {
+                Local("INSERT INTO bb_area_description (area_id, site_id, area_description, record_syncronise) VALUES (-1, 5, '%41 rear door', 1)");
+                cydelor_database_module.UPLOAD_bb_area_description_RECORDS("");
+                Assert.Equal("%41 rear door", Stored(server, "SELECT area_description FROM bb_area_description"));
+
+                TestApp.Server_Table(server, "bb_super_note_description", "super_note_id, super_note_description", "52, 'Use the \"side\" gate'");
+                TestApp.Server_Table(server, "bb_super_note_site", "super_note_site_id, super_note_id, site_id", "63, 52, 5");
+                foreach (string table in new[] { "bb_super_note_person", "bb_super_note_job", "bb_super_note_sales_schedule" })
+                    TestApp.Server_Table(server, table, "super_note_id");
+                Assert.Equal(1, cydelor_database_module.GET_super_note_records(5, 0, 0, 0));
+                Assert.Equal("Use the \"side\" gate", TestApp.Local("SELECT super_note_description FROM bb_super_note_description"));
+            }
+        }
+
+        [Fact]
         public void Pending_alarms_and_their_lists_upload()
         {
             using (ReplacementServer server = TestApp.Signed_In(""))
