@@ -277,6 +277,7 @@ namespace WelroTo
 					execute_database_command ( "UPDATE bb_alarm_opncls_list SET alarm_id = " + record_id_array_new[count_2] + " WHERE alarm_id = " + record_id_array[count_2] + "" );
 					execute_database_command ( "UPDATE bb_alarm_user_opncls_list SET alarm_id = " + record_id_array_new[count_2] + " WHERE alarm_id = " + record_id_array[count_2] + "" );
 					execute_database_command ( "UPDATE bb_alarm_area_list SET alarm_id = " + record_id_array_new[count_2] + " WHERE alarm_id = " + record_id_array[count_2] + "" );
+					move_local_id ( record_id_array[count_2], record_id_array_new[count_2], "bb_alarm_zone_opncls_list.alarm_id" );
 				}
 				count_2 += 1;
 			}
@@ -349,9 +350,10 @@ namespace WelroTo
 			 */
 
 			foreach (string alrm_id in record_id_array) {			
-				// The result of the send is not checked, and nothing in this method clears the
-				// pending flag on these rows.
-				SEND_alarm_user_record ( System.Convert.ToInt32 ( alrm_id ), System.Convert.ToInt32 ( record_id_array_ii[count] ));
+				// A row the server took is no longer pending.
+				if (SEND_alarm_user_record ( System.Convert.ToInt32 ( alrm_id ), System.Convert.ToInt32 ( record_id_array_ii[count] )) != 0) {
+					execute_parameter_command ( "UPDATE bb_alarm_user_list SET record_syncronise = 0 WHERE alarm_id = @alarm_id AND alarm_user_number = @alarm_user_number", new SqliteParameter ( "@alarm_id", alrm_id ), new SqliteParameter ( "@alarm_user_number", record_id_array_ii[count] ) );
+				}
 				count += 1;
 			}
 		}
@@ -419,9 +421,13 @@ namespace WelroTo
 			 */
 
 			foreach (string alrm_id in record_id_array) {			
-				// As with the user list, the send result is ignored here and the pending flag is
-				// left unchanged.
-				SEND_alarm_opncls_record ( System.Convert.ToInt32 ( alrm_id ), System.Convert.ToInt32 ( record_id_array_ii[count] ));
+				// The server's id replaces the temporary one, here and in the user schedules that
+				// point at it; 0 leaves the row pending.
+				int alarm_opncls_id = SEND_alarm_opncls_record ( System.Convert.ToInt32 ( alrm_id ), System.Convert.ToInt32 ( record_id_array_ii[count] ));
+				if (alarm_opncls_id != 0) {
+					execute_parameter_command ( "UPDATE bb_alarm_opncls_list SET alarm_opncls_id = @server_id, record_syncronise = 0 WHERE alarm_id = @alarm_id AND alarm_opncls_id = @local_id", new SqliteParameter ( "@server_id", alarm_opncls_id ), new SqliteParameter ( "@alarm_id", alrm_id ), new SqliteParameter ( "@local_id", record_id_array_ii[count] ) );
+					move_local_id ( record_id_array_ii[count], alarm_opncls_id, "bb_alarm_user_opncls_list.alarm_opncls_id" );
+				}
 				count += 1;
 			}
 		}
@@ -489,8 +495,10 @@ namespace WelroTo
 			 */
 
 			foreach (string alrm_id in record_id_array) {			
-				// The send result is ignored here too, and the pending flag is not cleared.
-				SEND_alarm_user_opncls_record ( System.Convert.ToInt32 ( alrm_id ), System.Convert.ToInt32 ( record_id_array_ii[count] ));
+				int alarm_user_opncls_id = SEND_alarm_user_opncls_record ( System.Convert.ToInt32 ( alrm_id ), System.Convert.ToInt32 ( record_id_array_ii[count] ));
+				if (alarm_user_opncls_id != 0) {
+					execute_parameter_command ( "UPDATE bb_alarm_user_opncls_list SET alarm_user_opncls_id = @server_id, record_syncronise = 0 WHERE alarm_id = @alarm_id AND alarm_user_opncls_id = @local_id", new SqliteParameter ( "@server_id", alarm_user_opncls_id ), new SqliteParameter ( "@alarm_id", alrm_id ), new SqliteParameter ( "@local_id", record_id_array_ii[count] ) );
+				}
 				count += 1;
 			}
 		}
@@ -559,8 +567,10 @@ namespace WelroTo
 			 */
 
 			foreach (string alrm_id in record_id_array) {			
-				// Area rows are keyed by alarm id and record number. The send result is not used.
-				SEND_alarm_area_record ( System.Convert.ToInt32 ( alrm_id ), System.Convert.ToInt32 ( record_id_array_ii[count] ));
+				// Area rows are keyed by alarm id and record number.
+				if (SEND_alarm_area_record ( System.Convert.ToInt32 ( alrm_id ), System.Convert.ToInt32 ( record_id_array_ii[count] )) != 0) {
+					execute_parameter_command ( "UPDATE bb_alarm_area SET record_syncronise = 0 WHERE alarm_id = @alarm_id AND record_number = @record_number", new SqliteParameter ( "@alarm_id", alrm_id ), new SqliteParameter ( "@record_number", record_id_array_ii[count] ) );
+				}
 				count += 1;
 			}
 		}
@@ -886,6 +896,12 @@ namespace WelroTo
 			foreach (string site_description_id in record_id_array) {			
 				if (System.Convert.ToString ( record_id_array_new[count_2] ) != "0") {
 					execute_parameter_command ( "UPDATE bb_site_description SET site_id = @new_site_id, record_syncronise = 0 WHERE site_id = @site_id", new SqliteParameter ( "@new_site_id", record_id_array_new[count_2] ), new SqliteParameter ( "@site_id", site_description_id ) );
+					// Every local row that holds the temporary site id moves to the server id.
+					move_local_id ( site_description_id, record_id_array_new[count_2], "bb_area_description.site_id", "bb_job_description.site_id", "bb_job_description_issue.site_id",
+						"bb_alarm_description.site_id", "bb_automated_alarm_message_person.site_id", "bb_file_site.site_id", "bb_generic_schedule.site_id", "bb_generic_schedule_employee.site_id",
+						"bb_incident_description.site_id", "bb_quote_invoice_methods.site_id", "bb_sales_schedule.site_id", "bb_sales_schedule_employee.site_id", "bb_site_person.site_id",
+						"bb_super_note_site.site_id", "bb_site_quote_description.customer_quote_site_id", "bb_job_payment_method.payment_site_id", "bb_quote_invoice_methods.payment_site_id",
+						"bb_site_description.invoice_site_id" );
 				}
 				count_2 += 1;
 			}
@@ -951,9 +967,12 @@ namespace WelroTo
 			count_2 = 0;
 			foreach (string job_description_id in record_id_array) {			
 				if (System.Convert.ToString ( record_id_array_new[count_2] ) != "0") {
-					// Only the job row itself is re-keyed. Other tables that hold this job id are
-					// not touched here.
 					execute_database_command ( "UPDATE bb_job_description SET job_id = " + record_id_array_new[count_2] + ", record_syncronise = 0 WHERE job_id = " + record_id_array[count_2] + "" );
+					// Every local row that holds the temporary job id moves to the server id.
+					move_local_id ( job_description_id, record_id_array_new[count_2], "bb_job_description_issue.job_id", "bb_job_service_sub_product_link.job_id", "bb_product_sub_required.job_id",
+						"bb_product_sub_jobs.job_id", "bb_product_sub_barcode.job_id", "bb_product_sub_allocation.job_id", "bb_job_schedule.job_id", "bb_job_schedule_employee.job_id",
+						"bb_file_job.job_id", "bb_super_note_job.job_id", "bb_site_quote_description.job_id", "bb_alarm_description.job_id", "bb_quote_invoice_methods.job_id",
+						"bb_job_payment_method.payment_job_id" );
 				}
 				count_2 += 1;
 			}

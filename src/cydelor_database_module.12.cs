@@ -387,7 +387,7 @@ public static void UPLOAD_bb_super_note_description_RECORDS()
     //---------------------------------------------------------------------------------------//
 
     counter = 0;
-    // Holds the id returned by SEND_super_note_site_records; 0 means nothing is written back.
+    // Holds the id returned by each SEND_super_note_..._records; 0 means nothing is written back.
     int supernoteSite = 0;
     foreach (var record in record_array)
     {
@@ -442,11 +442,17 @@ public static void UPLOAD_bb_super_note_description_RECORDS()
 			}
            
 
-             SEND_super_note_person_records(System.Convert.ToInt32(record_array_return[counter]));
+            supernoteSite = SEND_super_note_person_records(System.Convert.ToInt32(record_array_return[counter]));
+            if (supernoteSite != 0)
+                execute_parameter_command("UPDATE bb_super_note_person SET super_note_person_id = @link_id WHERE super_note_id = @super_note_id", new Mono.Data.Sqlite.SqliteParameter("@link_id", supernoteSite), new Mono.Data.Sqlite.SqliteParameter("@super_note_id", record_array_return[counter]));
 
-             SEND_super_note_job_records(System.Convert.ToInt32(record_array_return[counter]));
+            supernoteSite = SEND_super_note_job_records(System.Convert.ToInt32(record_array_return[counter]));
+            if (supernoteSite != 0)
+                execute_parameter_command("UPDATE bb_super_note_job SET super_note_job_id = @link_id WHERE super_note_id = @super_note_id", new Mono.Data.Sqlite.SqliteParameter("@link_id", supernoteSite), new Mono.Data.Sqlite.SqliteParameter("@super_note_id", record_array_return[counter]));
 
-             SEND_super_note_sales_schedule_records(System.Convert.ToInt32(record_array_return[counter]));
+            supernoteSite = SEND_super_note_sales_schedule_records(System.Convert.ToInt32(record_array_return[counter]));
+            if (supernoteSite != 0)
+                execute_parameter_command("UPDATE bb_super_note_sales_schedule SET super_note_sales_schedule_id = @link_id WHERE super_note_id = @super_note_id", new Mono.Data.Sqlite.SqliteParameter("@link_id", supernoteSite), new Mono.Data.Sqlite.SqliteParameter("@super_note_id", record_array_return[counter]));
         }
 
         counter = counter + 1;

@@ -117,7 +117,9 @@ namespace WelroTo
 				get_sql_query += "super_note_description = @super_note_description, ";
 				get_sql_query += "super_note_title = @super_note_title, ";
 				get_sql_query += "super_note_revised_date = " + Convert.ToString (cydelor_module.todays_date ()) + ", ";
-				get_sql_query += "super_note_revised_by = " + Convert.ToString (cydelor_module.USER_ID) + " ";
+				get_sql_query += "super_note_revised_by = " + Convert.ToString (cydelor_module.USER_ID) + ", ";
+				// Pending again, so the change is sent again.
+				get_sql_query += "record_syncronise = 1 ";
 				get_sql_query += "WHERE super_note_id = " + Convert.ToString (super_note_id);
 				execute_parameter_command (get_sql_query,
 					new SqliteParameter ("@super_note_description", previous_description),

@@ -59,6 +59,16 @@ namespace WelroTo
 			execute_parameter_command (sql_command);
 		}
 
+		/// <summary>Moves each "table.column" given from the temporary id to the server's id.</summary>
+		internal static void move_local_id (object local_id, object server_id, params string[] table_columns)
+		{
+			foreach (string table_column in table_columns) {
+				string[] name = table_column.Split ('.');
+				execute_parameter_command ("UPDATE " + name [0] + " SET " + name [1] + " = @server_id WHERE " + name [1] + " = @local_id",
+					new SqliteParameter ("@server_id", server_id), new SqliteParameter ("@local_id", local_id));
+			}
+		}
+
 		/// <summary>Runs the batch in one transaction; a failing statement is logged and skipped.</summary>
 		public static void execute_database_commands (string[] sql_commands)
 		{

@@ -106,21 +106,32 @@ namespace WelroTo
 					post_content_string += "&" + field.Key + "=" + cydelor_module.check_post_string (value, 0);
 				}
 				string return_string = SEND_cydelor_web_request (server_script, post_content_string, false);
-				if (return_string == "") {
+				return_int = sent_record_id (return_string, (!row.ContainsKey ("record_syncronise") || Convert.ToString (row ["record_syncronise"]) == "1") && query_mode == "1", record_id);
+			}
+			return return_int;
+		}
+
+		/// <summary>
+		/// What a sender hands back for the server's reply: the id in &lt;OK&gt; for a new row waiting
+		/// to sync, the record's own id for an update the server took, 0 when there is no reply.
+		/// </summary>
+		private static int sent_record_id (string return_string, bool new_pending_row, int record_id)
+		{
+			int return_int = 0;
+			if (return_string == "") {
+				return_int = 0;
+			} else if (new_pending_row) {
+				try {
+					XmlDocument response_doc = new XmlDocument ();
+					response_doc.LoadXml (return_string);
+					foreach (XmlNode node in response_doc.GetElementsByTagName ("OK"))
+						return_int = Convert.ToInt32 (node.InnerText.Trim ());
+				} catch (Exception ex) {
+					Console.WriteLine (ex);
 					return_int = 0;
-				} else if ((!row.ContainsKey ("record_syncronise") || Convert.ToString (row ["record_syncronise"]) == "1") && query_mode == "1") {
-					try {
-						XmlDocument response_doc = new XmlDocument ();
-						response_doc.LoadXml (return_string);
-						foreach (XmlNode node in response_doc.GetElementsByTagName ("OK"))
-							return_int = Convert.ToInt32 (node.InnerText.Trim ());
-					} catch (Exception ex) {
-						Console.WriteLine (ex);
-						return_int = 0;
-					}
-				} else {
-					return_int = return_string.Contains ("OK") ? record_id : 0;
 				}
+			} else {
+				return_int = return_string.Contains ("OK") ? record_id : 0;
 			}
 			return return_int;
 		}

@@ -16,7 +16,12 @@ namespace WelroTo
 {
     public partial class cydelor_database_module
     {
-        public static void SEND_alarm_opncls_record(int alarm_id, int alarm_opncls_id)
+        /// <summary>
+        /// This posts one alarm schedule row, looked up by alarm and row id, to the server. It hands
+        /// back the server's id for a new pending row, its own id for an update that was taken, and
+        /// 0 when there is no reply.
+        /// </summary>
+        public static int SEND_alarm_opncls_record(int alarm_id, int alarm_opncls_id)
         {
             string downloaddocs_path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
             SqliteConnection setting_conn = new SqliteConnection("Data Source=" + downloaddocs_path);
@@ -46,6 +51,7 @@ namespace WelroTo
             string arg_alarm_opncls_revised_date = "";
             string arg_alarm_opncls_revised_by = "";
             string arg_alarm_record_syncronise = "0";
+            string cydelor_server_reply = "";
 
             // A negative local id marks a record created on the device that the server has not
             // numbered yet, and is sent as query_mode "1". Zero and positive ids are sent as "2",
@@ -128,23 +134,22 @@ namespace WelroTo
                 cydelor_server_post_string = cydelor_server_post_string + "&record_syncronise=" + arg_alarm_record_syncronise;
                 cydelor_server_post_string = cydelor_server_post_string + "&query_mode=" + cydelor_query_type;
 
-                // The server's reply is discarded. Success or failure of a schedule post is not
-                // reported to the caller, and exceptions are only written to the console.
-                SEND_cydelor_web_request("insert_alarm_schedule_record_xml.php", cydelor_server_post_string, false);
+                cydelor_server_reply = SEND_cydelor_web_request("insert_alarm_schedule_record_xml.php", cydelor_server_post_string, false);
             }
             catch (System.Exception e_result)
             {
                 System.Console.WriteLine(e_result);
             }
+            return sent_record_id(cydelor_server_reply, arg_alarm_record_syncronise == "1" && cydelor_query_type == "1", alarm_opncls_id);
         }
 
 
         /// <summary>
         /// This posts one alarm user schedule row, looked up by alarm and row id, to the server. It
         /// follows the same read, close and post sequence and the same negative-id rule as
-        /// SEND_alarm_opncls_record.
+        /// SEND_alarm_opncls_record, and hands back what it hands back.
         /// </summary>
-        public static void SEND_alarm_user_opncls_record(int alarm_id, int alarm_user_opncls_id)
+        public static int SEND_alarm_user_opncls_record(int alarm_id, int alarm_user_opncls_id)
         {
             string downloaddocs_path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
             SqliteConnection setting_conn = new SqliteConnection("Data Source=" + downloaddocs_path);
@@ -164,6 +169,7 @@ namespace WelroTo
             string arg_alarm_user_opncls_revised_date = "";
             string arg_alarm_user_opncls_revised_by = "";
             string arg_alarm_record_syncronise = "0";
+            string cydelor_server_reply = "";
 
             // A negative id means a device-created row, sent as query_mode "1". Anything else is
             // sent as "2".
@@ -220,14 +226,13 @@ namespace WelroTo
                 cydelor_server_post_string = cydelor_server_post_string + "&record_syncronise=" + arg_alarm_record_syncronise;
                 cydelor_server_post_string = cydelor_server_post_string + "&query_mode=" + cydelor_query_type;
 
-                // The reply is ignored here too. The caller cannot learn whether the row reached
-                // the server.
-                SEND_cydelor_web_request("insert_alarm_user_schedule_record_xml.php", cydelor_server_post_string, false);
+                cydelor_server_reply = SEND_cydelor_web_request("insert_alarm_user_schedule_record_xml.php", cydelor_server_post_string, false);
             }
             catch (System.Exception e_result)
             {
                 System.Console.WriteLine(e_result);
             }
+            return sent_record_id(cydelor_server_reply, arg_alarm_record_syncronise == "1" && cydelor_query_type == "1", alarm_user_opncls_id);
         }
 
 

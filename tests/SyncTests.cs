@@ -72,9 +72,9 @@ namespace WelroTo.Tests
             using (ReplacementServer server = TestApp.Signed_In(""))
             {
                 Local("INSERT INTO bb_site_description (site_id, site_name, record_syncronise) VALUES (-1, 'Café Süd', 1)");
-                Local("INSERT INTO bb_job_description (job_id, site_id, record_syncronise) VALUES (-1, 5, 1)");
-                Local("INSERT INTO bb_job_description_issue (job_issue_id, job_id, job_issue, record_syncronise) VALUES (-1, 9, 'Leak', 1)");
-                Local("INSERT INTO bb_area_description (area_id, site_id, area_description, record_syncronise) VALUES (-1, 5, 'Roof', 1)");
+                Local("INSERT INTO bb_job_description (job_id, site_id, record_syncronise) VALUES (-1, -1, 1)");
+                Local("INSERT INTO bb_job_description_issue (job_issue_id, job_id, job_issue, record_syncronise) VALUES (-1, -1, 'Leak', 1)");
+                Local("INSERT INTO bb_area_description (area_id, site_id, area_description, record_syncronise) VALUES (-1, -1, 'Roof', 1)");
                 Local("INSERT INTO bb_alarm_area (alarm_id, area_id, record_number, record_syncronise) VALUES (20, -1, 1, 0)");
 
                 cydelor_database_module.UPLOAD_bb_site_description_RECORDS();
@@ -85,11 +85,11 @@ namespace WelroTo.Tests
 
                 Assert.Equal("1|Café Süd", Stored(server, "SELECT site_id, site_name FROM bb_site_description"));
                 Assert.Equal("1|0", TestApp.Local("SELECT site_id || '|' || record_syncronise FROM bb_site_description"));
-                Assert.Equal("1|5", Stored(server, "SELECT job_id, site_id FROM bb_job_description"));
+                Assert.Equal("1|1", Stored(server, "SELECT job_id, site_id FROM bb_job_description"));
                 Assert.Equal("1|0", TestApp.Local("SELECT job_id || '|' || record_syncronise FROM bb_job_description"));
-                Assert.Equal("1|Leak", Stored(server, "SELECT job_issue_id, job_issue FROM bb_job_description_issue"));
+                Assert.Equal("1|1|Leak", Stored(server, "SELECT job_issue_id, job_id, job_issue FROM bb_job_description_issue"));
                 Assert.Equal("1|0", TestApp.Local("SELECT job_issue_id || '|' || record_syncronise FROM bb_job_description_issue"));
-                Assert.Equal("1|Roof", Stored(server, "SELECT area_id, area_description FROM bb_area_description"));
+                Assert.Equal("1|1|Roof", Stored(server, "SELECT area_id, site_id, area_description FROM bb_area_description"));
                 Assert.Equal("1|0|1", TestApp.Local("SELECT d.area_id || '|' || d.record_syncronise || '|' || a.area_id FROM bb_area_description d, bb_alarm_area a"));
             }
         }
@@ -121,21 +121,27 @@ namespace WelroTo.Tests
                 Local("INSERT INTO bb_alarm_user_list (alarm_id, alarm_user_number, alarm_user_name, record_syncronise) VALUES (-1, 1, 'Manager', 1)");
                 Local("INSERT INTO bb_alarm_area (alarm_id, area_id, record_number, reference_description, record_syncronise) VALUES (-1, 5, 2, 'Zone 2', 1)");
                 Local("INSERT INTO bb_alarm_opncls_list (alarm_opncls_id, alarm_id, alarm_opncls_description, record_syncronise) VALUES (-1, -1, 'Weekdays', 1)");
-                Local("INSERT INTO bb_alarm_user_opncls_list (alarm_user_opncls_id, alarm_id, alarm_user_number, record_syncronise) VALUES (-1, -1, 1, 1)");
+                Local("INSERT INTO bb_alarm_user_opncls_list (alarm_user_opncls_id, alarm_id, alarm_user_number, alarm_opncls_id, record_syncronise) VALUES (-1, -1, 1, -1, 1)");
+                Local("INSERT INTO bb_alarm_zone_opncls_list (alarm_zone_opncls_id, alarm_id, record_syncronise) VALUES (-1, -1, 1)");
 
                 cydelor_database_module.UPLOAD_bb_alarm_description_RECORDS();
                 Assert.Equal("1|5", Stored(server, "SELECT alarm_id, site_id FROM bb_alarm_description"));
                 Assert.Equal("1|0", TestApp.Local("SELECT alarm_id || '|' || record_syncronise FROM bb_alarm_description"));
-                Assert.Equal("1", TestApp.Local("SELECT alarm_id FROM bb_alarm_user_list"));
+                Assert.Equal("1|1", TestApp.Local("SELECT u.alarm_id || '|' || z.alarm_id FROM bb_alarm_user_list u, bb_alarm_zone_opncls_list z"));
 
-                cydelor_database_module.UPLOAD_bb_alarm_user_list_RECORDS("");
-                cydelor_database_module.UPLOAD_bb_alarm_opncls_list_RECORDS("");
-                cydelor_database_module.UPLOAD_bb_alarm_user_opncls_list_RECORDS("");
-                cydelor_database_module.UPLOAD_bb_alarm_area_RECORDS("1");
+                for (int sync = 0; sync < 2; sync++)
+                {
+                    cydelor_database_module.UPLOAD_bb_alarm_user_list_RECORDS("");
+                    cydelor_database_module.UPLOAD_bb_alarm_opncls_list_RECORDS("");
+                    cydelor_database_module.UPLOAD_bb_alarm_user_opncls_list_RECORDS("");
+                    cydelor_database_module.UPLOAD_bb_alarm_area_RECORDS("1");
+                }
 
                 Assert.Equal("1|1|Manager", Stored(server, "SELECT alarm_id, alarm_user_number, alarm_user_name FROM bb_alarm_user_list"));
                 Assert.Equal("1|Weekdays", Stored(server, "SELECT alarm_id, alarm_opncls_description FROM bb_alarm_opncls_list"));
-                Assert.Equal("1|1", Stored(server, "SELECT alarm_id, alarm_user_number FROM bb_alarm_user_opncls_list"));
+                Assert.Equal("1|1|1", Stored(server, "SELECT alarm_id, alarm_user_number, alarm_opncls_id FROM bb_alarm_user_opncls_list"));
+                Assert.Equal("1|1|1|0", TestApp.Local("SELECT o.alarm_opncls_id || '|' || u.alarm_user_opncls_id || '|' || u.alarm_opncls_id || '|' || (o.record_syncronise + u.record_syncronise + " +
+                    "(SELECT SUM(record_syncronise) FROM bb_alarm_user_list) + (SELECT SUM(record_syncronise) FROM bb_alarm_area)) FROM bb_alarm_opncls_list o, bb_alarm_user_opncls_list u"));
                 Assert.Equal("1|2|Zone 2", Stored(server, "SELECT alarm_id, record_number, reference_description FROM bb_alarm_area"));
             }
         }
@@ -224,7 +230,7 @@ namespace WelroTo.Tests
             {
                 cydelor_database_module.INSERT_camera_image(new byte[] { 0, 1, 254, 255 }, "gate.jpg", "Gate", "Front gate", "site");
                 Local("INSERT INTO bb_file_site (file_id, site_id) VALUES (-1, 5)");
-                cydelor_database_module.CREATE_super_note(5, 42, 0, 0, "Dog", "Beware", 18000, true);
+                cydelor_database_module.CREATE_super_note(5, 42, 9, 3, "Dog", "Beware", 18000, true);
                 Local("INSERT INTO bb_privmsgs (privmsgs_id, privmsgs_subject, privmsgs_to_userid, record_syncronise) VALUES (-1, 'Parts', 8, 1)");
                 Local("INSERT INTO bb_privmsgs_text (privmsgs_text_id, privmsgs_text) VALUES (-1, 'Ordered')");
 
@@ -236,8 +242,12 @@ namespace WelroTo.Tests
                 Assert.Equal("1|0|1", TestApp.Local("SELECT d.file_id || '|' || d.record_syncronise || '|' || s.file_id FROM bb_file_description d, bb_file_site s"));
                 Assert.Equal("1|Beware", Stored(server, "SELECT super_note_id, super_note_description FROM bb_super_note_description"));
                 Assert.Equal("1|1|5", Stored(server, "SELECT super_note_site_id, super_note_id, site_id FROM bb_super_note_site"));
-                Assert.Equal("1|1|42", Stored(server, "SELECT super_note_person_id, super_note_id, person_id FROM bb_super_note_person"));
                 Assert.Equal("1|0|1|1", TestApp.Local("SELECT d.super_note_id || '|' || d.record_syncronise || '|' || s.super_note_id || '|' || s.super_note_site_id FROM bb_super_note_description d, bb_super_note_site s"));
+                Assert.Equal("1|1|1", TestApp.Local("SELECT p.super_note_person_id || '|' || j.super_note_job_id || '|' || s.super_note_sales_schedule_id FROM bb_super_note_person p, bb_super_note_job j, bb_super_note_sales_schedule s"));
+                cydelor_database_module.APPEND_super_note_details(1, 0, 0, 0, 0, "Dog", "Chained");
+                cydelor_database_module.UPLOAD_bb_super_note_description_RECORDS();
+                Assert.EndsWith("Chained", Stored(server, "SELECT super_note_description FROM bb_super_note_description"));
+                Assert.Equal("1|1|42", Stored(server, "SELECT super_note_person_id, super_note_id, person_id FROM bb_super_note_person"));
                 Assert.Equal("1|Parts|Ordered", Stored(server, "SELECT privmsgs_id, privmsgs_subject, privmsgs_text FROM bb_privmsgs"));
                 Assert.Equal("1|0|1", TestApp.Local("SELECT m.privmsgs_id || '|' || m.record_syncronise || '|' || t.privmsgs_text_id FROM bb_privmsgs m, bb_privmsgs_text t"));
             }
