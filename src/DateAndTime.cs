@@ -84,7 +84,7 @@ namespace WelroTo
                 while (dt1.DayOfWeek != eFirstDayOfWeek)
                     dt1 = dt1.AddDays(-1);
 
-                ts = dt2 - dt1;
+                ts = dt2.Date - dt1.Date;
                 return Round(ts.TotalDays/7.0);
             }
             if (interval == DateInterval.Quarter)

@@ -266,7 +266,7 @@ namespace WelroTo
 	                    // The alert is raised while rows are being built, before the batch insert
 	                    // below. If a later row fails, alerts for earlier rows have already been
 	                    // created without their rows being stored.
-	                    create_job_schedule_alert (e4_list[count].InnerText, e5_list[count].InnerText, ss_list[count].InnerText, System.Convert.ToInt16(e8_list[count].InnerText), System.Convert.ToInt16(e3_list[count].InnerText), sn_list[count].InnerText);
+	                    create_job_schedule_alert (e4_list[count].InnerText, e5_list[count].InnerText, ss_list[count].InnerText, System.Convert.ToInt32(e8_list[count].InnerText), System.Convert.ToInt32(e3_list[count].InnerText), sn_list[count].InnerText);
 	                    
 	                    // check to see if the name is stored in the database .. if not - then download contact details
 	                    if (cydelor_database_module.check_database_record_exists("bb_person_description", "person_id", "", System.Convert.ToInt32(e3_list[count].InnerText)) == 0)

@@ -36,7 +36,7 @@ namespace WelroTo
                     String PackageResVersionNumber = Android.App.Application.Context.ApplicationInfo.NonLocalizedLabel.ToString();
                     PackageResVersionInfo = Android.App.Application.Context.PackageManager.GetPackageInfo(Android.App.Application.Context.PackageName, default(Android.Content.PM.PackageInfoFlags)).VersionName.ToString();
                 
-                    strPostData = "un=" + cydelor_module.USER_NAME;
+                    strPostData = "un=" + Uri.EscapeDataString(cydelor_module.USER_NAME);
                     strPostData = strPostData + "&pw=" + cydelor_module.USER_PASSWORD;
                     strPostData = strPostData + "&rv=" + PackageResVersionNumber + ' ' + PackageResVersionInfo;
 
@@ -193,8 +193,8 @@ namespace WelroTo
                         cydelor_module.TIMEOUT_PRI_3 = System.Convert.ToInt16(I_TimeoutPri3[i].InnerText);
                         cydelor_module.TIMEOUT_PRI_4 = System.Convert.ToInt16(I_TimeoutPri4[i].InnerText);
                         cydelor_module.TIMEOUT_PRI_5 = System.Convert.ToInt16(I_TimeoutPri5[i].InnerText);
-                        cydelor_module.PRI_STATUS_LISTENER_PORT = System.Convert.ToInt16(I_MineListenerPort[i].InnerText);
-                        cydelor_module.SEC_STATUS_LISTENER_PORT = System.Convert.ToInt16(I_StatusListenerPort[i].InnerText);
+                        cydelor_module.PRI_STATUS_LISTENER_PORT = System.Convert.ToInt32(I_MineListenerPort[i].InnerText);
+                        cydelor_module.SEC_STATUS_LISTENER_PORT = System.Convert.ToInt32(I_StatusListenerPort[i].InnerText);
                         cydelor_module.INCIDENT_DESCRIPTION_MIN_WORDS = System.Convert.ToInt16(I_MinIncidentDescLength[i].InnerText);
                         if ((CM_ViewFullSchedule[i].InnerText == "1"))
                         {
@@ -289,7 +289,7 @@ namespace WelroTo
             }
 
             Console.WriteLine("Agree to TOS has returned " + mxml);
-            return 1;
+            return (mxml.IndexOf("<OK>") != -1) ? 1 : 0;
         }
 
         public static int GET_portal_user_record(String username)
@@ -308,7 +308,7 @@ namespace WelroTo
                 try
                 {
                     string strPostData = "";
-                    strPostData = "un=" + cydelor_module.USER_NAME;
+                    strPostData = "un=" + Uri.EscapeDataString(cydelor_module.USER_NAME);
                     strPostData = strPostData + "&pw=" + cydelor_module.USER_PASSWORD;
                     strPostData = strPostData + "&rv=Portal" + CM_MS_update_Version;
 

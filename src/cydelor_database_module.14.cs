@@ -50,7 +50,7 @@ namespace WelroTo
 			cydelor_module.Client_Type_Syncronisation = 1;
 
 			Database_File_Name = "CydeLor.db3";
-			if ((cydelor_module.USER_NAME == "") || (cydelor_module.USER_PASSWORD == "") || (cydelor_module.SERVER_URL == "")) {
+			if (string.IsNullOrEmpty(cydelor_module.USER_NAME) || (cydelor_module.USER_PASSWORD == "") || (cydelor_module.SERVER_URL == "")) {
 				success = false;
 			} else {
 				try{
@@ -169,18 +169,16 @@ namespace WelroTo
 			try{
 				string database = System.IO.Path.Combine (System.Environment.GetFolderPath (System.Environment.SpecialFolder.MyDocuments), Database_File_Name);
 
-				SqliteConnection conn;
-				conn = new SqliteConnection ("Data Source=" + database);
+				using SqliteConnection conn = new SqliteConnection ("Data Source=" + database);
 
-				SqliteCommand userCmd = new SqliteCommand ("SELECT bb_users.user_id, bb_users.user_person_id, bb_users.user_active, bb_users.user_level, bb_users.user_notify, bb_users.user_notify_pm, bb_users.user_popup_pm, bb_users.user_person_id, bb_users.user_speech_on, bb_users.user_beep_on, bb_users.user_date_format_short, bb_users.user_date_format_medium, bb_users.user_date_format_long, bb_users.jobnet_job_status, bb_users.jobnet_enquiry_type, bb_users.jobnet_enquiry_status, bb_users.user_list_lines, bb_users.user_advanced_options, bb_users.user_kick, bb_users.monitoring_multi_select, bb_users.user_activity_monitored, bb_users.beuro_id," +
+				using SqliteCommand userCmd = new SqliteCommand ("SELECT bb_users.user_id, bb_users.user_person_id, bb_users.user_active, bb_users.user_level, bb_users.user_notify, bb_users.user_notify_pm, bb_users.user_popup_pm, bb_users.user_person_id, bb_users.user_speech_on, bb_users.user_beep_on, bb_users.user_date_format_short, bb_users.user_date_format_medium, bb_users.user_date_format_long, bb_users.jobnet_job_status, bb_users.jobnet_enquiry_type, bb_users.jobnet_enquiry_status, bb_users.user_list_lines, bb_users.user_advanced_options, bb_users.user_kick, bb_users.monitoring_multi_select, bb_users.user_activity_monitored, bb_users.beuro_id," +
 					"bb_users.user_view_job_invoice, bb_users.user_view_full_schedule, bb_users.user_can_complete_jobs FROM bb_users WHERE bb_users.username LIKE @username AND bb_users.user_password = @password", conn);
 				userCmd.Parameters.AddWithValue ("@username", cydelor_module.USER_NAME);
 				userCmd.Parameters.AddWithValue ("@password", cydelor_module.USER_PASSWORD);
 
 				conn.Open ();
 
-				SqliteDataReader reader;
-				reader = userCmd.ExecuteReader ();
+				using SqliteDataReader reader = userCmd.ExecuteReader ();
 				if (reader.HasRows) {
 					while (reader.Read ()) {
 						cydelor_module.USER_ID = Convert.ToInt32 (reader ["user_id"]) ;

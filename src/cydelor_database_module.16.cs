@@ -146,7 +146,7 @@ namespace WelroTo
 
 			// Created and revised fields are both set to now by the current user.
 			// record_syncronise = 1 marks the row for upload.
-			execute_parameter_command ("INSERT INTO bb_super_note_description (super_note_id, super_note_title, super_note_date, " +
+			if (!execute_parameter_command ("INSERT INTO bb_super_note_description (super_note_id, super_note_title, super_note_date, " +
 				"super_note_distribute, super_note_description, super_note_status, " +
 				"super_note_created_by, super_note_created_date, super_note_created_time, " +
 				"super_note_revised_by, super_note_revised_date, super_note_revised_time, record_syncronise) VALUES (" +
@@ -155,7 +155,8 @@ namespace WelroTo
 				cydelor_module.USER_ID + ", " + cydelor_module.todays_date () + ", '" + DateTime.Now.ToString ("HH:mm:ss") + "', " +
 				cydelor_module.USER_ID + ", " + cydelor_module.todays_date () + ", '" + DateTime.Now.ToString ("HH:mm:ss") + "', 1)",
 				new SqliteParameter ("@super_note_title", super_note_title),
-				new SqliteParameter ("@super_note_description", super_note_description));
+				new SqliteParameter ("@super_note_description", super_note_description)))
+				return "0";
 			// A link row is written for each nonzero owner id, each with its own negative id taken
 			// the same way. With all owner ids zero, the note exists with no links.
 			if (site_id != 0) {
@@ -178,15 +179,15 @@ namespace WelroTo
 				get_sql_query = "-" + get_sql_query;
 				execute_database_command ("INSERT INTO bb_super_note_sales_schedule (super_note_sales_schedule_id, super_note_id, sales_schedule_id) VALUES (" + get_sql_query + ", " + super_note_id + ", " + Convert.ToString (sales_schedule_id) + ")");
 			}
-			// The id is returned as text, for example "-5", not as an int.
+			// The id is returned as text, for example "-5", not as an int; "0" when the note was not stored.
 			return super_note_id;
 		}
 
-		private static void execute_parameter_command (string sql_command, params SqliteParameter[] parameters)
+		private static bool execute_parameter_command (string sql_command, params SqliteParameter[] parameters)
 		{
 			// Every command opens its own connection to the database file in the Personal folder.
-			// Any error is written to the console and swallowed, so callers cannot tell whether
-			// the write happened.
+			// Any error is written to the console and swallowed; false tells the caller that the
+			// write did not happen.
 			string fullPath = System.IO.Path.Combine (System.Environment.GetFolderPath (System.Environment.SpecialFolder.Personal), Database_File_Name);
 			try {
 				using (SqliteConnection dbconnection = new SqliteConnection ("Data Source=" + fullPath)) {
@@ -199,10 +200,12 @@ namespace WelroTo
 						// using even if the command throws.
 						dbconnection.Open ();
 						dbcommand.ExecuteNonQuery ();
+						return true;
 					}
 				}
 			} catch (Exception ex) {
 				Console.WriteLine (ex);
+				return false;
 			}
 		}
 		// ******************************************************
@@ -277,10 +280,10 @@ namespace WelroTo
 				// still returned. Callers cannot tell a stored image from one that was skipped.
 				if (File.Exists (fullPath)) {
 					try {
-						SqliteConnection dbconnection = new SqliteConnection ("Data Source=" + fullPath);
+						using SqliteConnection dbconnection = new SqliteConnection ("Data Source=" + fullPath);
 
 						//'prepare statement for insert
-						SqliteCommand dbcommand = dbconnection.CreateCommand ();
+						using SqliteCommand dbcommand = dbconnection.CreateCommand ();
 						dbcommand.CommandText = "INSERT INTO bb_file_description ( file_id, file_description, file_name, file_type, file_title, " +
 							"file_size, file_data, file_hidden, file_usage, file_created_date, file_created_by, file_revised_date, file_revised_by, " +
 							"file_created_time, file_revised_time, record_syncronise) " +
@@ -330,10 +333,11 @@ namespace WelroTo
 						dbconnection.Close ();
 						dbconnection.Dispose ();
 					} catch (Exception) {
+						image_id = 0;
 					}
 				}
 			}
-			// Returns 0 when image_databytes is null.
+			// Returns 0 when image_databytes is null or the insert fails.
 			return image_id;
 		}
 		// ******************************************************

@@ -51,6 +51,18 @@ namespace WelroTo
 			return return_string;
 		}
 
+		/// <summary>
+		/// Posts the fields (which start with "&amp;") with the user's uid and pw to SERVER_URL + script,
+		/// so the password stays out of the address, and returns the reply's bytes; throws on failure.
+		/// </summary>
+		internal static byte[] SEND_cydelor_file_request (string server_script, string post_fields)
+		{
+			using (WebClient web_client = new WebClient ()) {
+				web_client.Headers [HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
+				return web_client.UploadData (cydelor_module.SERVER_URL + server_script, Encoding.UTF8.GetBytes ("uid=" + cydelor_module.USER_ID + "&pw=" + cydelor_module.USER_PASSWORD + post_fields));
+			}
+		}
+
 		// ******************************************************
 		// Local Database
 		// ******************************************************

@@ -188,10 +188,8 @@ namespace WelroTo
                 {
                     arg_alarm_user_opncls_id = System.Convert.ToString(setting_read["alarm_user_opncls_id"]);
                     // This overwrites the alarm_id parameter with the stored value, and that value
-                    // is what gets posted. Convert.ToInt16 throws for ids above 32767 or for a
-                    // NULL column. That exception falls outside the try below, so it reaches the
-                    // caller.
-                    alarm_id = System.Convert.ToInt16(setting_read["alarm_id"]);
+                    // is what gets posted.
+                    alarm_id = System.Convert.ToInt32(setting_read["alarm_id"]);
                     arg_alarm_user_number = System.Convert.ToString(setting_read["alarm_user_number"]);
                     arg_alarm_opncls_id = System.Convert.ToString(setting_read["alarm_opncls_id"]);
                     arg_alarm_user_opncls_enabled = System.Convert.ToString(setting_read["alarm_user_opncls_enabled"]);
@@ -293,8 +291,8 @@ namespace WelroTo
                     arg_alarm_zone_opncls_id = System.Convert.ToString(setting_read["alarm_zone_opncls_id"]);
                     arg_alarm_zone_opncls_number = System.Convert.ToString(setting_read["alarm_zone_opncls_number"]);
                     // Same as in the user schedule sender. The stored alarm_id replaces the
-                    // argument through ToInt16. Values above 32767 or NULL throw outside the try.
-                    alarm_id = System.Convert.ToInt16(setting_read["alarm_id"]);
+                    // argument.
+                    alarm_id = System.Convert.ToInt32(setting_read["alarm_id"]);
                     arg_alarm_zone_id = System.Convert.ToString(setting_read["alarm_zone_id"]);
                     arg_alarm_zone_opncls_name = System.Convert.ToString(setting_read["alarm_zone_opncls_name"]);
                     arg_alarm_zone_opncls_description = System.Convert.ToString(setting_read["alarm_zone_opncls_description"]);

@@ -188,6 +188,8 @@ namespace WelroTo
         }
 
 
+        private static readonly System.Collections.Generic.List<string> site_records_awaiting_invoice_site = new System.Collections.Generic.List<string>();
+
         public static int GET_site_record(int site_id)
         {
             string response = "";
@@ -279,8 +281,12 @@ namespace WelroTo
 
                     for (j = 0; j < site_id_list.Count; j++)
                     {
-                        if ((site_invoice_id_list[j].InnerText != "0") && (site_invoice_id_list[j].InnerText != site_id_list[j].InnerText)) {
+                        // A site already waiting on its own invoice site further up is not fetched
+                        // again, so two sites that name each other end the chain.
+                        if ((site_invoice_id_list[j].InnerText != "0") && (site_invoice_id_list[j].InnerText != site_id_list[j].InnerText) && !site_records_awaiting_invoice_site.Contains(site_invoice_id_list[j].InnerText)) {
+                            site_records_awaiting_invoice_site.Add(site_id_list[j].InnerText);
                             GET_site_record(Convert.ToInt32(site_invoice_id_list[j].InnerText));
+                            site_records_awaiting_invoice_site.Remove(site_id_list[j].InnerText);
                         }
                     }
                 }

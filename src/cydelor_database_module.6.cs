@@ -119,7 +119,7 @@ namespace WelroTo
 					count++;
 					/* Remove Old Product Links */
 					sql = "DELETE FROM bb_quote_product_link" +
-						" WHERE quote_id = " + check_sql_number(cbb_site_quote_description_id[record_count].InnerText)+" "+"";
+						" WHERE quote_id = " + check_sql_number(cbb_site_quote_description_id[record_count].InnerText)+" "+"AND record_syncronise = 0";
 					Console.WriteLine("Adding SQL Command " + sql);
 					sql_commands[count] = sql;
 					count++;
@@ -665,6 +665,7 @@ namespace WelroTo
 					GET_job_record(Convert.ToInt32(job_id));
 					Syncronisation_Function_Status = "Obtaining Job Quote Items " + Convert.ToString(new_record_count + 1) + " (" + Convert.ToString(quote_id) + ") of " + Convert.ToString(record_count + 1) + " Jobs (JCR)\n\n";
 					Syncronisation_Function_Current_Record = new_record_count;
+					execute_parameter_command("DELETE FROM bb_quote_product_link WHERE quote_id = @quote_id AND record_syncronise = 0", new SqliteParameter("@quote_id", quote_id));
 					GET_bb_quote_product_link_RECORDS(0, quote_id);
 				}
 
@@ -676,9 +677,11 @@ namespace WelroTo
 
 				Syncronisation_Function_Status = "Obtaining Job Payment Details " + Convert.ToString(new_record_count + 1) + " (" + Convert.ToString(job_id) + ") of " + Convert.ToString(record_count + 1) + " Jobs (JCR)\n\n";
 				// quote_id carries over from the lookup above for the same job, and can be 0.
+				execute_parameter_command("DELETE FROM bb_quote_invoice_methods WHERE ((@quote_id <> 0 AND quote_id = @quote_id) OR job_id = @job_id) AND record_syncronise = 0", new SqliteParameter("@quote_id", quote_id), new SqliteParameter("@job_id", Convert.ToInt32(job_id)));
 				GET_bb_quote_invoice_methods_RECORDS(quote_id, Convert.ToInt32(job_id), 0);
 
 				Syncronisation_Function_Status = "Obtaining Job Service Product Details " + Convert.ToString(new_record_count + 1) + " (" + Convert.ToString(job_id) + ") of " + Convert.ToString(record_count + 1) + " Jobs (JCR)\n\n";
+				execute_parameter_command("DELETE FROM bb_job_service_sub_product_link WHERE job_id = @job_id AND record_syncronise = 0", new SqliteParameter("@job_id", Convert.ToInt32(job_id)));
 				GET_bb_job_service_sub_product_link_RECORDS(0, Convert.ToInt32(job_id));
 
 				Syncronisation_Function_Status = "Obtaining Picked Item Details " + Convert.ToString(new_record_count + 1) + " (" + Convert.ToString(job_id) + ") of " + Convert.ToString(record_count + 1) + " Jobs (JCR)\n\n";

@@ -45,14 +45,12 @@ namespace WelroTo
 				//Directly download the file
 				try
 				{
-					string get_file_server_url = cydelor_module.SERVER_URL + "product_file_download.php?uid=" + cydelor_module.USER_ID + "&pw=" + cydelor_module.USER_PASSWORD;
-					get_file_server_url += "&product_id=" + Convert.ToString(product_id);
-					get_file_server_url += "&product_file_id=" + Convert.ToString(product_file_id);
+					string get_file_post_fields = "";
+					get_file_post_fields += "&product_id=" + Convert.ToString(product_id);
+					get_file_post_fields += "&product_file_id=" + Convert.ToString(product_file_id);
 
 					//Get the file
-					WebClient Client = new WebClient();
-					downloaded_file_data = Client.DownloadData(get_file_server_url);
-					Client.Dispose();
+					downloaded_file_data = SEND_cydelor_file_request("product_file_download.php", get_file_post_fields);
 				}
 				catch (Exception GET_product_file_description_record_einit)
 				{
@@ -112,15 +110,12 @@ namespace WelroTo
 							return_value = 0;
 							for (int counter = 0; counter < xml_file_id.Count; counter = counter + 1)
 							{
-								//Delete the records first
-								execute_database_command("DELETE FROM bb_product_file_description WHERE product_file_id = '" + sql_number(xml_file_id[counter].InnerText) + "'");
-
 								string database_path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
 
 								try
 								{
-									SqliteConnection database_connection = new SqliteConnection("Data Source=" + database_path);
-									SqliteCommand database_command = database_connection.CreateCommand();
+									using SqliteConnection database_connection = new SqliteConnection("Data Source=" + database_path);
+									using SqliteCommand database_command = database_connection.CreateCommand();
 									// Create all the fields
 									database_command.CommandText =
 									"INSERT INTO bb_product_file_description " + 
@@ -160,6 +155,8 @@ namespace WelroTo
 									database_command.Parameters["@product_file_revised_date"].Value = Convert.ToInt32(xml_file_revised_date[counter].InnerText);
 									database_command.Parameters.Add("@product_file_revised_by", DbType.Int32);
 									database_command.Parameters["@product_file_revised_by"].Value = Convert.ToInt32(xml_file_revised_by[counter].InnerText);
+									//Delete the records first, once every field has been read
+									execute_database_command("DELETE FROM bb_product_file_description WHERE product_file_id = '" + sql_number(xml_file_id[counter].InnerText) + "'");
 									database_connection.Open();
 									database_command.ExecuteNonQuery();
 									database_connection.Close();
@@ -303,18 +300,14 @@ namespace WelroTo
 						{
 							try
 							{
-								//Is this an update or insert?
+								//Get the file
+								byte[] downloaded_file = SEND_cydelor_file_request("file_download.php", "&file_id=" + Convert.ToString(xml_file_id[counter].InnerText));
+
+								//Is this an update or insert? The old copy goes only once the new one is here.
 								if (file_sync_status == 2)
 								{
 									execute_database_command("DELETE FROM bb_file_description WHERE file_id = " + sql_number(xml_file_id[counter].InnerText));
 								}
-
-								string get_file_server_url = cydelor_module.SERVER_URL + "file_download.php?uid=" + cydelor_module.USER_ID + "&pw=" + cydelor_module.USER_PASSWORD + "&file_id=" + Convert.ToString(xml_file_id[counter].InnerText);
-
-								//Get the file
-								WebClient downloaded_file_data = new WebClient();
-								byte[] downloaded_file = downloaded_file_data.DownloadData(get_file_server_url);
-								downloaded_file_data.Dispose();
 
 								if (System.IO.File.Exists(database_path))
 								{

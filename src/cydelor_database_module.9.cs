@@ -73,7 +73,7 @@ namespace WelroTo
                 
 				j = 0;
 				//Loop and insert the new records
-                string[] sqltextv = new string[id.Count];
+                string[] sqltextv = new string[id.Count * 2];
 				// This status text is shown while the download runs. It is cleared again before
 				// returning.
 				Syncronisation_Function_Status = "Downloading " + System.Convert.ToString(id.Count) + " Quotes\n\n";
@@ -82,10 +82,10 @@ namespace WelroTo
 					//Check Has Record
 					if (cydelor_database_module.check_database_record_exists("bb_quote_text_header", "quote_text_header_id", "", System.Convert.ToInt32(id[j].InnerText)) == 1)
 					{
-                        // This delete runs at once and outside the batch below. If the batch later
-                        // throws, the old row is already gone.
+                        // The delete is queued ahead of the inserts, so if a later record throws,
+                        // the old row stays.
                         sqltext = "DELETE FROM bb_quote_text_header WHERE quote_text_header_id = '" + id[j].InnerText + "'";
-                        cydelor_database_module.execute_database_command(sqltext);     
+                        sqltextv[j] = sqltext;
 					}
                     
                     
@@ -111,7 +111,7 @@ namespace WelroTo
 							  + " 0)";
                     
                     
-					sqltextv[j] = sqltext;
+					sqltextv[id.Count + j] = sqltext;
                     
 				}//for j in quote text header count
                 
@@ -183,14 +183,14 @@ namespace WelroTo
 				j = 0;
                 
 				//Loop and insert the new records
-                string[] sqltextv = new string[id.Count];
+                string[] sqltextv = new string[id.Count * 2];
 				for (j = 0; j < id.Count; j++)
 				{
 					//Check Has Record
 					if (cydelor_database_module.check_database_record_exists("bb_product_catagories", "product_catagory_id", "", System.Convert.ToInt32(id[j].InnerText)) == 1)
 					{
                         sqltext = "DELETE FROM bb_product_catagories WHERE product_catagory_id = '" + id[j].InnerText + "'";
-                        cydelor_database_module.execute_database_command(sqltext);     
+                        sqltextv[j] = sqltext;
 					}
                     sqltext = "INSERT INTO bb_product_catagories " 
 							  + "(product_catagory_id, " 
@@ -214,7 +214,7 @@ namespace WelroTo
 							  + " 0)";
                     
                     
-					sqltextv[j] = sqltext;
+					sqltextv[id.Count + j] = sqltext;
                     
 				}//for j in product catagory count
                 
@@ -272,10 +272,6 @@ namespace WelroTo
                 
 				//clear the old data first
 				j = 0;
-                // The ">= 0" filter clears every row with a non-negative id before the full set is
-                // re-inserted.
-                sqltext = "DELETE FROM bb_product_catagory_link WHERE product_catagory_link_id >= 0";
-                cydelor_database_module.execute_database_command(sqltext);     
                 
 				//Loop and insert the new records
                 string[] sqltextv = new string[id.Count];
@@ -299,6 +295,10 @@ namespace WelroTo
 
 				}//for j in product catagory count
                 
+				// The ">= 0" filter clears every row with a non-negative id before the full set is
+				// re-inserted.
+				sqltext = "DELETE FROM bb_product_catagory_link WHERE product_catagory_link_id >= 0";
+				cydelor_database_module.execute_database_command(sqltext);     
 				//Execute the SQL commands in a single transcation
 				cydelor_database_module.execute_database_commands(sqltextv);
                 
@@ -479,16 +479,15 @@ namespace WelroTo
 				j = 0;
                 
 				//Loop and insert the new records
-                string[] sqltextv = new string[id.Count];
+                string[] sqltextv = new string[id.Count * 2];
 				for (j = 0; j < id.Count; j++)
 				{
 					//Check Has Record
 					if (cydelor_database_module.check_database_record_exists("bb_alarm_type", "alarm_type_id", "", System.Convert.ToInt32(id[j].InnerText)) == 1)
 					{
-                        // The existing row is removed at once, outside the batch, before its
-                        // replacement is queued.
+                        // The existing row is removed in the batch, ahead of its replacement.
                         sqltext = "DELETE FROM bb_alarm_type WHERE alarm_type_id = '" + id[j].InnerText + "'";
-                        cydelor_database_module.execute_database_command(sqltext);     
+                        sqltextv[j] = sqltext;
 					}
                     
                     
@@ -564,7 +563,7 @@ namespace WelroTo
 							  + " 0)";
                     
                     
-					sqltextv[j] = sqltext;
+					sqltextv[id.Count + j] = sqltext;
                     
 				}//for j in alarm_type count
                 
@@ -745,10 +744,6 @@ namespace WelroTo
                 
 				//Loop and insert the new records
                 string[] sqltextv = new string[id.Count];
-				// The table is emptied completely, because the server returns every zone on each
-				// call.
-				sqltext = "DELETE FROM bb_alarm_type_form_zones";
-                cydelor_database_module.execute_database_command(sqltext);     
 				for (j = 0; j < id.Count; j++)
 				{
 					// The alarm type is stored as quoted text here, unlike the numeric
@@ -769,6 +764,10 @@ namespace WelroTo
                     
 				}//for j in alarm_type count
                 
+				// The table is emptied completely, because the server returns every zone on each
+				// call.
+				sqltext = "DELETE FROM bb_alarm_type_form_zones";
+				cydelor_database_module.execute_database_command(sqltext);     
 				//Execute the SQL commands in a single transcation
 				cydelor_database_module.execute_database_commands(sqltextv);
                 
@@ -842,9 +841,6 @@ namespace WelroTo
                 
 				//Loop and insert the new records
                 string[] sqltextv = new string[id.Count];
-				// All receivers are replaced with the server's full list on each run.
-				sqltext = "DELETE FROM bb_receiver_details";
-                cydelor_database_module.execute_database_command(sqltext);     
 				for (j = 0; j < id.Count; j++)
 				{
 					// The port fields are numeric and pass through sql_numeric_value. The phone
@@ -881,6 +877,9 @@ namespace WelroTo
                     
 				}//for j in receiver_id count
                 
+				// All receivers are replaced with the server's full list on each run.
+				sqltext = "DELETE FROM bb_receiver_details";
+				cydelor_database_module.execute_database_command(sqltext);     
 				//Execute the SQL commands in a single transcation
 				cydelor_database_module.execute_database_commands(sqltextv);
 			}
@@ -963,10 +962,6 @@ namespace WelroTo
 				//clear the old data first
 				j = 0;
                 string[] sqltextv = new string[id.Count];
-				// The whole table is cleared before the codes are inserted, so the last run always
-				// wins.
-				sqltext = "DELETE FROM bb_contact_id_codes";
-                cydelor_database_module.execute_database_command(sqltext);     
                 
 				//Loop and insert the new records
 				for (j = 0; j < id.Count; j++)
@@ -1015,6 +1010,10 @@ namespace WelroTo
 					sqltextv[j] = sqltext;
 				}//for j in contact_id_code_id count
                 
+				// The whole table is cleared before the codes are inserted, so the last run always
+				// wins.
+				sqltext = "DELETE FROM bb_contact_id_codes";
+				cydelor_database_module.execute_database_command(sqltext);     
 				//Execute the SQL commands in a single transcation
 				cydelor_database_module.execute_database_commands(sqltextv);
 			}
@@ -1071,10 +1070,9 @@ namespace WelroTo
 				xmlnodelist_r1 = xmldoc.GetElementsByTagName("r1");
 				xmlnodelist_r2 = xmldoc.GetElementsByTagName("r2");
                 
-				//clear the old data first
+				//old images are replaced one at a time below
 				j = 0;
 				//Loop and insert the new records
-				cydelor_database_module.execute_database_command("DELETE FROM bb_draw_images");
 				// Each image is downloaded and stored on its own. A failure affects only that
 				// image, and the loop moves on.
 				for (j = 0; j < xmlnodelist_id.Count; j++)
@@ -1083,17 +1081,14 @@ namespace WelroTo
 					//Download the image
 					try
 					{
-						string temp_url = cydelor_module.SERVER_URL 
-                            + "draw_file_download.php?uid=" 
-                            + cydelor_module.USER_ID 
-                            + "&pw=" 
-                            + cydelor_module.USER_PASSWORD 
-                            + "&draw_image_id=" 
+						string temp_post_fields = "&draw_image_id=" 
                             + System.Convert.ToString(xmlnodelist_id[j].InnerText);
                         
                         // The image bytes are fetched with a separate request for each id, using
                         // the same user credentials as the list.
-                        temp_image_bytes = new WebClient().DownloadData(temp_url);
+                        temp_image_bytes = SEND_cydelor_file_request("draw_file_download.php", temp_post_fields);
+                        // Only the image that came is replaced; the others stay.
+                        execute_parameter_command("DELETE FROM bb_draw_images WHERE draw_image_id = @draw_image_id", new SqliteParameter("@draw_image_id", System.Convert.ToInt32(xmlnodelist_id[j].InnerText)));
 						
                         string temp_db_path;
                         temp_db_path = System.IO.Path.Combine(System.Environment.GetFolderPath (System.Environment.SpecialFolder.Personal), Database_File_Name);
@@ -1153,8 +1148,8 @@ namespace WelroTo
 					catch(Exception Ex)
 					{
 						System.Console.WriteLine("Error Inserting file " + Ex);
-                        // This value is not used after the catch, so the failed image is simply
-                        // absent.
+                        // This value is not used after the catch. An image whose download failed
+                        // keeps its stored copy.
                         temp_image_bytes = new byte[1];
 					}
 					//End Download the image
@@ -1220,14 +1215,6 @@ namespace WelroTo
                     
                     //clear the old data first
                     j = 0;
-                    //Check and delete can use the same sales id
-                    if (cydelor_database_module.check_database_record_exists("bb_sales_schedule_employee", "sales_schedule_id", "", System.Convert.ToInt32(sales_schedule_id)) == 1)
-                    {
-                        // Only this schedule's rows are removed. Employees of other schedules stay
-                        // in place.
-                        sqltext = "DELETE FROM bb_sales_schedule_employee WHERE sales_schedule_id = '" + System.Convert.ToString(sales_schedule_id) + "'";
-                        cydelor_database_module.execute_database_command(sqltext);     
-                    }
                     
                     //Loop and insert the new records
                     string[] sqltextv = new string[id.Count];
@@ -1262,6 +1249,14 @@ namespace WelroTo
                         
                     }//for j in sales_schedule_employee_id count
                     
+                    //Check and delete can use the same sales id
+                    if (cydelor_database_module.check_database_record_exists("bb_sales_schedule_employee", "sales_schedule_id", "", System.Convert.ToInt32(sales_schedule_id)) == 1)
+                    {
+                        // Only this schedule's rows are removed. Employees of other schedules stay
+                        // in place.
+                        sqltext = "DELETE FROM bb_sales_schedule_employee WHERE sales_schedule_id = '" + System.Convert.ToString(sales_schedule_id) + "'";
+                        cydelor_database_module.execute_database_command(sqltext);     
+                    }
                     //Execute the SQL commands in a single transcation
                     cydelor_database_module.execute_database_commands(sqltextv);
                 }

@@ -425,7 +425,7 @@ namespace WelroTo
             string return_string = "";
 
             SqliteConnection connection = new SqliteConnection("Data Source=" + sql_path);
-            SqliteCommand select_command = new SqliteCommand("SELECT bb_job_payment_method.payment_type_id, bb_job_payment_method.payment_type, bb_job_payment_method.payment_amount, bb_job_payment_method.payment_reference_number, bb_job_payment_method.credit_card_number, bb_job_payment_method.credit_card_ccv, bb_job_payment_method.credit_card_expires, bb_job_payment_method.credit_card_type, bb_job_payment_method.credit_card_holder, bb_job_payment_method.payment_site_id, bb_job_payment_method.payment_job_id, bb_job_payment_method.payment_made, bb_job_payment_method.payment_type_created_by, bb_job_payment_method.payment_type_created_date, bb_job_payment_method.payment_type_revised_date, bb_job_payment_method.payment_type_revised_by, bb_job_payment_method.record_syncronise FROM bb_job_payment_method WHERE (bb_job_payment_method.payment_type_id = @payment_type_id)", connection);
+            SqliteCommand select_command = new SqliteCommand("SELECT bb_job_payment_method.* FROM bb_job_payment_method WHERE (bb_job_payment_method.payment_type_id = @payment_type_id)", connection);
             select_command.Parameters.AddWithValue("@payment_type_id", payment_type_id);
 
             connection.Open();

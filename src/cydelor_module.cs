@@ -481,7 +481,7 @@ namespace WelroTo
 			string sErrorString = "";
 			int iReturnValue = -1;
 
-			sPostString = "query_mode=1";
+			sPostString = "uid=" + USER_ID + "&pw=" + USER_PASSWORD + "&query_mode=1";
 
 			// Object deatils
 			sPostString = sPostString + "&bookmark_id=" + bookmark_id;
@@ -504,12 +504,12 @@ namespace WelroTo
 
 			try {
 				// create a request to the URL to communicate with
-				WebRequest objWebRequest = WebRequest.Create (SERVER_URL + "insert_bookmark_record_xml.php?uid=" + USER_ID + "&pw=" + USER_PASSWORD);
+				WebRequest objWebRequest = WebRequest.Create (SERVER_URL + "insert_bookmark_record_xml.php");
 				objWebRequest.ContentType = "application/x-www-form-urlencoded";
 				objWebRequest.Method = "POST";
 				//
 				// convert the post content into a byte
-				byte[] byteArray = Encoding.ASCII.GetBytes (sPostString);
+				byte[] byteArray = Encoding.UTF8.GetBytes (sPostString);
 				//
 				// set up the packet to have a 
 				// -> content length
@@ -605,7 +605,7 @@ namespace WelroTo
 		{
 			double theta = lon1 - lon2;
 			double dist = Math.Sin (deg2rad (lat1)) * Math.Sin (deg2rad (lat2)) + Math.Cos (deg2rad (lat1)) * Math.Cos (deg2rad (lat2)) * Math.Cos (deg2rad (theta));
-			dist = Math.Acos (dist);
+			dist = Math.Acos (Math.Min (dist, 1.0));
 			dist = rad2deg (dist);
 			dist = dist * 60 * 1.1515;
 			if (unit == 'K') {

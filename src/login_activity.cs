@@ -16,7 +16,7 @@ namespace WelroTo
 	
 	public class login_activity:Activity
 	{
-		public bool logged_in;
+		public static bool logged_in;
 		
 		private EditText login_username_txt, login_password_txt, cydelor_host_txt;
 		private CheckBox remember_me_checkbox;
@@ -244,7 +244,7 @@ namespace WelroTo
 			}
 			
 			RunOnUiThread(()=>login_progress_bar.Visibility=ViewStates.Invisible);
-			RunOnUiThread(()=>progressDialog.Hide());
+			RunOnUiThread(()=>progressDialog.Dismiss());
 		}
 		
 		private void display_cydelor_server_offline_failure()

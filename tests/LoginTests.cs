@@ -114,13 +114,17 @@ namespace WelroTo.Tests
         [Fact]
         public void Coming_back_after_a_logout_says_so_and_clears_unremembered_fields()
         {
-            var screen = Open();
+            int port;
+            using (TestApp.Start_Server(TestApp.Seed_User, out port))
+                Press_login(Open(), "tech", "password", "127.0.0.1:" + port, false);
+            // The finished screen is gone; the one opened after the logout is a new one.
+            var screen = new login_activity();
+            screen.PerformCreate(null);
             screen.FindViewById<EditText>(Resource.Id.login_username_txt).Text = "tech";
-            screen.logged_in = true;
             screen.PerformStart();
             Assert.Equal(new[] { "Toast: You have successfully logged out" }, screen.Shown);
             Assert.Equal("", screen.FindViewById<EditText>(Resource.Id.login_username_txt).Text);
-            Assert.False(screen.logged_in);
+            Assert.False(login_activity.logged_in);
         }
 
         [Fact]

@@ -449,6 +449,11 @@ namespace Android.App
 		{
 			IsShowing = false;
 		}
+
+		public void Dismiss ()
+		{
+			Hide ();
+		}
 	}
 }
 
