@@ -32,6 +32,11 @@ namespace WelroTo.Tests
                 Assert.Equal("30|Hinge", TestApp.Local("SELECT job_issue_id || '|' || job_issue FROM bb_job_description_issue"));
                 Assert.Equal(1, cydelor_database_module.GET_site_record(5));
                 Assert.Equal("Depot,Head office", TestApp.Local("SELECT group_concat(site_name) FROM (SELECT site_name FROM bb_site_description ORDER BY site_id)"));
+
+                // Two sites that bill each other end the chain of invoice sites.
+                server.Query("UPDATE bb_site_description SET invoice_site_id = 5, site_name = 'Head office 2' WHERE site_id = 6");
+                Assert.Equal(1, cydelor_database_module.GET_site_record(5));
+                Assert.Equal("Head office 2", TestApp.Local("SELECT site_name FROM bb_site_description WHERE site_id = 6"));
             }
         }
 
@@ -56,7 +61,7 @@ namespace WelroTo.Tests
                 "CREATE TABLE bb_sales_schedule (roster_id INTEGER PRIMARY KEY, quote_id, roster_start_date, roster_end_date);\n"))
             {
                 Jobs_and_sites(server);
-                TestApp.Server_Table(server, "bb_job_schedule_employee", "job_schedule_employee_id, person_id, job_id, job_schedule_id, job_schedule_date, job_schedule_employee_start_time", "70, 42, 9, 3, " + (from + 1) + ", '08:00:00'", "71, 43, 8, 4, " + (from + 2) + ", '08:00:00'");
+                TestApp.Server_Table(server, "bb_job_schedule_employee", "job_schedule_employee_id, person_id, job_id, job_schedule_id, job_schedule_date, job_schedule_employee_start_time", "70, 42, 9, 3, " + (from + 1) + ", '08:00:00'", "71, 43, 8, 4, " + (from + 2) + ", '08:00:00'", "72, 40000, 9, 3, " + (from + 1) + ", '08:00:00'");
                 TestApp.Server_Table(server, "bb_generic_schedule", "generic_schedule_id, site_id, generic_schedule_start_date, generic_schedule_end_date, generic_schedule_start_time", "4, 5, " + (from + 3) + ", " + (from + 3) + ", '13:00:00'");
                 TestApp.Server_Table(server, "bb_generic_schedule_employee", "generic_schedule_employee_id, person_id, site_id, generic_schedule_id", "80, 42, 5, 4");
                 TestApp.Server_Table(server, "bb_person_description", "person_id, person_display_name", "42, 'Sam Tech'", "44, 'Kim Owner'");
@@ -78,7 +83,7 @@ namespace WelroTo.Tests
 
                 Assert.Equal(1, cydelor_database_module.GET_job_schedule_records(from, to, 42));
                 Assert.Equal("3|9", TestApp.Local("SELECT job_schedule_id || '|' || job_id FROM bb_job_schedule"));
-                Assert.Equal("70", TestApp.Local("SELECT job_schedule_employee_id FROM bb_job_schedule_employee"));
+                Assert.Equal("70,72", TestApp.Local("SELECT group_concat(job_schedule_employee_id) FROM bb_job_schedule_employee"));
                 Assert.Equal(1, cydelor_database_module.GET_generic_schedule_records(from, to, 42));
                 Assert.Equal("4|5|80", TestApp.Local("SELECT g.generic_schedule_id || '|' || g.site_id || '|' || e.generic_schedule_employee_id FROM bb_generic_schedule g, bb_generic_schedule_employee e"));
 
@@ -130,6 +135,23 @@ namespace WelroTo.Tests
                 Assert.Equal("500|2", TestApp.Local("SELECT sub_product_id || '|' || job_service_sub_product_qty FROM bb_job_service_sub_product_link WHERE job_id = 9"));
                 Assert.Equal(1, cydelor_database_module.GET_bb_quote_invoice_methods_RECORDS(40, 9, 5));
                 Assert.Equal("Card", TestApp.Local("SELECT group_concat(pay_by_name) FROM bb_quote_invoice_methods"));
+
+                // Each sync of a job replaces its quote lines, service products and payment methods.
+                cydelor_database_module.execute_database_command("INSERT INTO bb_job_schedule (job_schedule_id, job_id, job_schedule_start_date, job_schedule_end_date) VALUES (3, 9, " + (from + 1) + ", " + (from + 1) + ")");
+                TestApp.Server_Table(server, "bb_job_description", "job_id, site_id, quote_id", "9, 5, 40");
+                Assert.Equal(1, cydelor_database_module.GET_job_description_schedule_records(from, to, 42));
+                server.Query("UPDATE bb_quote_product_link SET product_quantity = 4");
+                server.Query("UPDATE bb_job_service_sub_product_link SET job_service_sub_product_quantity = 5");
+                server.Query("UPDATE bb_quote_invoice_methods SET pay_by_name = 'Cash' WHERE invoice_type_id = 61");
+                Assert.Equal(1, cydelor_database_module.GET_job_description_schedule_records(from, to, 42));
+                Assert.Equal("4|5|Cash", TestApp.Local("SELECT (SELECT group_concat(quote_product_qty) FROM bb_quote_product_link) || '|' || " +
+                    "(SELECT group_concat(job_service_sub_product_qty) FROM bb_job_service_sub_product_link) || '|' || (SELECT group_concat(pay_by_name) FROM bb_quote_invoice_methods)"));
+
+                // A quote changed here keeps its row and its own new lines when the server's copy comes.
+                cydelor_database_module.execute_database_command("UPDATE bb_site_quote_description SET customer_quote_name = 'Edited', record_syncronise = 1");
+                cydelor_database_module.execute_database_command("INSERT INTO bb_quote_product_link (quote_product_id, quote_id, product_id, record_syncronise) VALUES (-2, 40, 401, 1)");
+                Assert.Equal(1, cydelor_database_module.GET_bb_schedule_site_quote_description_RECORDS(from, to, 42));
+                Assert.Equal("Edited|401,400", TestApp.Local("SELECT customer_quote_name || '|' || (SELECT group_concat(product_id) FROM bb_quote_product_link) FROM bb_site_quote_description"));
             }
         }
 

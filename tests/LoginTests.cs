@@ -159,6 +159,12 @@ namespace WelroTo.Tests
                 Assert.Equal(0, cydelor_module.USER_BEEP_ON);
                 Assert.Equal(1, cydelor_module.user_kick);
 
+                // Each load gives the database file back.
+                int open_files = System.IO.Directory.GetFiles("/proc/self/fd").Length;
+                for (int load = 0; load < 20; load++)
+                    cydelor_database_module.obtain_user_settings_from_db();
+                Assert.InRange(System.IO.Directory.GetFiles("/proc/self/fd").Length, 0, open_files + 5);
+
                 cydelor_module.USER_NAME = "nobody";
                 Assert.False(cydelor_database_module.obtain_user_settings_from_db());
             }

@@ -25,6 +25,7 @@ namespace WelroTo.Tests
             Assert.Equal(111.19, cydelor_module.GET_gps_distance(0, 0, 0, 1, 'K'), 2);
             Assert.Equal(60.00, cydelor_module.GET_gps_distance(0, 0, 0, 1, 'N'), 2);
             Assert.Equal(69.09, cydelor_module.GET_gps_distance(0, 0, 0, 1, 'M'), 2);
+            Assert.Equal(0, cydelor_module.GET_gps_distance(5.5, 0, 5.5, 0, 'K'));
         }
 
         [Fact]
@@ -72,6 +73,7 @@ namespace WelroTo.Tests
             Assert.Equal(1, DateAndTime.DateDiff(DateInterval.Weekday, start, start.AddDays(13)));
             // Saturday to the next Monday crosses one Sunday-started week boundary.
             Assert.Equal(1, DateAndTime.DateDiff(DateInterval.WeekOfYear, start, start.AddDays(2), DayOfWeek.Sunday));
+            Assert.Equal(1, DateAndTime.DateDiff(DateInterval.WeekOfYear, start, start.AddDays(2).AddHours(-1), DayOfWeek.Sunday));
             Assert.Equal(2, DateAndTime.DateDiff(DateInterval.Quarter, start, new DateTime(2020, 4, 1)));
         }
 

@@ -27,6 +27,15 @@ namespace WelroTo.Tests
                 Assert.Equal("1", TestApp.Local("SELECT COUNT(*) FROM bb_file_description"));
                 cydelor_database_module.GET_draw_images_RECORDS(0);
                 Assert.Equal("Door symbol|0102", TestApp.Local("SELECT draw_image_name || '|' || hex(draw_image_data) FROM bb_draw_images"));
+
+                // A changed file whose download fails, and a drawing list of later changes only,
+                // keep the stored copies.
+                server.Query("UPDATE bb_file_description SET file_revised_date = 20001");
+                server.Query("ALTER TABLE bb_file_description DROP COLUMN file_data");
+                cydelor_database_module.GET_site_file_description_records(5);
+                Assert.Equal("Gate|FFD8FF", TestApp.Local("SELECT group_concat(file_title || '|' || hex(file_data)) FROM bb_file_description"));
+                cydelor_database_module.GET_draw_images_RECORDS(20001);
+                Assert.Equal("Door symbol|0102", TestApp.Local("SELECT draw_image_name || '|' || hex(draw_image_data) FROM bb_draw_images"));
             }
         }
 
@@ -63,6 +72,14 @@ namespace WelroTo.Tests
                 cydelor_database_module.GET_product_catagory_link_records();
                 cydelor_database_module.GET_product_sub_item_link_records();
                 Assert.Equal("Cameras|400|500", TestApp.Local("SELECT c.product_catagory_name || '|' || l.product_id || '|' || s.product_sub_id FROM bb_product_catagories c, bb_product_catagory_link l, bb_product_sub_item_link s WHERE l.product_catagory_id = c.product_catagory_id AND s.product_id = l.product_id"));
+
+                // A bad number in a later record drops that download and keeps the stored rows.
+                server.Query("INSERT INTO bb_quote_text_header (quote_text_header_id, quote_text_header_created_by) VALUES (6, 'x')");
+                server.Query("UPDATE bb_quote_text_header SET quote_text_header_revised_date = 20001");
+                server.Query("INSERT INTO bb_product_catagory_link (product_catagory_link_id, product_catagory_id) VALUES (7, 'x')");
+                cydelor_database_module.GET_quote_text_header_records();
+                cydelor_database_module.GET_product_catagory_link_records();
+                Assert.Equal("Terms|400", TestApp.Local("SELECT h.quote_text_header_name || '|' || l.product_id FROM bb_quote_text_header h, bb_product_catagory_link l"));
             }
         }
 
@@ -85,20 +102,22 @@ namespace WelroTo.Tests
         }
 
         [Fact]
-        public void Receivers_and_contact_id_codes_download_and_a_bad_number_drops_the_batch()
+        public void Receivers_and_contact_id_codes_download_and_a_bad_number_keeps_the_stored_ones()
         {
             using (ReplacementServer server = TestApp.Signed_In(""))
             {
                 TestApp.Server_Table(server, "bb_receiver_details", "receiver_id, receiver_name, ip_receiver_port", "1, 'Primary', 5000", "2, 'Backup', 5001");
-                TestApp.Server_Table(server, "bb_contact_id_codes", "contact_id_code_id, contact_id_code, contact_id_code_description, code_priority", "3, 130, 'Burglary', 1", "4, 131, 'Perimeter', 'high'");
+                TestApp.Server_Table(server, "bb_contact_id_codes", "contact_id_code_id, contact_id_code, contact_id_code_description, code_priority", "3, 130, 'Burglary', 1", "4, 131, 'Perimeter', 2");
 
-                cydelor_database_module.GET_receiver_details_RECORDS();
-                Assert.Equal("Primary,Backup", TestApp.Local("SELECT group_concat(receiver_name) FROM (SELECT receiver_name FROM bb_receiver_details ORDER BY receiver_id)"));
-                cydelor_database_module.GET_contact_id_codes_RECORDS("5");
-                Assert.Equal("0", TestApp.Local("SELECT COUNT(*) FROM bb_contact_id_codes"));
-                server.Query("UPDATE bb_contact_id_codes SET code_priority = 2 WHERE contact_id_code_id = 4");
-                cydelor_database_module.GET_contact_id_codes_RECORDS("5");
-                Assert.Equal("Burglary,Perimeter", TestApp.Local("SELECT group_concat(contact_id_code_description) FROM (SELECT contact_id_code_description FROM bb_contact_id_codes ORDER BY contact_id_code_id)"));
+                for (int sync = 0; sync < 2; sync++)
+                {
+                    cydelor_database_module.GET_receiver_details_RECORDS();
+                    Assert.Equal("Primary,Backup", TestApp.Local("SELECT group_concat(receiver_name) FROM (SELECT receiver_name FROM bb_receiver_details ORDER BY receiver_id)"));
+                    cydelor_database_module.GET_contact_id_codes_RECORDS("5");
+                    Assert.Equal("Burglary,Perimeter", TestApp.Local("SELECT group_concat(contact_id_code_description) FROM (SELECT contact_id_code_description FROM bb_contact_id_codes ORDER BY contact_id_code_id)"));
+                    server.Query("UPDATE bb_receiver_details SET ip_receiver_port = 'x' WHERE receiver_id = 2");
+                    server.Query("UPDATE bb_contact_id_codes SET code_priority = 'high' WHERE contact_id_code_id = 4");
+                }
             }
         }
 

@@ -39,6 +39,11 @@ namespace WelroTo.Tests
                 Assert.Equal("Foyer & lobby", Stored(server, "bb_area_description")["area_description"]);
                 Assert.Equal("42", Stored(server, "bb_sales_schedule")["person_id"]);
                 Assert.Equal("9", Stored(server, "bb_job_payment_method")["payment_job_id"]);
+
+                // A database made before payment_made was added still sends its payments.
+                Local("ALTER TABLE bb_job_payment_method DROP COLUMN payment_made");
+                Local("INSERT INTO bb_job_payment_method (payment_type_id, payment_job_id, record_syncronise) VALUES (-2, 8, 1)");
+                Assert.Equal(2, cydelor_database_module.SEND_job_payment_method_record(-2));
             }
         }
 
@@ -86,12 +91,12 @@ namespace WelroTo.Tests
             using (ReplacementServer server = TestApp.Signed_In(""))
             {
                 Local("INSERT INTO bb_alarm_opncls_list (alarm_opncls_id, alarm_id, alarm_opncls_description, alarm_client_code, record_syncronise) VALUES (-1, 20, 'Weekdays', 4411, 1)");
-                Local("INSERT INTO bb_alarm_user_opncls_list (alarm_user_opncls_id, alarm_id, alarm_user_number, alarm_opncls_id, record_syncronise) VALUES (-1, 20, 3, 1, 1)");
-                Local("INSERT INTO bb_alarm_zone_opncls_list (alarm_zone_opncls_id, alarm_id, alarm_zone_opncls_name, record_syncronise) VALUES (-1, 20, 'Loading dock', 1)");
+                Local("INSERT INTO bb_alarm_user_opncls_list (alarm_user_opncls_id, alarm_id, alarm_user_number, alarm_opncls_id, record_syncronise) VALUES (-1, 40000, 3, 1, 1)");
+                Local("INSERT INTO bb_alarm_zone_opncls_list (alarm_zone_opncls_id, alarm_id, alarm_zone_opncls_name, record_syncronise) VALUES (-1, 40000, 'Loading dock', 1)");
 
                 cydelor_database_module.SEND_alarm_opncls_record(20, -1);
-                cydelor_database_module.SEND_alarm_user_opncls_record(20, -1);
-                cydelor_database_module.SEND_alarm_zone_opncls_record(20, -1);
+                cydelor_database_module.SEND_alarm_user_opncls_record(40000, -1);
+                cydelor_database_module.SEND_alarm_zone_opncls_record(40000, -1);
 
                 Assert.Equal("4411", Stored(server, "bb_alarm_opncls_list")["alarm_client_code"]);
                 Assert.Equal("3", Stored(server, "bb_alarm_user_opncls_list")["alarm_user_number"]);
