@@ -408,7 +408,7 @@ namespace WelroTo
 			{
 				// Create a new database connection:
 				string database_path = Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.Personal), Database_File_Name);
-				SqliteConnection dbcon = new SqliteConnection("Data Source=" + database_path);
+				using SqliteConnection dbcon = new SqliteConnection("Data Source=" + database_path);
 				
 				// create sql string		
 				string sql = "SELECT MAX(" + table_key + ") AS maximum_record FROM " + table_name;
@@ -526,8 +526,8 @@ namespace WelroTo
 			catch
 			{
 				// If opening or querying fails, the last values reached are kept. They are still 0
-				// when it fails early, and the result is then "0".
-				maxrecord = "1";
+				// when it fails early, and the result is then "1".
+				maxrecnum = Math.Max(maxrecnum, 1);
 			} // end
 			
 			// return largest

@@ -683,16 +683,12 @@ public static int obtain_record_id(string execute_sql_string)
     {
 
 
-        Mono.Data.Sqlite.SqliteConnection sql_con;
-        Mono.Data.Sqlite.SqliteCommand sql_cmd;
-        Mono.Data.Sqlite.SqliteDataReader dbReader;
-
-        sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + path);
-        sql_cmd = new Mono.Data.Sqlite.SqliteCommand(execute_sql_string, sql_con);
+        using Mono.Data.Sqlite.SqliteConnection sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + path);
+        using Mono.Data.Sqlite.SqliteCommand sql_cmd = new Mono.Data.Sqlite.SqliteCommand(execute_sql_string, sql_con);
 
         sql_con.Open();
 
-        dbReader = sql_cmd.ExecuteReader();
+        using Mono.Data.Sqlite.SqliteDataReader dbReader = sql_cmd.ExecuteReader();
 
         if (dbReader.HasRows)
         {
@@ -733,16 +729,12 @@ public static string obtain_record_string(string execute_sql_string)
     {
 
 
-        Mono.Data.Sqlite.SqliteConnection sql_con;
-        Mono.Data.Sqlite.SqliteCommand sql_cmd;
-        Mono.Data.Sqlite.SqliteDataReader dbReader;
-
-        sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + path);
-        sql_cmd = new Mono.Data.Sqlite.SqliteCommand(execute_sql_string, sql_con);
+        using Mono.Data.Sqlite.SqliteConnection sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + path);
+        using Mono.Data.Sqlite.SqliteCommand sql_cmd = new Mono.Data.Sqlite.SqliteCommand(execute_sql_string, sql_con);
 
         sql_con.Open();
 
-        dbReader = sql_cmd.ExecuteReader();
+        using Mono.Data.Sqlite.SqliteDataReader dbReader = sql_cmd.ExecuteReader();
 
         if (dbReader.HasRows)
         {
@@ -1161,8 +1153,7 @@ public static int CHECK_area_description_record_exists(string site_id, string ar
         sql_cmd.Parameters.AddWithValue("@area_client_description", area_client_description);
         sql_cmd.Parameters.AddWithValue("@area_type", area_type);
 
-        // A failed insert is only logged, and the computed id is still returned even though no row
-        // was written.
+        // A failed insert is logged, and 0 is returned, as no row was written.
         try
         {
             sql_con.Open();
@@ -1171,12 +1162,13 @@ public static int CHECK_area_description_record_exists(string site_id, string ar
         catch (Exception ex)
         {
             System.Console.WriteLine("Failed at insert area description" + ex);
+            return_record = 0;
         }
 
         sql_cmd.Dispose();
         sql_con.Close(); sql_con.Dispose();
     }
-    // Either the existing id found above or the new id, including when the insert failed.
+    // Either the existing id found above or the new id, or 0 when the insert failed.
     return return_record;
 } //End Function CHECK_area_description_record_exists
 

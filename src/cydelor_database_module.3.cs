@@ -152,10 +152,10 @@ namespace WelroTo
         public static int SEND_alarm_user_opncls_record(int alarm_id, int alarm_user_opncls_id)
         {
             string downloaddocs_path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
-            SqliteConnection setting_conn = new SqliteConnection("Data Source=" + downloaddocs_path);
-            var setting_cmd = new SqliteCommand(@"SELECT " + "bb_alarm_user_opncls_list.alarm_user_opncls_id, bb_alarm_user_opncls_list.alarm_id, bb_alarm_user_opncls_list.alarm_user_number, bb_alarm_user_opncls_list.alarm_opncls_id, bb_alarm_user_opncls_list.alarm_user_opncls_enabled, bb_alarm_user_opncls_list.alarm_user_opncls_created_date, bb_alarm_user_opncls_list.alarm_user_opncls_created_by, bb_alarm_user_opncls_list.alarm_user_opncls_revised_date, bb_alarm_user_opncls_list.alarm_user_opncls_revised_by, bb_alarm_user_opncls_list.record_syncronise " + "FROM bb_alarm_user_opncls_list WHERE bb_alarm_user_opncls_list.alarm_id = " + System.Convert.ToString(alarm_id) + " AND bb_alarm_user_opncls_list.alarm_user_opncls_id = " + alarm_user_opncls_id + " ", setting_conn);
+            using SqliteConnection setting_conn = new SqliteConnection("Data Source=" + downloaddocs_path);
+            using var setting_cmd = new SqliteCommand(@"SELECT " + "bb_alarm_user_opncls_list.alarm_user_opncls_id, bb_alarm_user_opncls_list.alarm_id, bb_alarm_user_opncls_list.alarm_user_number, bb_alarm_user_opncls_list.alarm_opncls_id, bb_alarm_user_opncls_list.alarm_user_opncls_enabled, bb_alarm_user_opncls_list.alarm_user_opncls_created_date, bb_alarm_user_opncls_list.alarm_user_opncls_created_by, bb_alarm_user_opncls_list.alarm_user_opncls_revised_date, bb_alarm_user_opncls_list.alarm_user_opncls_revised_by, bb_alarm_user_opncls_list.record_syncronise " + "FROM bb_alarm_user_opncls_list WHERE bb_alarm_user_opncls_list.alarm_id = " + System.Convert.ToString(alarm_id) + " AND bb_alarm_user_opncls_list.alarm_user_opncls_id = " + alarm_user_opncls_id + " ", setting_conn);
             setting_conn.Open();
-            SqliteDataReader setting_read = setting_cmd.ExecuteReader();
+            using SqliteDataReader setting_read = setting_cmd.ExecuteReader();
 
             string cydelor_query_type = "1";
 
@@ -479,9 +479,9 @@ namespace WelroTo
                 }
             }
 
-            // setting_cmd is not disposed here, unlike in the schedule senders.
             setting_read.Close();
             setting_read.Dispose();
+            setting_cmd.Dispose();
             setting_conn.Close();
             setting_conn.Dispose();
 

@@ -391,6 +391,7 @@ namespace WelroTo
 							catch (Exception GET_site_file_description_record_einit2)
 							{
 								Console.WriteLine("Error Inserting file " + GET_site_file_description_record_einit2);
+								database_connection.Close();
 							}
 						}
 
@@ -681,14 +682,14 @@ namespace WelroTo
 				XmlNodeList xml_quote_text_description_revised_by = XmlDoc.GetElementsByTagName("r2");
 
 				//Wrap all the data into the table
-				string[] commands = new string[xml_quote_text_description_id.Count];
+				string[] commands = new string[xml_quote_text_description_id.Count * 2];
 				for (int counter = 0; counter < xml_quote_text_description_id.Count; counter = counter + 1)
 				{
 					//Always delete and re-insert
 					if (check_database_record_exists("bb_quote_text_description", "quote_text_description_id", "", Convert.ToInt32(xml_quote_text_description_id[counter].InnerText)) == 1)
 					{
 						sql_statement = "DELETE FROM bb_quote_text_description WHERE quote_text_description_id = '" + sql_number(xml_quote_text_description_id[counter].InnerText) + "'";
-						execute_database_command(sql_statement);
+						commands[counter] = sql_statement;
 					}
 
 					//Insert
@@ -706,7 +707,7 @@ namespace WelroTo
 					sql_number(xml_quote_text_description_revised_date[counter].InnerText) + ", " + 
 					sql_number(xml_quote_text_description_revised_by[counter].InnerText) + ", " + 
 					" 0)";
-					commands[counter] = sql_statement;
+					commands[xml_quote_text_description_id.Count + counter] = sql_statement;
 				}
 				execute_database_commands(commands);
 			}

@@ -1096,8 +1096,8 @@ namespace WelroTo
                         // the image is downloaded but silently not stored.
                         if(System.IO.File.Exists(temp_db_path))
                         {
-                            SqliteConnection temp_db_connection = new SqliteConnection("Data Source=" + temp_db_path);
-                            SqliteCommand cmd = temp_db_connection.CreateCommand();
+                            using SqliteConnection temp_db_connection = new SqliteConnection("Data Source=" + temp_db_path);
+                            using SqliteCommand cmd = temp_db_connection.CreateCommand();
                             // This is a parameterised insert, so the binary image goes in as a
                             // blob rather than as text in the SQL.
                             cmd.CommandText = "INSERT INTO bb_draw_images "
