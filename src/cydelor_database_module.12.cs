@@ -1030,7 +1030,7 @@ public static int obtain_alarm_user_opncls_record_number(string alarm_id_value, 
             {
                 // There is no +1 here, unlike the max lookups: this returns an existing id, not
                 // the next number.
-                return_record = System.Convert.ToInt16(dbReader["alarm_user_opncls_id"]);
+                return_record = System.Convert.ToInt32(dbReader["alarm_user_opncls_id"]);
             }
             catch
             {
@@ -1091,9 +1091,8 @@ public static int CHECK_area_description_record_exists(string site_id, string ar
         {
             try
             {
-                // An id that does not fit Int16 throws and becomes 0, which leads to a new insert
-                // below.
-                return_record = System.Convert.ToInt16(dbReader["area_id"]);
+                // A NULL id throws and becomes 0, which leads to a new insert below.
+                return_record = System.Convert.ToInt32(dbReader["area_id"]);
             }
             catch
             {
@@ -1110,7 +1109,7 @@ public static int CHECK_area_description_record_exists(string site_id, string ar
     {
         // The -1 argument and the negation together give the new row's id. For example, a value of
         // 7 from obtain_max_record is stored as area_id -7.
-        return_record = System.Convert.ToInt16(obtain_max_record("bb_area_description", "area_id", -1));
+        return_record = System.Convert.ToInt32(obtain_max_record("bb_area_description", "area_id", -1));
 
         return_record = return_record * -1;
 

@@ -151,11 +151,11 @@ namespace WelroTo
                       new_record = check_database_record_exists("bb_users", "username", System.Convert.ToString(username), 0);
  
                         cydelor_module.USER_NAME = cydelor_module.check_sql_string(nodeUsername[i].InnerText);
-                        cydelor_module.USER_ID = System.Convert.ToInt16(nodeUserIDs[i].InnerText);
-                        cydelor_module.LOGIN_PERSON_ID = System.Convert.ToInt16(nodePersonId[i].InnerText);
-                        cydelor_module.USER_PERSON_ID = System.Convert.ToInt16(nodePersonId[i].InnerText);
+                        cydelor_module.USER_ID = System.Convert.ToInt32(nodeUserIDs[i].InnerText);
+                        cydelor_module.LOGIN_PERSON_ID = System.Convert.ToInt32(nodePersonId[i].InnerText);
+                        cydelor_module.USER_PERSON_ID = System.Convert.ToInt32(nodePersonId[i].InnerText);
                         cydelor_module.USER_BEEP_ON = System.Convert.ToInt16(nodeBeepOn[i].InnerText);
-                        cydelor_module.USER_BEURO_ID = System.Convert.ToInt16(nodeUserBureau[i].InnerText);
+                        cydelor_module.USER_BEURO_ID = System.Convert.ToInt32(nodeUserBureau[i].InnerText);
                         cydelor_module.USER_SPEECH_ON = System.Convert.ToInt16(nodeSpeechOn[i].InnerText);
                         cydelor_module.USER_POPUP_PM = System.Convert.ToInt16(nodePopupPM[i].InnerText);
                         cydelor_module.USER_LIST_LINES = System.Convert.ToInt16(nodeListLines[i].InnerText);
@@ -404,11 +404,11 @@ namespace WelroTo
                       new_record = check_database_record_exists("bb_users", "username", System.Convert.ToString(username), 0);
  
                         cydelor_module.USER_NAME = cydelor_module.check_sql_string(nodeUsername[i].InnerText);
-                        cydelor_module.USER_ID = System.Convert.ToInt16(nodeUserIDs[i].InnerText);
-                        cydelor_module.LOGIN_PERSON_ID = System.Convert.ToInt16(nodePersonId[i].InnerText);
-                        cydelor_module.USER_PERSON_ID = System.Convert.ToInt16(nodePersonId[i].InnerText);
+                        cydelor_module.USER_ID = System.Convert.ToInt32(nodeUserIDs[i].InnerText);
+                        cydelor_module.LOGIN_PERSON_ID = System.Convert.ToInt32(nodePersonId[i].InnerText);
+                        cydelor_module.USER_PERSON_ID = System.Convert.ToInt32(nodePersonId[i].InnerText);
                         cydelor_module.USER_BEEP_ON = System.Convert.ToInt16(nodeBeepOn[i].InnerText);
-                        cydelor_module.USER_BEURO_ID = System.Convert.ToInt16(nodeUserBureau[i].InnerText);
+                        cydelor_module.USER_BEURO_ID = System.Convert.ToInt32(nodeUserBureau[i].InnerText);
                         cydelor_module.USER_SPEECH_ON = System.Convert.ToInt16(nodeSpeechOn[i].InnerText);
                         cydelor_module.USER_POPUP_PM = System.Convert.ToInt16(nodePopupPM[i].InnerText);
                         cydelor_module.USER_LIST_LINES = System.Convert.ToInt16(nodeListLines[i].InnerText);

@@ -188,7 +188,7 @@ namespace WelroTo
 						cydelor_module.USER_SPEECH_ON = Convert.ToByte (reader ["user_speech_on"]);
 						cydelor_module.USER_BEEP_ON = Convert.ToByte (reader ["user_beep_on"]);
 						cydelor_module.USER_LIST_LINES = Convert.ToByte (reader ["user_list_lines"]);
-						cydelor_module.USER_PERSON_ID = Convert.ToInt16 (reader ["user_person_id"]);
+						cydelor_module.USER_PERSON_ID = Convert.ToInt32 (reader ["user_person_id"]);
 						cydelor_module.ADVANCED_OPTIONS = Convert.ToByte(reader["user_advanced_options"]);
 						cydelor_module.MONITORING_MULTI_SELECT = Convert.ToByte (reader ["monitoring_multi_select"]);
 						cydelor_module.USER_ACTIVITY_MONITORED = Convert.ToByte (reader ["user_activity_monitored"]);

@@ -46,8 +46,8 @@ namespace WelroTo
 			alert_date_time = alert_date_time.AddSeconds(Convert.ToInt16(time_element));
 
 			// Only future times for the signed-in person raise an alert. schedule_person_id must
-			// parse as a 16-bit integer or the call throws.
-			if ((alert_date_time > current_date_time) && (Convert.ToInt16(schedule_person_id) == cydelor_module.USER_PERSON_ID)) {
+			// parse as an integer or the call throws.
+			if ((alert_date_time > current_date_time) && (Convert.ToInt32(schedule_person_id) == cydelor_module.USER_PERSON_ID)) {
 				create_notification (alert_date_time, "Sales Appointment for " + site_name + " reminder", "I Know !");
 			}
 		}

@@ -165,6 +165,10 @@ namespace WelroTo.Tests
                     cydelor_database_module.obtain_user_settings_from_db();
                 Assert.InRange(System.IO.Directory.GetFiles("/proc/self/fd").Length, 0, open_files + 5);
 
+                TestApp.Local("UPDATE bb_users SET user_person_id = 40000");
+                Assert.True(cydelor_database_module.obtain_user_settings_from_db());
+                Assert.Equal(40000, cydelor_module.USER_PERSON_ID);
+
                 cydelor_module.USER_NAME = "nobody";
                 Assert.False(cydelor_database_module.obtain_user_settings_from_db());
             }

@@ -270,6 +270,8 @@ namespace WelroTo.Tests
             Assert.Equal(3, cydelor_database_module.CHECK_area_description_record_exists("5", "Foyer", "", "", "", ""));
             Assert.Equal(-5, cydelor_database_module.CHECK_area_description_record_exists("5", "Gate", "Front gate", "G1", "", "Door"));
             Assert.Equal("5|Front gate|1", TestApp.Local("SELECT site_id || '|' || area_description || '|' || record_syncronise FROM bb_area_description WHERE area_id = -5"));
+            Local("INSERT INTO bb_area_description (area_id, site_id, area_location, record_syncronise) VALUES (40000, 5, 'Hall', 0)");
+            Assert.Equal(40000, cydelor_database_module.CHECK_area_description_record_exists("5", "Hall", "", "", "", ""));
 
             Local("INSERT INTO bb_operations (event_number, alarm_id) VALUES (11, 20), (14, 20), (99, 21)");
             Assert.Equal(14, cydelor_database_module.obtain_last_operation_record("20"));
