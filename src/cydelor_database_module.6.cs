@@ -119,7 +119,7 @@ namespace WelroTo
 					count++;
 					/* Remove Old Product Links */
 					sql = "DELETE FROM bb_quote_product_link" +
-						" WHERE quote_id = " + check_sql_number(cbb_site_quote_description_id[record_count].InnerText)+" "+"AND record_syncronise = 0";
+						" WHERE quote_id = " + check_sql_number(cbb_site_quote_description_id[record_count].InnerText) + " AND record_syncronise = 0";
 					Console.WriteLine("Adding SQL Command " + sql);
 					sql_commands[count] = sql;
 					count++;
