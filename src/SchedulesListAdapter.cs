@@ -48,7 +48,7 @@ namespace WelroTo
         /// </summary>
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
-            schedules_list_class item = (schedules_list_class)Schedules[position];
+            schedules_list_class item = Schedules[position];
             View view = convertView; // re-use an existing view, if one is available
             if (view == null)
             {

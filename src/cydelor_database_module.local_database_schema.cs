@@ -22,7 +22,7 @@ namespace WelroTo
             int database_status = 1;
                         
             //	Check to see if the Database Exists in the Personal Directory
-            string dbFile = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
+            string dbFile = local_database_path();
             // A missing file always forces a full build, because there are no tables yet to read a
             // version from.
             if (File.Exists(dbFile) == false)
@@ -1246,7 +1246,7 @@ namespace WelroTo
 "record_syncronise TINYINT) ",
 
 
-"INSERT INTO bb_config (config_name, config_value) VALUES ('local_database_version', '2.42') "
+"INSERT INTO bb_config (config_name, config_value) VALUES ('local_database_version', '" + local_database_version + "') "
 
 
 };

@@ -59,20 +59,20 @@ namespace WelroTo
 					MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
 					byte[] hash = md5.ComputeHash(bytes);
 					//convert password bytes to lower case strings
-					string tmp = "";
-					foreach (byte a in hash)
+					string hex_hash = "";
+					foreach (byte hash_byte in hash)
 					{
-						if (a < 16)
+						if (hash_byte < 16)
 						{
-							tmp = tmp + "0" + a.ToString("x");
+							hex_hash = hex_hash + "0" + hash_byte.ToString("x");
 						}
 						else
 						{
-							tmp = tmp + a.ToString("x");
+							hex_hash = hex_hash + hash_byte.ToString("x");
 						}
 					}
 
-					cydelor_module.USER_PASSWORD = tmp;
+					cydelor_module.USER_PASSWORD = hex_hash;
 					cydelor_module.USER_PASSWORD = cydelor_module.USER_PASSWORD.ToUpper();
 					cydelor_module.SERVER_URL = "https://" + cydelor_module.SERVER_URL ;
 					cydelor_module.SERVER_URL += "/cydelor/";
@@ -167,9 +167,7 @@ namespace WelroTo
 		{
 			bool success = false;
 			try{
-				string database = System.IO.Path.Combine (System.Environment.GetFolderPath (System.Environment.SpecialFolder.MyDocuments), Database_File_Name);
-
-				using SqliteConnection conn = new SqliteConnection ("Data Source=" + database);
+				using SqliteConnection conn = new SqliteConnection ("Data Source=" + local_database_path ());
 
 				using SqliteCommand userCmd = new SqliteCommand ("SELECT bb_users.user_id, bb_users.user_person_id, bb_users.user_active, bb_users.user_level, bb_users.user_notify, bb_users.user_notify_pm, bb_users.user_popup_pm, bb_users.user_person_id, bb_users.user_speech_on, bb_users.user_beep_on, bb_users.user_date_format_short, bb_users.user_date_format_medium, bb_users.user_date_format_long, bb_users.jobnet_job_status, bb_users.jobnet_enquiry_type, bb_users.jobnet_enquiry_status, bb_users.user_list_lines, bb_users.user_advanced_options, bb_users.user_kick, bb_users.monitoring_multi_select, bb_users.user_activity_monitored, bb_users.beuro_id," +
 					"bb_users.user_view_job_invoice, bb_users.user_view_full_schedule, bb_users.user_can_complete_jobs FROM bb_users WHERE bb_users.username LIKE @username AND bb_users.user_password = @password", conn);

@@ -58,7 +58,7 @@ namespace WelroTo
 		public static void APPEND_super_note_details (int super_note_id, int site_id, int person_id, int job_id, int sales_schedule_id,
 			string super_note_title, string super_note_description)
 		{
-			bool created_new_super_note = false;
+			bool owner_id_given = false;
 			string get_sql_query = "";
 
 			// With no id given, find an existing note linked to every nonzero owner id at once.
@@ -67,19 +67,19 @@ namespace WelroTo
 				get_sql_query = "SELECT bb_super_note_description.super_note_id AS record FROM bb_super_note_description";
 				if( site_id != 0) {
 					get_sql_query += ", bb_super_note_site";
-					created_new_super_note = true;
+					owner_id_given = true;
 				}
 				if( person_id != 0) {
 					get_sql_query += ", bb_super_note_person";
-					created_new_super_note = true;
+					owner_id_given = true;
 				}
 				if( job_id != 0) {
 					get_sql_query += ", bb_super_note_job";
-					created_new_super_note = true;
+					owner_id_given = true;
 				}
 				if( sales_schedule_id != 0) {
 					get_sql_query += ", bb_super_note_sales_schedule";
-					created_new_super_note = true;
+					owner_id_given = true;
 				}
 				// "WHERE 1" lets each condition begin with AND whatever the set of ids.
 				get_sql_query += " WHERE 1";
@@ -101,7 +101,7 @@ namespace WelroTo
 				}
 				// If every owner id is zero the query is never run and super_note_id stays 0, so
 				// nothing is updated.
-				if (created_new_super_note) {
+				if (owner_id_given) {
 					super_note_id = obtain_record_id(get_sql_query);
 				}
 			}
@@ -131,7 +131,7 @@ namespace WelroTo
 			string super_note_title, string super_note_description, int super_note_date, bool super_note_status)
 		{
 			string super_note_id = "0";
-			string get_sql_query = "";
+			string link_id = "";
 			int status = 1;
 
 			if (super_note_status) {
@@ -160,24 +160,24 @@ namespace WelroTo
 			// A link row is written for each nonzero owner id, each with its own negative id taken
 			// the same way. With all owner ids zero, the note exists with no links.
 			if (site_id != 0) {
-				get_sql_query = obtain_max_record ("bb_super_note_site", "super_note_site_id", -1);
-				get_sql_query = "-" + get_sql_query;
-				execute_database_command ("INSERT INTO bb_super_note_site (super_note_site_id, super_note_id, site_id) VALUES (" + get_sql_query + ", " + super_note_id + ", " + Convert.ToString (site_id) + ")");
+				link_id = obtain_max_record ("bb_super_note_site", "super_note_site_id", -1);
+				link_id = "-" + link_id;
+				execute_database_command ("INSERT INTO bb_super_note_site (super_note_site_id, super_note_id, site_id) VALUES (" + link_id + ", " + super_note_id + ", " + Convert.ToString (site_id) + ")");
 			}
 			if (person_id != 0) {
-				get_sql_query = obtain_max_record ("bb_super_note_person", "super_note_person_id", -1);
-				get_sql_query = "-" + get_sql_query;
-				execute_database_command ("INSERT INTO bb_super_note_person (super_note_person_id, super_note_id, person_id) VALUES (" + get_sql_query + ", " + super_note_id + ", " + Convert.ToString (person_id) + ")");
+				link_id = obtain_max_record ("bb_super_note_person", "super_note_person_id", -1);
+				link_id = "-" + link_id;
+				execute_database_command ("INSERT INTO bb_super_note_person (super_note_person_id, super_note_id, person_id) VALUES (" + link_id + ", " + super_note_id + ", " + Convert.ToString (person_id) + ")");
 			}
 			if (job_id != 0) {
-				get_sql_query = obtain_max_record ("bb_super_note_job", "super_note_job_id", -1);
-				get_sql_query = "-" + get_sql_query;
-				execute_database_command ("INSERT INTO bb_super_note_job (super_note_job_id, super_note_id, job_id) VALUES (" + get_sql_query + ", " + super_note_id + ", " + Convert.ToString (job_id) + ")");
+				link_id = obtain_max_record ("bb_super_note_job", "super_note_job_id", -1);
+				link_id = "-" + link_id;
+				execute_database_command ("INSERT INTO bb_super_note_job (super_note_job_id, super_note_id, job_id) VALUES (" + link_id + ", " + super_note_id + ", " + Convert.ToString (job_id) + ")");
 			}
 			if (sales_schedule_id != 0) {
-				get_sql_query = obtain_max_record ("bb_super_note_sales_schedule", "super_note_sales_schedule_id", -1);
-				get_sql_query = "-" + get_sql_query;
-				execute_database_command ("INSERT INTO bb_super_note_sales_schedule (super_note_sales_schedule_id, super_note_id, sales_schedule_id) VALUES (" + get_sql_query + ", " + super_note_id + ", " + Convert.ToString (sales_schedule_id) + ")");
+				link_id = obtain_max_record ("bb_super_note_sales_schedule", "super_note_sales_schedule_id", -1);
+				link_id = "-" + link_id;
+				execute_database_command ("INSERT INTO bb_super_note_sales_schedule (super_note_sales_schedule_id, super_note_id, sales_schedule_id) VALUES (" + link_id + ", " + super_note_id + ", " + Convert.ToString (sales_schedule_id) + ")");
 			}
 			// The id is returned as text, for example "-5", not as an int; "0" when the note was not stored.
 			return super_note_id;
@@ -188,9 +188,8 @@ namespace WelroTo
 			// Every command opens its own connection to the database file in the Personal folder.
 			// Any error is written to the console and swallowed; false tells the caller that the
 			// write did not happen.
-			string fullPath = System.IO.Path.Combine (System.Environment.GetFolderPath (System.Environment.SpecialFolder.Personal), Database_File_Name);
 			try {
-				using (SqliteConnection dbconnection = new SqliteConnection ("Data Source=" + fullPath)) {
+				using (SqliteConnection dbconnection = new SqliteConnection ("Data Source=" + local_database_path ())) {
 					using (SqliteCommand dbcommand = dbconnection.CreateCommand ()) {
 						dbcommand.CommandText = sql_command;
 						foreach (SqliteParameter parameter in parameters) {
@@ -274,7 +273,7 @@ namespace WelroTo
 				image_id = Convert.ToInt64(obtain_max_record ("bb_file_description", "file_id", -1));
 				image_id *= -1;
 
-				string fullPath = System.IO.Path.Combine (System.Environment.GetFolderPath (System.Environment.SpecialFolder.Personal), Database_File_Name);
+				string fullPath = local_database_path ();
 
 				// If the database file is missing, nothing is inserted, yet the computed id is
 				// still returned. Callers cannot tell a stored image from one that was skipped.
@@ -297,21 +296,21 @@ namespace WelroTo
 						dbcommand.Parameters.Add ("@file_id", System.Data.DbType.Int32);
 						dbcommand.Parameters ["@file_id"].Value = System.Convert.ToInt32 (image_id);
 						dbcommand.Parameters.Add ("@file_description", System.Data.DbType.String);
-						dbcommand.Parameters ["@file_description"].Value = System.Convert.ToString (file_description);
+						dbcommand.Parameters ["@file_description"].Value = file_description;
 						dbcommand.Parameters.Add ("@file_name", System.Data.DbType.String);
-						dbcommand.Parameters ["@file_name"].Value = System.Convert.ToString (file_name);
+						dbcommand.Parameters ["@file_name"].Value = file_name;
 						dbcommand.Parameters.Add ("@file_type", System.Data.DbType.String);
 						dbcommand.Parameters ["@file_type"].Value = "application/octet-stream";
 						dbcommand.Parameters.Add ("@file_title", System.Data.DbType.String);
-						dbcommand.Parameters ["@file_title"].Value = System.Convert.ToString (file_title);
+						dbcommand.Parameters ["@file_title"].Value = file_title;
 						dbcommand.Parameters.Add ("@file_size", System.Data.DbType.Int32);
-						dbcommand.Parameters ["@file_size"].Value = System.Convert.ToInt32 (image_databytes.Length);
+						dbcommand.Parameters ["@file_size"].Value = image_databytes.Length;
 						dbcommand.Parameters.Add ("@file_data", System.Data.DbType.Binary);
 						dbcommand.Parameters ["@file_data"].Value = image_databytes;
 						dbcommand.Parameters.Add ("@file_hidden", System.Data.DbType.Int32);
 						dbcommand.Parameters ["@file_hidden"].Value = 0;
 						dbcommand.Parameters.Add ("@file_usage", System.Data.DbType.String);
-						dbcommand.Parameters ["@file_usage"].Value = System.Convert.ToString (file_usage);
+						dbcommand.Parameters ["@file_usage"].Value = file_usage;
 						dbcommand.Parameters.Add ("@file_created_date", System.Data.DbType.Int32);
 						dbcommand.Parameters ["@file_created_date"].Value = cydelor_module.todays_date ();
 						dbcommand.Parameters.Add ("@file_created_by", System.Data.DbType.Int32);

@@ -21,7 +21,7 @@ namespace WelroTo
         //'********************** METHODS TO GET DETAILS FROM XML FILE *******************************************************************************************
         public static int GET_user_record(String username)
         {
-            string mxml = "";
+            string responseXml = "";
             int i = 0;
             byte new_record = 0;
             var doc = new XmlDocument();
@@ -32,13 +32,13 @@ namespace WelroTo
                 try
                 {
                     String strPostData = "";
-                    String PackageResVersionInfo;
-                    String PackageResVersionNumber = Android.App.Application.Context.ApplicationInfo.NonLocalizedLabel.ToString();
-                    PackageResVersionInfo = Android.App.Application.Context.PackageManager.GetPackageInfo(Android.App.Application.Context.PackageName, default(Android.Content.PM.PackageInfoFlags)).VersionName.ToString();
+                    String PackageVersionName;
+                    String PackageLabel = Android.App.Application.Context.ApplicationInfo.NonLocalizedLabel.ToString();
+                    PackageVersionName = Android.App.Application.Context.PackageManager.GetPackageInfo(Android.App.Application.Context.PackageName, default(Android.Content.PM.PackageInfoFlags)).VersionName;
                 
                     strPostData = "un=" + Uri.EscapeDataString(cydelor_module.USER_NAME);
                     strPostData = strPostData + "&pw=" + cydelor_module.USER_PASSWORD;
-                    strPostData = strPostData + "&rv=" + PackageResVersionNumber + ' ' + PackageResVersionInfo;
+                    strPostData = strPostData + "&rv=" + PackageLabel + ' ' + PackageVersionName;
 
                     String sURL = cydelor_module.SERVER_URL + "cydelor_login_xml.php";
                     Console.WriteLine("Login URL is " + sURL);
@@ -49,50 +49,50 @@ namespace WelroTo
                         return cydelor_module.Validator(se, cert, chain, sslerror);
                     };
 
-                    System.Net.WebRequest wrGETURL;
-                    wrGETURL = System.Net.WebRequest.Create(sURL);
-                    wrGETURL.ContentType = "application/x-www-form-urlencoded";
-                    wrGETURL.Method = "POST";
+                    System.Net.WebRequest loginRequest;
+                    loginRequest = System.Net.WebRequest.Create(sURL);
+                    loginRequest.ContentType = "application/x-www-form-urlencoded";
+                    loginRequest.Method = "POST";
                     var bytes = System.Text.Encoding.ASCII.GetBytes(strPostData);
                     System.IO.Stream rstream = null;
                     try {
-                        wrGETURL.ContentLength = bytes.Length;
-                        rstream = wrGETURL.GetRequestStream();
+                        loginRequest.ContentLength = bytes.Length;
+                        rstream = loginRequest.GetRequestStream();
                         rstream.Write(bytes, 0, bytes.Length);
                     } catch (WebException xv) {
                         Console.WriteLine(xv);
-                        mxml = "";
+                        responseXml = "";
                     } finally {
                         if (rstream != null)
                             rstream.Close();
                     }
 
                     try {
-                        System.Net.WebResponse objResponse = wrGETURL.GetResponse();
+                        System.Net.WebResponse objResponse = loginRequest.GetResponse();
                         if (objResponse == null) {
-                            mxml = "";
+                            responseXml = "";
                         } else {
                             StreamReader stream = new StreamReader(objResponse.GetResponseStream());
-                            mxml = stream.ReadToEnd().Trim();
+                            responseXml = stream.ReadToEnd().Trim();
                             stream.Close();
                             stream.Dispose();   
                         }
 
                     } catch (WebException we) {
                         Console.WriteLine(we);
-                        mxml = "";
+                        responseXml = "";
                     }
              
                 }
                 catch (Exception e)
                 {
                     Console.WriteLine(e);
-                    mxml = "";
+                    responseXml = "";
                 }
 
                 try
                 {
-                    doc.LoadXml(mxml);
+                    doc.LoadXml(responseXml);
 
                     XmlNodeList nodeUserIDs = doc.GetElementsByTagName("id");
                     XmlNodeList nodeUsername = doc.GetElementsByTagName("un");
@@ -138,8 +138,8 @@ namespace WelroTo
                     XmlNodeList I_TimeoutPri3 = doc.GetElementsByTagName("t3");
                     XmlNodeList I_TimeoutPri4 = doc.GetElementsByTagName("t4");
                     XmlNodeList I_TimeoutPri5 = doc.GetElementsByTagName("t5");
-                    XmlNodeList I_MineListenerPort = doc.GetElementsByTagName("p1");
-                    XmlNodeList I_StatusListenerPort = doc.GetElementsByTagName("p2");
+                    XmlNodeList I_PriStatusListenerPort = doc.GetElementsByTagName("p1");
+                    XmlNodeList I_SecStatusListenerPort = doc.GetElementsByTagName("p2");
                     XmlNodeList I_MinIncidentDescLength = doc.GetElementsByTagName("mw"); 
                     XmlNodeList CM_ViewFullSchedule = doc.GetElementsByTagName("fs");
                     XmlNodeList I_ViewJobInvoiceInfo = doc.GetElementsByTagName("vi");
@@ -148,7 +148,7 @@ namespace WelroTo
                     i = 0;
                     for (; i <= nodeUserIDs.Count-1; i++)
                     {
-                      new_record = check_database_record_exists("bb_users", "username", System.Convert.ToString(username), 0);
+                      new_record = check_database_record_exists("bb_users", "username", username, 0);
  
                         cydelor_module.USER_NAME = cydelor_module.check_sql_string(nodeUsername[i].InnerText);
                         cydelor_module.USER_ID = System.Convert.ToInt32(nodeUserIDs[i].InnerText);
@@ -193,8 +193,8 @@ namespace WelroTo
                         cydelor_module.TIMEOUT_PRI_3 = System.Convert.ToInt16(I_TimeoutPri3[i].InnerText);
                         cydelor_module.TIMEOUT_PRI_4 = System.Convert.ToInt16(I_TimeoutPri4[i].InnerText);
                         cydelor_module.TIMEOUT_PRI_5 = System.Convert.ToInt16(I_TimeoutPri5[i].InnerText);
-                        cydelor_module.PRI_STATUS_LISTENER_PORT = System.Convert.ToInt32(I_MineListenerPort[i].InnerText);
-                        cydelor_module.SEC_STATUS_LISTENER_PORT = System.Convert.ToInt32(I_StatusListenerPort[i].InnerText);
+                        cydelor_module.PRI_STATUS_LISTENER_PORT = System.Convert.ToInt32(I_PriStatusListenerPort[i].InnerText);
+                        cydelor_module.SEC_STATUS_LISTENER_PORT = System.Convert.ToInt32(I_SecStatusListenerPort[i].InnerText);
                         cydelor_module.INCIDENT_DESCRIPTION_MIN_WORDS = System.Convert.ToInt16(I_MinIncidentDescLength[i].InnerText);
                         if ((CM_ViewFullSchedule[i].InnerText == "1"))
                         {
@@ -247,7 +247,7 @@ namespace WelroTo
                         }
                         else if (ReturnCode == 1)
                         {
-                            execute_database_command("UPDATE bb_users SET username='" + cydelor_module.check_sql_string(nodeUsername[i].InnerText) + "', user_password='" + cydelor_module.USER_PASSWORD + "', user_level=" + cydelor_module.check_sql_string(nodeUserLevel[i].InnerText) + ", user_popup_pm=" + cydelor_module.check_sql_string(nodePopupPM[i].InnerText) + ", user_person_id=" + cydelor_module.check_sql_string(nodePersonId[i].InnerText) + ", user_speech_on=" + cydelor_module.check_sql_string(nodeSpeechOn[i].InnerText) + ", user_beep_on=" + cydelor_module.check_sql_string(nodeBeepOn[i].InnerText) + ", user_date_format_short='" + cydelor_module.check_sql_string(nodeDisplayShortDate[i].InnerText) + "', user_date_format_medium='" + cydelor_module.check_sql_string(nodeDisplayMediumDate[i].InnerText) + "', user_date_format_long='" + cydelor_module.check_sql_string(nodeDisplayLongDate[i].InnerText) + "', jobnet_job_status='" + cydelor_module.check_sql_string(nodeJobStatus[i].InnerText) + "', jobnet_enquiry_type='" + cydelor_module.check_sql_string(nodeEnquiryType[i].InnerText) + "', jobnet_enquiry_status='" + cydelor_module.check_sql_string(nodeEnquiryStatus[i].InnerText) + "', user_list_lines=" + cydelor_module.check_sql_string(nodeListLines[i].InnerText) + ", user_advanced_options=" + cydelor_module.check_sql_string(nodeAdvanced[i].InnerText) + ", user_kick=" + cydelor_module.check_sql_string(nodeKick[i].InnerText) + ", monitoring_multi_select=" + cydelor_module.check_sql_string(nodeMultiSelect[i].InnerText) + ", user_activity_monitored=" + cydelor_module.check_sql_string(nodeUserActivity[i].InnerText) + ", beuro_id=" + cydelor_module.check_sql_string(nodeUserBureau[i].InnerText) + ", user_view_job_invoice=" + cydelor_module.check_sql_string(I_ViewJobInvoiceInfo[i].InnerText) + ", user_view_full_schedule=" + cydelor_module.check_sql_string(CM_ViewFullSchedule[i].InnerText) + ", user_can_complete_jobs=" + cydelor_module.check_sql_string(I_CanCompleteJobs[i].InnerText) + ", record_syncronise=" + 0 + " WHERE user_id=" + cydelor_module.check_sql_string(System.Convert.ToString(nodeUserIDs[i].InnerText)));
+                            execute_database_command("UPDATE bb_users SET username='" + cydelor_module.check_sql_string(nodeUsername[i].InnerText) + "', user_password='" + cydelor_module.USER_PASSWORD + "', user_level=" + cydelor_module.check_sql_string(nodeUserLevel[i].InnerText) + ", user_popup_pm=" + cydelor_module.check_sql_string(nodePopupPM[i].InnerText) + ", user_person_id=" + cydelor_module.check_sql_string(nodePersonId[i].InnerText) + ", user_speech_on=" + cydelor_module.check_sql_string(nodeSpeechOn[i].InnerText) + ", user_beep_on=" + cydelor_module.check_sql_string(nodeBeepOn[i].InnerText) + ", user_date_format_short='" + cydelor_module.check_sql_string(nodeDisplayShortDate[i].InnerText) + "', user_date_format_medium='" + cydelor_module.check_sql_string(nodeDisplayMediumDate[i].InnerText) + "', user_date_format_long='" + cydelor_module.check_sql_string(nodeDisplayLongDate[i].InnerText) + "', jobnet_job_status='" + cydelor_module.check_sql_string(nodeJobStatus[i].InnerText) + "', jobnet_enquiry_type='" + cydelor_module.check_sql_string(nodeEnquiryType[i].InnerText) + "', jobnet_enquiry_status='" + cydelor_module.check_sql_string(nodeEnquiryStatus[i].InnerText) + "', user_list_lines=" + cydelor_module.check_sql_string(nodeListLines[i].InnerText) + ", user_advanced_options=" + cydelor_module.check_sql_string(nodeAdvanced[i].InnerText) + ", user_kick=" + cydelor_module.check_sql_string(nodeKick[i].InnerText) + ", monitoring_multi_select=" + cydelor_module.check_sql_string(nodeMultiSelect[i].InnerText) + ", user_activity_monitored=" + cydelor_module.check_sql_string(nodeUserActivity[i].InnerText) + ", beuro_id=" + cydelor_module.check_sql_string(nodeUserBureau[i].InnerText) + ", user_view_job_invoice=" + cydelor_module.check_sql_string(I_ViewJobInvoiceInfo[i].InnerText) + ", user_view_full_schedule=" + cydelor_module.check_sql_string(CM_ViewFullSchedule[i].InnerText) + ", user_can_complete_jobs=" + cydelor_module.check_sql_string(I_CanCompleteJobs[i].InnerText) + ", record_syncronise=" + 0 + " WHERE user_id=" + cydelor_module.check_sql_string(nodeUserIDs[i].InnerText));
                         }	      
                     }
                     // A reply that holds no user means the login details were refused.
@@ -267,7 +267,7 @@ namespace WelroTo
 
         public static int agree_to_terms_of_service()
         {
-            string mxml = "";
+            string responseXml = "";
             var doc = new XmlDocument();
             int ReturnCode = 0;
 
@@ -277,24 +277,24 @@ namespace WelroTo
                 {
                     string ServerPostData = "";
                     ServerPostData += "&agree_tos=1";
-                    mxml = cydelor_database_module.SEND_cydelor_web_request("agree_tos.php", ServerPostData, false);
+                    responseXml = cydelor_database_module.SEND_cydelor_web_request("agree_tos.php", ServerPostData, false);
                 }
                 catch (Exception e)
                 {
                     Console.WriteLine(e);
-                    mxml = "";
+                    responseXml = "";
                     ReturnCode = -1;
                     return ReturnCode;
                 }
             }
 
-            Console.WriteLine("Agree to TOS has returned " + mxml);
-            return (mxml.IndexOf("<OK>") != -1) ? 1 : 0;
+            Console.WriteLine("Agree to TOS has returned " + responseXml);
+            return (responseXml.IndexOf("<OK>") != -1) ? 1 : 0;
         }
 
         public static int GET_portal_user_record(String username)
         {
-            string mxml = "";
+            string responseXml = "";
             int i = 0;
             byte new_record = 0;
             var doc = new XmlDocument();
@@ -303,14 +303,14 @@ namespace WelroTo
             if (username != "")
             {
                 System.Version version = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
-                string CM_MS_update_Version = Convert.ToString(version.Major) + Convert.ToString(version.Minor);
+                string PortalVersion = Convert.ToString(version.Major) + Convert.ToString(version.Minor);
 
                 try
                 {
                     string strPostData = "";
                     strPostData = "un=" + Uri.EscapeDataString(cydelor_module.USER_NAME);
                     strPostData = strPostData + "&pw=" + cydelor_module.USER_PASSWORD;
-                    strPostData = strPostData + "&rv=Portal" + CM_MS_update_Version;
+                    strPostData = strPostData + "&rv=Portal" + PortalVersion;
 
                     string sURL = cydelor_module.SERVER_URL + "portal_login_xml.php";
                     Console.WriteLine("Login URL is " + sURL);
@@ -321,19 +321,19 @@ namespace WelroTo
                         return cydelor_module.Validator(se, cert, chain, sslerror);
                     };
 
-                    System.Net.WebRequest wrGETURL;
-                    wrGETURL = System.Net.WebRequest.Create(sURL);
-                    wrGETURL.ContentType = "application/x-www-form-urlencoded";
-                    wrGETURL.Method = "POST";
+                    System.Net.WebRequest loginRequest;
+                    loginRequest = System.Net.WebRequest.Create(sURL);
+                    loginRequest.ContentType = "application/x-www-form-urlencoded";
+                    loginRequest.Method = "POST";
                     var bytes = System.Text.Encoding.ASCII.GetBytes(strPostData);
                     System.IO.Stream rstream = null;
                     try {
-                        wrGETURL.ContentLength = bytes.Length;
-                        rstream = wrGETURL.GetRequestStream();
+                        loginRequest.ContentLength = bytes.Length;
+                        rstream = loginRequest.GetRequestStream();
                         rstream.Write(bytes, 0, bytes.Length);
                     } catch (WebException xv) {
                         Console.WriteLine(xv);
-                        mxml = "";
+                        responseXml = "";
                         ReturnCode = -1;
                         return ReturnCode;
                     } finally {
@@ -343,20 +343,20 @@ namespace WelroTo
 
                     try
                     {
-                        System.Net.WebResponse objResponse = wrGETURL.GetResponse();
+                        System.Net.WebResponse objResponse = loginRequest.GetResponse();
 
                         if (objResponse == null) {
-                            mxml = "";
+                            responseXml = "";
                         } else {
                             StreamReader stream = new StreamReader(objResponse.GetResponseStream());
-                            mxml = stream.ReadToEnd().Trim();
+                            responseXml = stream.ReadToEnd().Trim();
                             stream.Close();
                             stream.Dispose();   
                         }
 
                     } catch (WebException we) {
                         Console.WriteLine(we);
-                        mxml = "";
+                        responseXml = "";
                         ReturnCode = -1;
                         return ReturnCode;
                     }
@@ -365,7 +365,7 @@ namespace WelroTo
                 catch (Exception e)
                 {
                     Console.WriteLine(e);
-                    mxml = "";
+                    responseXml = "";
                     ReturnCode = -1;
                     return ReturnCode;
 
@@ -373,7 +373,7 @@ namespace WelroTo
 
                 try
                 {
-                    doc.LoadXml(mxml);
+                    doc.LoadXml(responseXml);
 
                     XmlNodeList nodeUserIDs = doc.GetElementsByTagName("id");
                     XmlNodeList nodeUsername = doc.GetElementsByTagName("un");
@@ -401,7 +401,7 @@ namespace WelroTo
                     i = 0;
                     for (; i <= nodeUserIDs.Count-1; i++)
                     {
-                      new_record = check_database_record_exists("bb_users", "username", System.Convert.ToString(username), 0);
+                      new_record = check_database_record_exists("bb_users", "username", username, 0);
  
                         cydelor_module.USER_NAME = cydelor_module.check_sql_string(nodeUsername[i].InnerText);
                         cydelor_module.USER_ID = System.Convert.ToInt32(nodeUserIDs[i].InnerText);
@@ -445,7 +445,7 @@ namespace WelroTo
                         }
                         else
                         {
-                            execute_database_command("UPDATE bb_users SET username='" + cydelor_module.check_sql_string(nodeUsername[i].InnerText) + "', user_password='" + cydelor_module.USER_PASSWORD + "', user_level=" + cydelor_module.check_sql_string(nodeUserLevel[i].InnerText) + ", user_popup_pm=" + cydelor_module.check_sql_string(nodePopupPM[i].InnerText) + ", user_person_id=" + cydelor_module.check_sql_string(nodePersonId[i].InnerText) + ", user_speech_on=" + cydelor_module.check_sql_string(nodeSpeechOn[i].InnerText) + ", user_beep_on=" + cydelor_module.check_sql_string(nodeBeepOn[i].InnerText) + ", user_date_format_short='" + cydelor_module.check_sql_string(nodeDisplayShortDate[i].InnerText) + "', user_date_format_medium='" + cydelor_module.check_sql_string(nodeDisplayMediumDate[i].InnerText) + "', user_date_format_long='" + cydelor_module.check_sql_string(nodeDisplayLongDate[i].InnerText) + "', jobnet_job_status='', jobnet_enquiry_type='', jobnet_enquiry_status='', user_list_lines=" + cydelor_module.check_sql_string(nodeListLines[i].InnerText) + ", user_advanced_options=" + cydelor_module.check_sql_string(nodeAdvanced[i].InnerText) + ", user_kick=" + cydelor_module.check_sql_string(nodeKick[i].InnerText) + ", monitoring_multi_select=" + cydelor_module.check_sql_string(nodeMultiSelect[i].InnerText) + ", user_activity_monitored=" + cydelor_module.check_sql_string(nodeUserActivity[i].InnerText) + ", beuro_id=" + cydelor_module.check_sql_string(nodeUserBureau[i].InnerText) + ", record_syncronise=" + 0 + " WHERE user_id=" + cydelor_module.check_sql_string(System.Convert.ToString(nodeUserIDs[i].InnerText)));
+                            execute_database_command("UPDATE bb_users SET username='" + cydelor_module.check_sql_string(nodeUsername[i].InnerText) + "', user_password='" + cydelor_module.USER_PASSWORD + "', user_level=" + cydelor_module.check_sql_string(nodeUserLevel[i].InnerText) + ", user_popup_pm=" + cydelor_module.check_sql_string(nodePopupPM[i].InnerText) + ", user_person_id=" + cydelor_module.check_sql_string(nodePersonId[i].InnerText) + ", user_speech_on=" + cydelor_module.check_sql_string(nodeSpeechOn[i].InnerText) + ", user_beep_on=" + cydelor_module.check_sql_string(nodeBeepOn[i].InnerText) + ", user_date_format_short='" + cydelor_module.check_sql_string(nodeDisplayShortDate[i].InnerText) + "', user_date_format_medium='" + cydelor_module.check_sql_string(nodeDisplayMediumDate[i].InnerText) + "', user_date_format_long='" + cydelor_module.check_sql_string(nodeDisplayLongDate[i].InnerText) + "', jobnet_job_status='', jobnet_enquiry_type='', jobnet_enquiry_status='', user_list_lines=" + cydelor_module.check_sql_string(nodeListLines[i].InnerText) + ", user_advanced_options=" + cydelor_module.check_sql_string(nodeAdvanced[i].InnerText) + ", user_kick=" + cydelor_module.check_sql_string(nodeKick[i].InnerText) + ", monitoring_multi_select=" + cydelor_module.check_sql_string(nodeMultiSelect[i].InnerText) + ", user_activity_monitored=" + cydelor_module.check_sql_string(nodeUserActivity[i].InnerText) + ", beuro_id=" + cydelor_module.check_sql_string(nodeUserBureau[i].InnerText) + ", record_syncronise=" + 0 + " WHERE user_id=" + cydelor_module.check_sql_string(nodeUserIDs[i].InnerText));
                         }	      
                     }
                 }

@@ -260,7 +260,7 @@ namespace WelroTo
 		public static int check_valid_word_count (string check_explaination)
 		{
 			int tmp_count = 0;
-			foreach (string tmp_word in check_explaination.Split (Convert.ToChar (" "))) {
+			foreach (string tmp_word in check_explaination.Split (' ')) {
 				if (tmp_word != "" && tmp_word.Length >= 3) {
 					tmp_count++;
 				}
@@ -626,9 +626,9 @@ namespace WelroTo
 			return (rad / Math.PI * 180.0);
 		}
 
-		public static bool Validator (object sender, X509Certificate certificate, X509Chain chain, System.Net.Security.SslPolicyErrors SSlPolicyErrors)
+		public static bool Validator (object sender, X509Certificate certificate, X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
 		{
-			return SSlPolicyErrors == System.Net.Security.SslPolicyErrors.None;
+			return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
 		}
 	}
 }
