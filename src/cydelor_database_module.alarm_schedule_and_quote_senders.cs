@@ -23,13 +23,12 @@ namespace WelroTo
         /// </summary>
         public static int SEND_alarm_opncls_record(int alarm_id, int alarm_opncls_id)
         {
-            string downloaddocs_path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
-            SqliteConnection setting_conn = new SqliteConnection("Data Source=" + downloaddocs_path);
+            SqliteConnection record_conn = new SqliteConnection("Data Source=" + local_database_path());
             // The ids are spliced straight into the SQL text. This is only valid because both are
             // ints, so no quoting is needed. Keep the parameter types integral if this is changed.
-            var setting_cmd = new SqliteCommand(@"SELECT " + "bb_alarm_opncls_list.alarm_id, bb_alarm_opncls_list.alarm_opncls_id, bb_alarm_opncls_list.alarm_opncls_type, bb_alarm_opncls_list.alarm_opncls_day, bb_alarm_opncls_list.alarm_opncls_hour, bb_alarm_opncls_list.alarm_opncls_min, bb_alarm_opncls_list.alarm_opncls_description, bb_alarm_opncls_list.alarm_opncls_date, bb_alarm_opncls_list.alarm_client_code, bb_alarm_opncls_list.alarm_opncls_window_set, bb_alarm_opncls_list.alarm_opncls_window_hour, bb_alarm_opncls_list.alarm_opncls_window_min, bb_alarm_opncls_list.alarm_opncls_zone_id, bb_alarm_opncls_list.alarm_area_id, bb_alarm_opncls_list.alarm_opncls_created_date, bb_alarm_opncls_list.alarm_opncls_created_by, bb_alarm_opncls_list.alarm_opncls_revised_date, bb_alarm_opncls_list.alarm_opncls_revised_by, bb_alarm_opncls_list.record_syncronise " + "FROM bb_alarm_opncls_list WHERE bb_alarm_opncls_list.alarm_id = " + System.Convert.ToString(alarm_id) + " AND bb_alarm_opncls_list.alarm_opncls_id = " + alarm_opncls_id + " ", setting_conn);
-            setting_conn.Open();
-            SqliteDataReader setting_read = setting_cmd.ExecuteReader();
+            var record_cmd = new SqliteCommand(@"SELECT " + "bb_alarm_opncls_list.alarm_id, bb_alarm_opncls_list.alarm_opncls_id, bb_alarm_opncls_list.alarm_opncls_type, bb_alarm_opncls_list.alarm_opncls_day, bb_alarm_opncls_list.alarm_opncls_hour, bb_alarm_opncls_list.alarm_opncls_min, bb_alarm_opncls_list.alarm_opncls_description, bb_alarm_opncls_list.alarm_opncls_date, bb_alarm_opncls_list.alarm_client_code, bb_alarm_opncls_list.alarm_opncls_window_set, bb_alarm_opncls_list.alarm_opncls_window_hour, bb_alarm_opncls_list.alarm_opncls_window_min, bb_alarm_opncls_list.alarm_opncls_zone_id, bb_alarm_opncls_list.alarm_area_id, bb_alarm_opncls_list.alarm_opncls_created_date, bb_alarm_opncls_list.alarm_opncls_created_by, bb_alarm_opncls_list.alarm_opncls_revised_date, bb_alarm_opncls_list.alarm_opncls_revised_by, bb_alarm_opncls_list.record_syncronise " + "FROM bb_alarm_opncls_list WHERE bb_alarm_opncls_list.alarm_id = " + System.Convert.ToString(alarm_id) + " AND bb_alarm_opncls_list.alarm_opncls_id = " + alarm_opncls_id + " ", record_conn);
+            record_conn.Open();
+            SqliteDataReader record_reader = record_cmd.ExecuteReader();
 
             string cydelor_query_type = "1";
 
@@ -68,28 +67,28 @@ namespace WelroTo
 
             // If no row matches, every field stays "" and record_syncronise stays "0". The post is
             // still sent with empty values. If more rows match, the last one read is the one sent.
-            if (setting_read.HasRows == true)
+            if (record_reader.HasRows == true)
             {
-                while (setting_read.Read() == true)
+                while (record_reader.Read() == true)
                 {
-                    arg_alarm_id = System.Convert.ToString(setting_read["alarm_id"]);
-                    arg_alarm_opncls_type = System.Convert.ToString(setting_read["alarm_opncls_type"]);
-                    arg_alarm_opncls_day = System.Convert.ToString(setting_read["alarm_opncls_day"]);
-                    arg_alarm_opncls_hour = System.Convert.ToString(setting_read["alarm_opncls_hour"]);
-                    arg_alarm_opncls_min = System.Convert.ToString(setting_read["alarm_opncls_min"]);
-                    arg_alarm_opncls_description = System.Convert.ToString(setting_read["alarm_opncls_description"]);
-                    arg_alarm_opncls_date = System.Convert.ToString(setting_read["alarm_opncls_date"]);
-                    arg_alarm_opncls_clinet_code  = System.Convert.ToString(setting_read["alarm_client_code"]);
-                    arg_alarm_opncls_window_set  = System.Convert.ToString(setting_read["alarm_opncls_window_set"]);
-                    arg_alarm_opncls_window_hour  = System.Convert.ToString(setting_read["alarm_opncls_window_hour"]);
-                    arg_alarm_opncls_window_min = System.Convert.ToString(setting_read["alarm_opncls_window_min"]);
-                    arg_alarm_opncls_zone_id = System.Convert.ToString(setting_read["alarm_opncls_zone_id"]);
-                    arg_alarm_area_id = System.Convert.ToString(setting_read["alarm_area_id"]);
-                    arg_alarm_opncls_created_date = System.Convert.ToString(setting_read["alarm_opncls_created_date"]);
-                    arg_alarm_opncls_created_by = System.Convert.ToString(setting_read["alarm_opncls_created_by"]);
-                    arg_alarm_opncls_revised_date = System.Convert.ToString(setting_read["alarm_opncls_revised_date"]);
-                    arg_alarm_opncls_revised_by = System.Convert.ToString(setting_read["alarm_opncls_revised_by"]);
-                    arg_alarm_record_syncronise = System.Convert.ToString(setting_read["record_syncronise"]);
+                    arg_alarm_id = System.Convert.ToString(record_reader["alarm_id"]);
+                    arg_alarm_opncls_type = System.Convert.ToString(record_reader["alarm_opncls_type"]);
+                    arg_alarm_opncls_day = System.Convert.ToString(record_reader["alarm_opncls_day"]);
+                    arg_alarm_opncls_hour = System.Convert.ToString(record_reader["alarm_opncls_hour"]);
+                    arg_alarm_opncls_min = System.Convert.ToString(record_reader["alarm_opncls_min"]);
+                    arg_alarm_opncls_description = System.Convert.ToString(record_reader["alarm_opncls_description"]);
+                    arg_alarm_opncls_date = System.Convert.ToString(record_reader["alarm_opncls_date"]);
+                    arg_alarm_opncls_clinet_code  = System.Convert.ToString(record_reader["alarm_client_code"]);
+                    arg_alarm_opncls_window_set  = System.Convert.ToString(record_reader["alarm_opncls_window_set"]);
+                    arg_alarm_opncls_window_hour  = System.Convert.ToString(record_reader["alarm_opncls_window_hour"]);
+                    arg_alarm_opncls_window_min = System.Convert.ToString(record_reader["alarm_opncls_window_min"]);
+                    arg_alarm_opncls_zone_id = System.Convert.ToString(record_reader["alarm_opncls_zone_id"]);
+                    arg_alarm_area_id = System.Convert.ToString(record_reader["alarm_area_id"]);
+                    arg_alarm_opncls_created_date = System.Convert.ToString(record_reader["alarm_opncls_created_date"]);
+                    arg_alarm_opncls_created_by = System.Convert.ToString(record_reader["alarm_opncls_created_by"]);
+                    arg_alarm_opncls_revised_date = System.Convert.ToString(record_reader["alarm_opncls_revised_date"]);
+                    arg_alarm_opncls_revised_by = System.Convert.ToString(record_reader["alarm_opncls_revised_by"]);
+                    arg_alarm_record_syncronise = System.Convert.ToString(record_reader["record_syncronise"]);
                 }
             }
 
@@ -97,11 +96,11 @@ namespace WelroTo
             // before the network call, so the database file is not held open while waiting on the
             // server. An exception thrown before this point, such as a missing table, skips this
             // cleanup.
-            setting_read.Close();
-            setting_read.Dispose();
-            setting_cmd.Dispose();
-            setting_conn.Close();
-            setting_conn.Dispose();
+            record_reader.Close();
+            record_reader.Dispose();
+            record_cmd.Dispose();
+            record_conn.Close();
+            record_conn.Dispose();
 
             try
             {
@@ -151,11 +150,10 @@ namespace WelroTo
         /// </summary>
         public static int SEND_alarm_user_opncls_record(int alarm_id, int alarm_user_opncls_id)
         {
-            string downloaddocs_path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
-            using SqliteConnection setting_conn = new SqliteConnection("Data Source=" + downloaddocs_path);
-            using var setting_cmd = new SqliteCommand(@"SELECT " + "bb_alarm_user_opncls_list.alarm_user_opncls_id, bb_alarm_user_opncls_list.alarm_id, bb_alarm_user_opncls_list.alarm_user_number, bb_alarm_user_opncls_list.alarm_opncls_id, bb_alarm_user_opncls_list.alarm_user_opncls_enabled, bb_alarm_user_opncls_list.alarm_user_opncls_created_date, bb_alarm_user_opncls_list.alarm_user_opncls_created_by, bb_alarm_user_opncls_list.alarm_user_opncls_revised_date, bb_alarm_user_opncls_list.alarm_user_opncls_revised_by, bb_alarm_user_opncls_list.record_syncronise " + "FROM bb_alarm_user_opncls_list WHERE bb_alarm_user_opncls_list.alarm_id = " + System.Convert.ToString(alarm_id) + " AND bb_alarm_user_opncls_list.alarm_user_opncls_id = " + alarm_user_opncls_id + " ", setting_conn);
-            setting_conn.Open();
-            using SqliteDataReader setting_read = setting_cmd.ExecuteReader();
+            using SqliteConnection record_conn = new SqliteConnection("Data Source=" + local_database_path());
+            using var record_cmd = new SqliteCommand(@"SELECT " + "bb_alarm_user_opncls_list.alarm_user_opncls_id, bb_alarm_user_opncls_list.alarm_id, bb_alarm_user_opncls_list.alarm_user_number, bb_alarm_user_opncls_list.alarm_opncls_id, bb_alarm_user_opncls_list.alarm_user_opncls_enabled, bb_alarm_user_opncls_list.alarm_user_opncls_created_date, bb_alarm_user_opncls_list.alarm_user_opncls_created_by, bb_alarm_user_opncls_list.alarm_user_opncls_revised_date, bb_alarm_user_opncls_list.alarm_user_opncls_revised_by, bb_alarm_user_opncls_list.record_syncronise " + "FROM bb_alarm_user_opncls_list WHERE bb_alarm_user_opncls_list.alarm_id = " + System.Convert.ToString(alarm_id) + " AND bb_alarm_user_opncls_list.alarm_user_opncls_id = " + alarm_user_opncls_id + " ", record_conn);
+            record_conn.Open();
+            using SqliteDataReader record_reader = record_cmd.ExecuteReader();
 
             string cydelor_query_type = "1";
 
@@ -182,30 +180,30 @@ namespace WelroTo
                 cydelor_query_type = "2";
             }
 
-            if (setting_read.HasRows == true)
+            if (record_reader.HasRows == true)
             {
-                while (setting_read.Read() == true)
+                while (record_reader.Read() == true)
                 {
-                    arg_alarm_user_opncls_id = System.Convert.ToString(setting_read["alarm_user_opncls_id"]);
+                    arg_alarm_user_opncls_id = System.Convert.ToString(record_reader["alarm_user_opncls_id"]);
                     // This overwrites the alarm_id parameter with the stored value, and that value
                     // is what gets posted.
-                    alarm_id = System.Convert.ToInt32(setting_read["alarm_id"]);
-                    arg_alarm_user_number = System.Convert.ToString(setting_read["alarm_user_number"]);
-                    arg_alarm_opncls_id = System.Convert.ToString(setting_read["alarm_opncls_id"]);
-                    arg_alarm_user_opncls_enabled = System.Convert.ToString(setting_read["alarm_user_opncls_enabled"]);
-                    arg_alarm_user_opncls_created_date = System.Convert.ToString(setting_read["alarm_user_opncls_created_date"]);
-                    arg_alarm_user_opncls_created_by = System.Convert.ToString(setting_read["alarm_user_opncls_created_by"]);
-                    arg_alarm_user_opncls_revised_date = System.Convert.ToString(setting_read["alarm_user_opncls_revised_date"]);
-                    arg_alarm_user_opncls_revised_by = System.Convert.ToString(setting_read["alarm_user_opncls_revised_by"]);
-                    arg_alarm_record_syncronise = System.Convert.ToString(setting_read["record_syncronise"]);
+                    alarm_id = System.Convert.ToInt32(record_reader["alarm_id"]);
+                    arg_alarm_user_number = System.Convert.ToString(record_reader["alarm_user_number"]);
+                    arg_alarm_opncls_id = System.Convert.ToString(record_reader["alarm_opncls_id"]);
+                    arg_alarm_user_opncls_enabled = System.Convert.ToString(record_reader["alarm_user_opncls_enabled"]);
+                    arg_alarm_user_opncls_created_date = System.Convert.ToString(record_reader["alarm_user_opncls_created_date"]);
+                    arg_alarm_user_opncls_created_by = System.Convert.ToString(record_reader["alarm_user_opncls_created_by"]);
+                    arg_alarm_user_opncls_revised_date = System.Convert.ToString(record_reader["alarm_user_opncls_revised_date"]);
+                    arg_alarm_user_opncls_revised_by = System.Convert.ToString(record_reader["alarm_user_opncls_revised_by"]);
+                    arg_alarm_record_syncronise = System.Convert.ToString(record_reader["record_syncronise"]);
                 }
             }
 
-            setting_read.Close();
-            setting_read.Dispose();
-            setting_cmd.Dispose();
-            setting_conn.Close();
-            setting_conn.Dispose();
+            record_reader.Close();
+            record_reader.Dispose();
+            record_cmd.Dispose();
+            record_conn.Close();
+            record_conn.Dispose();
 
             try
             {
@@ -240,11 +238,10 @@ namespace WelroTo
         /// </summary>
         public static void SEND_alarm_zone_opncls_record(int alarm_id, int alarm_zone_opncls_id)
         {
-            string downloaddocs_path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
-            SqliteConnection setting_conn = new SqliteConnection("Data Source=" + downloaddocs_path);
-            var setting_cmd = new SqliteCommand(@"SELECT " + "bb_alarm_zone_opncls_list.alarm_zone_opncls_id, bb_alarm_zone_opncls_list.alarm_id, bb_alarm_zone_opncls_list.alarm_zone_opncls_number, bb_alarm_zone_opncls_list.alarm_zone_id, bb_alarm_zone_opncls_list.alarm_zone_opncls_name, bb_alarm_zone_opncls_list.alarm_zone_opncls_description, bb_alarm_zone_opncls_list.alarm_zone_opn_hour, bb_alarm_zone_opncls_list.alarm_zone_opn_min, bb_alarm_zone_opncls_list.alarm_zone_cls_hour, bb_alarm_zone_opncls_list.alarm_zone_cls_min, bb_alarm_zone_opncls_list.alarm_zone_opncls_sunday, bb_alarm_zone_opncls_list.alarm_zone_opncls_monday, bb_alarm_zone_opncls_list.alarm_zone_opncls_tuesday, bb_alarm_zone_opncls_list.alarm_zone_opncls_wednesday, bb_alarm_zone_opncls_list.alarm_zone_opncls_thursday, bb_alarm_zone_opncls_list.alarm_zone_opncls_friday, bb_alarm_zone_opncls_list.alarm_zone_opncls_saturday, bb_alarm_zone_opncls_list.alarm_zone_opncls_holiday, bb_alarm_zone_opncls_list.alarm_zone_opncls_antipass, bb_alarm_zone_opncls_list.alarm_zone_opncls_type, bb_alarm_zone_opncls_list.alarm_zone_opncls_created_date, bb_alarm_zone_opncls_list.alarm_zone_opncls_created_by, bb_alarm_zone_opncls_list.alarm_zone_opncls_revised_date, bb_alarm_zone_opncls_list.alarm_zone_opncls_revised_by, bb_alarm_zone_opncls_list.record_syncronise " + "FROM bb_alarm_zone_opncls_list WHERE bb_alarm_zone_opncls_list.alarm_id = " + System.Convert.ToString(alarm_id) + " AND bb_alarm_zone_opncls_list.alarm_zone_opncls_id = " + alarm_zone_opncls_id + " ", setting_conn);
-            setting_conn.Open();
-            SqliteDataReader setting_read = setting_cmd.ExecuteReader();
+            SqliteConnection record_conn = new SqliteConnection("Data Source=" + local_database_path());
+            var record_cmd = new SqliteCommand(@"SELECT " + "bb_alarm_zone_opncls_list.alarm_zone_opncls_id, bb_alarm_zone_opncls_list.alarm_id, bb_alarm_zone_opncls_list.alarm_zone_opncls_number, bb_alarm_zone_opncls_list.alarm_zone_id, bb_alarm_zone_opncls_list.alarm_zone_opncls_name, bb_alarm_zone_opncls_list.alarm_zone_opncls_description, bb_alarm_zone_opncls_list.alarm_zone_opn_hour, bb_alarm_zone_opncls_list.alarm_zone_opn_min, bb_alarm_zone_opncls_list.alarm_zone_cls_hour, bb_alarm_zone_opncls_list.alarm_zone_cls_min, bb_alarm_zone_opncls_list.alarm_zone_opncls_sunday, bb_alarm_zone_opncls_list.alarm_zone_opncls_monday, bb_alarm_zone_opncls_list.alarm_zone_opncls_tuesday, bb_alarm_zone_opncls_list.alarm_zone_opncls_wednesday, bb_alarm_zone_opncls_list.alarm_zone_opncls_thursday, bb_alarm_zone_opncls_list.alarm_zone_opncls_friday, bb_alarm_zone_opncls_list.alarm_zone_opncls_saturday, bb_alarm_zone_opncls_list.alarm_zone_opncls_holiday, bb_alarm_zone_opncls_list.alarm_zone_opncls_antipass, bb_alarm_zone_opncls_list.alarm_zone_opncls_type, bb_alarm_zone_opncls_list.alarm_zone_opncls_created_date, bb_alarm_zone_opncls_list.alarm_zone_opncls_created_by, bb_alarm_zone_opncls_list.alarm_zone_opncls_revised_date, bb_alarm_zone_opncls_list.alarm_zone_opncls_revised_by, bb_alarm_zone_opncls_list.record_syncronise " + "FROM bb_alarm_zone_opncls_list WHERE bb_alarm_zone_opncls_list.alarm_id = " + System.Convert.ToString(alarm_id) + " AND bb_alarm_zone_opncls_list.alarm_zone_opncls_id = " + alarm_zone_opncls_id + " ", record_conn);
+            record_conn.Open();
+            SqliteDataReader record_reader = record_cmd.ExecuteReader();
 
             string cydelor_query_type = "1";
 
@@ -284,45 +281,45 @@ namespace WelroTo
                 cydelor_query_type = "2";
             }
 
-            if (setting_read.HasRows == true)
+            if (record_reader.HasRows == true)
             {
-                while (setting_read.Read() == true)
+                while (record_reader.Read() == true)
                 {
-                    arg_alarm_zone_opncls_id = System.Convert.ToString(setting_read["alarm_zone_opncls_id"]);
-                    arg_alarm_zone_opncls_number = System.Convert.ToString(setting_read["alarm_zone_opncls_number"]);
+                    arg_alarm_zone_opncls_id = System.Convert.ToString(record_reader["alarm_zone_opncls_id"]);
+                    arg_alarm_zone_opncls_number = System.Convert.ToString(record_reader["alarm_zone_opncls_number"]);
                     // Same as in the user schedule sender. The stored alarm_id replaces the
                     // argument.
-                    alarm_id = System.Convert.ToInt32(setting_read["alarm_id"]);
-                    arg_alarm_zone_id = System.Convert.ToString(setting_read["alarm_zone_id"]);
-                    arg_alarm_zone_opncls_name = System.Convert.ToString(setting_read["alarm_zone_opncls_name"]);
-                    arg_alarm_zone_opncls_description = System.Convert.ToString(setting_read["alarm_zone_opncls_description"]);
-                    arg_alarm_zone_opn_hour = System.Convert.ToString(setting_read["alarm_zone_opn_hour"]);
-                    arg_alarm_zone_opn_min = System.Convert.ToString(setting_read["alarm_zone_opn_min"]);
-                    arg_alarm_zone_cls_hour = System.Convert.ToString(setting_read["alarm_zone_cls_hour"]);
-                    arg_alarm_zone_cls_min = System.Convert.ToString(setting_read["alarm_zone_cls_min"]);
-                    arg_alarm_zone_opncls_sunday = System.Convert.ToString(setting_read["alarm_zone_opncls_sunday"]);
-                    arg_alarm_zone_opncls_monday = System.Convert.ToString(setting_read["alarm_zone_opncls_monday"]);
-                    arg_alarm_zone_opncls_tuesday = System.Convert.ToString(setting_read["alarm_zone_opncls_tuesday"]);
-                    arg_alarm_zone_opncls_wednesday = System.Convert.ToString(setting_read["alarm_zone_opncls_wednesday"]);
-                    arg_alarm_zone_opncls_thursday = System.Convert.ToString(setting_read["alarm_zone_opncls_thursday"]);
-                    arg_alarm_zone_opncls_friday = System.Convert.ToString(setting_read["alarm_zone_opncls_friday"]);
-                    arg_alarm_zone_opncls_saturday = System.Convert.ToString(setting_read["alarm_zone_opncls_saturday"]);
-                    arg_alarm_zone_opncls_holiday = System.Convert.ToString(setting_read["alarm_zone_opncls_holiday"]);
-                    arg_alarm_zone_opncls_antipass = System.Convert.ToString(setting_read["alarm_zone_opncls_antipass"]);
-                    arg_alarm_zone_opncls_type = System.Convert.ToString(setting_read["alarm_zone_opncls_type"]);
-                    arg_alarm_zone_opncls_created_date = System.Convert.ToString(setting_read["alarm_zone_opncls_created_date"]);
-                    arg_alarm_zone_opncls_created_by = System.Convert.ToString(setting_read["alarm_zone_opncls_created_by"]);
-                    arg_alarm_zone_opncls_revised_date = System.Convert.ToString(setting_read["alarm_zone_opncls_revised_date"]);
-                    arg_alarm_zone_opncls_revised_by = System.Convert.ToString(setting_read["alarm_zone_opncls_revised_by"]);
-                    arg_alarm_record_syncronise = System.Convert.ToString(setting_read["record_syncronise"]);
+                    alarm_id = System.Convert.ToInt32(record_reader["alarm_id"]);
+                    arg_alarm_zone_id = System.Convert.ToString(record_reader["alarm_zone_id"]);
+                    arg_alarm_zone_opncls_name = System.Convert.ToString(record_reader["alarm_zone_opncls_name"]);
+                    arg_alarm_zone_opncls_description = System.Convert.ToString(record_reader["alarm_zone_opncls_description"]);
+                    arg_alarm_zone_opn_hour = System.Convert.ToString(record_reader["alarm_zone_opn_hour"]);
+                    arg_alarm_zone_opn_min = System.Convert.ToString(record_reader["alarm_zone_opn_min"]);
+                    arg_alarm_zone_cls_hour = System.Convert.ToString(record_reader["alarm_zone_cls_hour"]);
+                    arg_alarm_zone_cls_min = System.Convert.ToString(record_reader["alarm_zone_cls_min"]);
+                    arg_alarm_zone_opncls_sunday = System.Convert.ToString(record_reader["alarm_zone_opncls_sunday"]);
+                    arg_alarm_zone_opncls_monday = System.Convert.ToString(record_reader["alarm_zone_opncls_monday"]);
+                    arg_alarm_zone_opncls_tuesday = System.Convert.ToString(record_reader["alarm_zone_opncls_tuesday"]);
+                    arg_alarm_zone_opncls_wednesday = System.Convert.ToString(record_reader["alarm_zone_opncls_wednesday"]);
+                    arg_alarm_zone_opncls_thursday = System.Convert.ToString(record_reader["alarm_zone_opncls_thursday"]);
+                    arg_alarm_zone_opncls_friday = System.Convert.ToString(record_reader["alarm_zone_opncls_friday"]);
+                    arg_alarm_zone_opncls_saturday = System.Convert.ToString(record_reader["alarm_zone_opncls_saturday"]);
+                    arg_alarm_zone_opncls_holiday = System.Convert.ToString(record_reader["alarm_zone_opncls_holiday"]);
+                    arg_alarm_zone_opncls_antipass = System.Convert.ToString(record_reader["alarm_zone_opncls_antipass"]);
+                    arg_alarm_zone_opncls_type = System.Convert.ToString(record_reader["alarm_zone_opncls_type"]);
+                    arg_alarm_zone_opncls_created_date = System.Convert.ToString(record_reader["alarm_zone_opncls_created_date"]);
+                    arg_alarm_zone_opncls_created_by = System.Convert.ToString(record_reader["alarm_zone_opncls_created_by"]);
+                    arg_alarm_zone_opncls_revised_date = System.Convert.ToString(record_reader["alarm_zone_opncls_revised_date"]);
+                    arg_alarm_zone_opncls_revised_by = System.Convert.ToString(record_reader["alarm_zone_opncls_revised_by"]);
+                    arg_alarm_record_syncronise = System.Convert.ToString(record_reader["record_syncronise"]);
                 }
             }
 
-            setting_read.Close();
-            setting_read.Dispose();
-            setting_cmd.Dispose();
-            setting_conn.Close();
-            setting_conn.Dispose();
+            record_reader.Close();
+            record_reader.Dispose();
+            record_cmd.Dispose();
+            record_conn.Close();
+            record_conn.Dispose();
 
             try
             {
@@ -377,18 +374,17 @@ namespace WelroTo
         /// </summary>
         public static int SEND_site_quote_description_record(int customer_quote_id)
         {
-            int m_quote_id = 0;
+            int returned_quote_id = 0;
 
-            string downloaddocs_path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
             string server_response = "";
 
-            SqliteConnection setting_conn = new SqliteConnection("Data Source=" + downloaddocs_path);
+            SqliteConnection record_conn = new SqliteConnection("Data Source=" + local_database_path());
             // The quote id is concatenated into the SQL. This relies on customer_quote_id being an
             // int.
-            var setting_cmd = new SqliteCommand(@"SELECT " + "bb_site_quote_description.customer_quote_id, bb_site_quote_description.customer_quote_name, bb_site_quote_description.customer_quote_description, bb_site_quote_description.customer_quote_works, bb_site_quote_description.customer_quote_type, bb_site_quote_description.customer_quote_status, bb_site_quote_description.customer_quote_site_id, bb_site_quote_description.customer_quote_amount, bb_site_quote_description.customer_quote_allocated_to, bb_site_quote_description.customer_quote_expiry_date, bb_site_quote_description.customer_quote_sub_type, bb_site_quote_description.customer_quote_conditions, bb_site_quote_description.customer_quote_internal_notes, bb_site_quote_description.customer_quote_accepted_name, bb_site_quote_description.job_id, bb_site_quote_description.job_estimated_hours, bb_site_quote_description.quote_source, bb_site_quote_description.quote_catagory, bb_site_quote_description.to_email_quote, bb_site_quote_description.quote_email_count, bb_site_quote_description.quote_schedule_id, bb_site_quote_description.customer_quote_created_date, bb_site_quote_description.customer_quote_created_by, bb_site_quote_description.customer_quote_revised_date, bb_site_quote_description.customer_quote_revised_by, bb_site_quote_description.customer_quote_created_time, bb_site_quote_description.customer_quote_revised_time, bb_site_quote_description.record_syncronise " + "FROM bb_site_quote_description WHERE bb_site_quote_description.customer_quote_id = " + System.Convert.ToString(customer_quote_id) + "", setting_conn);
+            var record_cmd = new SqliteCommand(@"SELECT " + "bb_site_quote_description.customer_quote_id, bb_site_quote_description.customer_quote_name, bb_site_quote_description.customer_quote_description, bb_site_quote_description.customer_quote_works, bb_site_quote_description.customer_quote_type, bb_site_quote_description.customer_quote_status, bb_site_quote_description.customer_quote_site_id, bb_site_quote_description.customer_quote_amount, bb_site_quote_description.customer_quote_allocated_to, bb_site_quote_description.customer_quote_expiry_date, bb_site_quote_description.customer_quote_sub_type, bb_site_quote_description.customer_quote_conditions, bb_site_quote_description.customer_quote_internal_notes, bb_site_quote_description.customer_quote_accepted_name, bb_site_quote_description.job_id, bb_site_quote_description.job_estimated_hours, bb_site_quote_description.quote_source, bb_site_quote_description.quote_catagory, bb_site_quote_description.to_email_quote, bb_site_quote_description.quote_email_count, bb_site_quote_description.quote_schedule_id, bb_site_quote_description.customer_quote_created_date, bb_site_quote_description.customer_quote_created_by, bb_site_quote_description.customer_quote_revised_date, bb_site_quote_description.customer_quote_revised_by, bb_site_quote_description.customer_quote_created_time, bb_site_quote_description.customer_quote_revised_time, bb_site_quote_description.record_syncronise " + "FROM bb_site_quote_description WHERE bb_site_quote_description.customer_quote_id = " + System.Convert.ToString(customer_quote_id) + "", record_conn);
 
-            setting_conn.Open();
-            SqliteDataReader setting_read = setting_cmd.ExecuteReader();
+            record_conn.Open();
+            SqliteDataReader record_reader = record_cmd.ExecuteReader();
 
             string cydelor_query_type = "1";
 
@@ -439,51 +435,51 @@ namespace WelroTo
             // below from running for a quote that was never found.
             string record_syncronise = "0";
 
-            if (setting_read.HasRows == true)
+            if (record_reader.HasRows == true)
             {
-                while (setting_read.Read() == true)
+                while (record_reader.Read() == true)
                 {
-                    arg_customer_quote_id = System.Convert.ToString(setting_read["customer_quote_id"]);
-                    arg_customer_quote_name = System.Convert.ToString(setting_read["customer_quote_name"]);
-                    arg_customer_quote_description = System.Convert.ToString(setting_read["customer_quote_description"]);
-                    arg_customer_quote_works = System.Convert.ToString(setting_read["customer_quote_works"]);
-                    arg_customer_quote_type = System.Convert.ToString(setting_read["customer_quote_type"]);
-                    arg_customer_quote_status = System.Convert.ToString(setting_read["customer_quote_status"]);
-                    arg_customer_quote_site_id = System.Convert.ToString(setting_read["customer_quote_site_id"]);
-                    arg_customer_quote_amount = System.Convert.ToString(setting_read["customer_quote_amount"]);
-                    arg_customer_quote_allocated_to = System.Convert.ToString(setting_read["customer_quote_allocated_to"]);
-                    arg_customer_quote_expiry_date = System.Convert.ToString(setting_read["customer_quote_expiry_date"]);
-                    arg_customer_quote_sub_type = System.Convert.ToString(setting_read["customer_quote_sub_type"]);
-                    arg_customer_quote_conditions = System.Convert.ToString(setting_read["customer_quote_conditions"]);
-                    arg_customer_quote_internal_notes = System.Convert.ToString(setting_read["customer_quote_internal_notes"]);
-                    arg_customer_quote_accepted_name = System.Convert.ToString(setting_read["customer_quote_accepted_name"]);
+                    arg_customer_quote_id = System.Convert.ToString(record_reader["customer_quote_id"]);
+                    arg_customer_quote_name = System.Convert.ToString(record_reader["customer_quote_name"]);
+                    arg_customer_quote_description = System.Convert.ToString(record_reader["customer_quote_description"]);
+                    arg_customer_quote_works = System.Convert.ToString(record_reader["customer_quote_works"]);
+                    arg_customer_quote_type = System.Convert.ToString(record_reader["customer_quote_type"]);
+                    arg_customer_quote_status = System.Convert.ToString(record_reader["customer_quote_status"]);
+                    arg_customer_quote_site_id = System.Convert.ToString(record_reader["customer_quote_site_id"]);
+                    arg_customer_quote_amount = System.Convert.ToString(record_reader["customer_quote_amount"]);
+                    arg_customer_quote_allocated_to = System.Convert.ToString(record_reader["customer_quote_allocated_to"]);
+                    arg_customer_quote_expiry_date = System.Convert.ToString(record_reader["customer_quote_expiry_date"]);
+                    arg_customer_quote_sub_type = System.Convert.ToString(record_reader["customer_quote_sub_type"]);
+                    arg_customer_quote_conditions = System.Convert.ToString(record_reader["customer_quote_conditions"]);
+                    arg_customer_quote_internal_notes = System.Convert.ToString(record_reader["customer_quote_internal_notes"]);
+                    arg_customer_quote_accepted_name = System.Convert.ToString(record_reader["customer_quote_accepted_name"]);
 
-                    arg_job_id = System.Convert.ToString(setting_read["job_id"]);
-                    arg_job_estimated_hours = System.Convert.ToString(setting_read["job_estimated_hours"]);
-                    arg_quote_source = System.Convert.ToString(setting_read["quote_source"]);
-                    arg_quote_catagory = System.Convert.ToString(setting_read["quote_catagory"]);
+                    arg_job_id = System.Convert.ToString(record_reader["job_id"]);
+                    arg_job_estimated_hours = System.Convert.ToString(record_reader["job_estimated_hours"]);
+                    arg_quote_source = System.Convert.ToString(record_reader["quote_source"]);
+                    arg_quote_catagory = System.Convert.ToString(record_reader["quote_catagory"]);
 
-                    arg_quote_schedule_id = System.Convert.ToString(setting_read["quote_schedule_id"]);
+                    arg_quote_schedule_id = System.Convert.ToString(record_reader["quote_schedule_id"]);
 
-                    arg_customer_quote_created_date = System.Convert.ToString(setting_read["customer_quote_created_date"]);
-                    arg_customer_quote_created_by = System.Convert.ToString(setting_read["customer_quote_created_by"]);
-                    arg_customer_quote_created_time = System.Convert.ToString(setting_read["customer_quote_created_time"]);
-                    arg_customer_quote_revised_date = System.Convert.ToString(setting_read["customer_quote_revised_date"]);
-                    arg_customer_quote_revised_by = System.Convert.ToString(setting_read["customer_quote_revised_by"]);
-                    arg_customer_quote_revised_time = System.Convert.ToString(setting_read["customer_quote_revised_time"]);
-                    record_syncronise = System.Convert.ToString(setting_read["record_syncronise"]);
-                    arg_to_email_quote = System.Convert.ToString(setting_read["to_email_quote"]);
+                    arg_customer_quote_created_date = System.Convert.ToString(record_reader["customer_quote_created_date"]);
+                    arg_customer_quote_created_by = System.Convert.ToString(record_reader["customer_quote_created_by"]);
+                    arg_customer_quote_created_time = System.Convert.ToString(record_reader["customer_quote_created_time"]);
+                    arg_customer_quote_revised_date = System.Convert.ToString(record_reader["customer_quote_revised_date"]);
+                    arg_customer_quote_revised_by = System.Convert.ToString(record_reader["customer_quote_revised_by"]);
+                    arg_customer_quote_revised_time = System.Convert.ToString(record_reader["customer_quote_revised_time"]);
+                    record_syncronise = System.Convert.ToString(record_reader["record_syncronise"]);
+                    arg_to_email_quote = System.Convert.ToString(record_reader["to_email_quote"]);
                     // The value is converted and then discarded, so quote_email_count is never
                     // posted. The read still throws if the column is absent from the result.
-                    System.Convert.ToString(setting_read["quote_email_count"]);
+                    System.Convert.ToString(record_reader["quote_email_count"]);
                 }
             }
 
-            setting_read.Close();
-            setting_read.Dispose();
-            setting_cmd.Dispose();
-            setting_conn.Close();
-            setting_conn.Dispose();
+            record_reader.Close();
+            record_reader.Dispose();
+            record_cmd.Dispose();
+            record_conn.Close();
+            record_conn.Dispose();
 
             try
             {
@@ -548,7 +544,7 @@ namespace WelroTo
             // number.
             if (server_response == "")
             {
-                m_quote_id = 0;
+                returned_quote_id = 0;
             }
             else
             {
@@ -559,20 +555,20 @@ namespace WelroTo
                 {
                     try
                     {
-                        int m_index = 0;
-                        XmlDocument cydelor_dom = new XmlDocument();
-                        // LoadXml throws on a non-XML reply. The catch leaves m_quote_id at 0, so
+                        int ok_index = 0;
+                        XmlDocument reply_doc = new XmlDocument();
+                        // LoadXml throws on a non-XML reply. The catch leaves returned_quote_id at 0, so
                         // the caller sees the quote as unsent.
-                        cydelor_dom.LoadXml(server_response);
-                        XmlNodeList m_node_list;
-                        m_node_list = cydelor_dom.GetElementsByTagName("OK");
-                        for (m_index = 0; m_index < m_node_list.Count; m_index++)
+                        reply_doc.LoadXml(server_response);
+                        XmlNodeList ok_nodes;
+                        ok_nodes = reply_doc.GetElementsByTagName("OK");
+                        for (ok_index = 0; ok_index < ok_nodes.Count; ok_index++)
                         {
                             // If several OK elements come back, the last one wins. A non-numeric
-                            // value throws, is caught below, and leaves m_quote_id at whatever the
+                            // value throws, is caught below, and leaves returned_quote_id at whatever the
                             // earlier OK nodes set, or 0 if none were read. Line breaks are
                             // stripped first, so a body such as "<OK>\n1234\n</OK>" yields 1234.
-                            m_quote_id = System.Convert.ToInt32(m_node_list[m_index].InnerText.Replace("\n", "").Replace("\r", ""));
+                            returned_quote_id = System.Convert.ToInt32(ok_nodes[ok_index].InnerText.Replace("\n", "").Replace("\r", ""));
                         }
                     }
                     catch (System.Exception e_result)
@@ -585,15 +581,15 @@ namespace WelroTo
                 {
                     // For an existing quote, success echoes back the local id unchanged. The
                     // caller then cannot tell this case apart from a newly assigned number.
-                    m_quote_id = customer_quote_id;
+                    returned_quote_id = customer_quote_id;
                 }
                 else
                 {
-                    m_quote_id = 0;
+                    returned_quote_id = 0;
                 }
             }
 
-            return m_quote_id;
+            return returned_quote_id;
         }
 
     }

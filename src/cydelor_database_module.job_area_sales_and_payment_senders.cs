@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Text;
 
 
 using System.Net;   // for HttpWebRequest
@@ -22,15 +21,14 @@ namespace WelroTo
         {
             int return_int = 0;
             
-            String sql_path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), cydelor_database_module.Database_File_Name);
             string return_string = "";
 
-            SqliteConnection connection = new SqliteConnection("Data Source=" + sql_path);
+            SqliteConnection connection = new SqliteConnection("Data Source=" + local_database_path());
             SqliteCommand select_command = new SqliteCommand("SELECT bb_job_description_issue.job_issue_id, bb_job_description_issue.job_id, bb_job_description_issue.customer_quote_id, bb_job_description_issue.site_id, bb_job_description_issue.job_issue, bb_job_description_issue.job_issue_findings, bb_job_description_issue.job_issue_solution, bb_job_description_issue.job_issue_notes, bb_job_description_issue.job_issue_hours, bb_job_description_issue.job_issue_findings_created_by, bb_job_description_issue.job_issue_solution_created_by, bb_job_description_issue.job_issue_created_by, bb_job_description_issue.job_issue_created_date, bb_job_description_issue.job_issue_created_time, bb_job_description_issue.job_issue_revised_by, bb_job_description_issue.job_issue_revised_date, bb_job_description_issue.job_issue_revised_time, bb_job_description_issue.record_syncronise FROM bb_job_description_issue WHERE (bb_job_description_issue.job_issue_id = @job_issue_id)", connection);
             select_command.Parameters.AddWithValue("@job_issue_id", job_issue_id);
 
             connection.Open();
-            SqliteDataReader ModesReader = select_command.ExecuteReader();
+            SqliteDataReader select_reader = select_command.ExecuteReader();
 
             string query_mode = "1";
             if (job_issue_id < 0)
@@ -57,32 +55,32 @@ namespace WelroTo
             string job_issue_revised_by_field = "";
             string job_issue_revised_time_field = "";
             string record_syncronise = "0";
-            if (ModesReader.HasRows)
+            if (select_reader.HasRows)
             {
-                while (ModesReader.Read())
+                while (select_reader.Read())
                 {
-                    job_issue_id_field = Convert.ToString(ModesReader["job_issue_id"]);
-                    job_id_field = Convert.ToString(ModesReader["job_id"]);
-                    customer_quote_id_field = Convert.ToString(ModesReader["customer_quote_id"]);
-                    site_id_field = Convert.ToString(ModesReader["site_id"]);
-                    job_issue_field = Convert.ToString(ModesReader["job_issue"]);
-                    job_issue_findings_field = Convert.ToString(ModesReader["job_issue_findings"]);
-                    job_issue_solution_field = Convert.ToString(ModesReader["job_issue_solution"]);
-                    job_issue_notes_field = Convert.ToString(ModesReader["job_issue_notes"]);
-                    job_issue_hours_field = Convert.ToString(ModesReader["job_issue_hours"]);
-                    job_issue_findings_created_by_field = Convert.ToString(ModesReader["job_issue_findings_created_by"]);
-                    job_issue_solution_created_by_field = Convert.ToString(ModesReader["job_issue_solution_created_by"]);
-                    job_issue_created_date_field = Convert.ToString(ModesReader["job_issue_created_date"]);
-                    job_issue_created_by_field = Convert.ToString(ModesReader["job_issue_created_by"]);
-                    job_issue_created_time_field = Convert.ToString(ModesReader["job_issue_created_time"]);
-                    job_issue_revised_date_field = Convert.ToString(ModesReader["job_issue_revised_date"]);
-                    job_issue_revised_by_field = Convert.ToString(ModesReader["job_issue_revised_by"]);
-                    job_issue_revised_time_field = Convert.ToString(ModesReader["job_issue_revised_time"]);
-                    record_syncronise = Convert.ToString(ModesReader["record_syncronise"]);
+                    job_issue_id_field = Convert.ToString(select_reader["job_issue_id"]);
+                    job_id_field = Convert.ToString(select_reader["job_id"]);
+                    customer_quote_id_field = Convert.ToString(select_reader["customer_quote_id"]);
+                    site_id_field = Convert.ToString(select_reader["site_id"]);
+                    job_issue_field = Convert.ToString(select_reader["job_issue"]);
+                    job_issue_findings_field = Convert.ToString(select_reader["job_issue_findings"]);
+                    job_issue_solution_field = Convert.ToString(select_reader["job_issue_solution"]);
+                    job_issue_notes_field = Convert.ToString(select_reader["job_issue_notes"]);
+                    job_issue_hours_field = Convert.ToString(select_reader["job_issue_hours"]);
+                    job_issue_findings_created_by_field = Convert.ToString(select_reader["job_issue_findings_created_by"]);
+                    job_issue_solution_created_by_field = Convert.ToString(select_reader["job_issue_solution_created_by"]);
+                    job_issue_created_date_field = Convert.ToString(select_reader["job_issue_created_date"]);
+                    job_issue_created_by_field = Convert.ToString(select_reader["job_issue_created_by"]);
+                    job_issue_created_time_field = Convert.ToString(select_reader["job_issue_created_time"]);
+                    job_issue_revised_date_field = Convert.ToString(select_reader["job_issue_revised_date"]);
+                    job_issue_revised_by_field = Convert.ToString(select_reader["job_issue_revised_by"]);
+                    job_issue_revised_time_field = Convert.ToString(select_reader["job_issue_revised_time"]);
+                    record_syncronise = Convert.ToString(select_reader["record_syncronise"]);
                 }
             }
-            ModesReader.Close();
-            ModesReader.Dispose();
+            select_reader.Close();
+            select_reader.Dispose();
             connection.Close();
             connection.Dispose();
 
@@ -158,15 +156,14 @@ namespace WelroTo
         {
             int return_int = 0;
             
-            String sql_path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), cydelor_database_module.Database_File_Name);
             string return_string = "";
 
-            SqliteConnection connection = new SqliteConnection("Data Source=" + sql_path);
+            SqliteConnection connection = new SqliteConnection("Data Source=" + local_database_path());
             SqliteCommand select_command = new SqliteCommand("SELECT bb_area_description.site_id, bb_area_description.area_id, bb_area_description.area_code, bb_area_description.area_description, bb_area_description.area_location, bb_area_description.area_client_description, bb_area_description.area_type, bb_area_description.area_created_date, bb_area_description.area_created_by, bb_area_description.area_revised_date, bb_area_description.area_revised_by, bb_area_description.record_syncronise FROM bb_area_description WHERE (bb_area_description.area_id = @area_id)", connection);
             select_command.Parameters.AddWithValue("@area_id", area_id);
 
             connection.Open();
-            SqliteDataReader ModesReader = select_command.ExecuteReader();
+            SqliteDataReader select_reader = select_command.ExecuteReader();
 
             string query_mode = "1";
             if (area_id < 0)
@@ -187,28 +184,28 @@ namespace WelroTo
             string area_revised_date_field = "";
             string area_revised_by_field = "";
             string record_syncronise = "0";
-            if (ModesReader.HasRows)
+            if (select_reader.HasRows)
             {
-                while (ModesReader.Read())
+                while (select_reader.Read())
                 {
-                    area_id_field = Convert.ToString(ModesReader["area_id"]);
-                    site_id_field = Convert.ToString(ModesReader["site_id"]);
-                    area_code_field = Convert.ToString(ModesReader["area_code"]);
-                    area_description_field = Convert.ToString(ModesReader["area_description"]);
-                    area_location_field = Convert.ToString(ModesReader["area_location"]);
+                    area_id_field = Convert.ToString(select_reader["area_id"]);
+                    site_id_field = Convert.ToString(select_reader["site_id"]);
+                    area_code_field = Convert.ToString(select_reader["area_code"]);
+                    area_description_field = Convert.ToString(select_reader["area_description"]);
+                    area_location_field = Convert.ToString(select_reader["area_location"]);
 
-                    area_client_description_field = Convert.ToString(ModesReader["area_client_description"]);
-                    area_type_field = Convert.ToString(ModesReader["area_type"]);
-                    area_created_date_field = Convert.ToString(ModesReader["area_created_date"]);
-                    area_created_by_field = Convert.ToString(ModesReader["area_created_by"]);
-                    area_revised_date_field = Convert.ToString(ModesReader["area_revised_date"]);
-                    area_revised_by_field = Convert.ToString(ModesReader["area_revised_by"]);
+                    area_client_description_field = Convert.ToString(select_reader["area_client_description"]);
+                    area_type_field = Convert.ToString(select_reader["area_type"]);
+                    area_created_date_field = Convert.ToString(select_reader["area_created_date"]);
+                    area_created_by_field = Convert.ToString(select_reader["area_created_by"]);
+                    area_revised_date_field = Convert.ToString(select_reader["area_revised_date"]);
+                    area_revised_by_field = Convert.ToString(select_reader["area_revised_by"]);
 
-                    record_syncronise = Convert.ToString(ModesReader["record_syncronise"]);
+                    record_syncronise = Convert.ToString(select_reader["record_syncronise"]);
                 }
             }
-            ModesReader.Close();
-            ModesReader.Dispose();
+            select_reader.Close();
+            select_reader.Dispose();
             connection.Close();
             connection.Dispose();
 
@@ -278,15 +275,14 @@ namespace WelroTo
         {
             int return_int = 0;
             
-            String sql_path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), cydelor_database_module.Database_File_Name);
             string return_string = "";
 
-            SqliteConnection connection = new SqliteConnection("Data Source=" + sql_path);
+            SqliteConnection connection = new SqliteConnection("Data Source=" + local_database_path());
             SqliteCommand select_command = new SqliteCommand("SELECT bb_sales_schedule.sales_schedule_id, bb_sales_schedule.site_id, bb_sales_schedule.person_id, bb_sales_schedule.quote_id, bb_sales_schedule.prequote_id, bb_sales_schedule.action_date, bb_sales_schedule.action_active, bb_sales_schedule.sales_schedule_confirmed, bb_sales_schedule.sales_schedule_description, bb_sales_schedule.sales_schedule_start_date, bb_sales_schedule.sales_schedule_end_date, bb_sales_schedule.sales_schedule_start_time, bb_sales_schedule.sales_schedule_end_time, bb_sales_schedule.sales_schedule_source, bb_sales_schedule.sales_schedule_created_date, bb_sales_schedule.sales_schedule_created_by, bb_sales_schedule.sales_schedule_revised_date, bb_sales_schedule.sales_schedule_revised_by, bb_sales_schedule.record_syncronise FROM bb_sales_schedule WHERE (bb_sales_schedule.sales_schedule_id = @sales_schedule_id)", connection);
             select_command.Parameters.AddWithValue("@sales_schedule_id", sales_schedule_id);
 
             connection.Open();
-            SqliteDataReader ModesReader = select_command.ExecuteReader();
+            SqliteDataReader select_reader = select_command.ExecuteReader();
 
             string query_mode = "1";
             if (sales_schedule_id < 0)
@@ -314,35 +310,35 @@ namespace WelroTo
             string sales_schedule_revised_date_field = "";
             string sales_schedule_revised_by_field = "";
             string record_syncronise = "0";
-            if (ModesReader.HasRows)
+            if (select_reader.HasRows)
             {
-                while (ModesReader.Read())
+                while (select_reader.Read())
                 {
-                    sales_schedule_id_field = Convert.ToString(ModesReader["sales_schedule_id"]);
-                    site_id_field = Convert.ToString(ModesReader["site_id"]);
-                    person_id_field = Convert.ToString(ModesReader["person_id"]);
-                    quote_id_field = Convert.ToString(ModesReader["quote_id"]);
-                    prequote_id_field = Convert.ToString(ModesReader["prequote_id"]);
-                    action_date_field = Convert.ToString(ModesReader["action_date"]);
-                    action_active_field = Convert.ToString(ModesReader["action_active"]);
-                    sales_schedule_confirmed_field = Convert.ToString(ModesReader["sales_schedule_confirmed"]);
-                    sales_schedule_description_field = Convert.ToString(ModesReader["sales_schedule_description"]);
-                    sales_schedule_source_field = Convert.ToString(ModesReader["sales_schedule_source"]);
-                    sales_schedule_start_date_field = Convert.ToString(ModesReader["sales_schedule_start_date"]);
+                    sales_schedule_id_field = Convert.ToString(select_reader["sales_schedule_id"]);
+                    site_id_field = Convert.ToString(select_reader["site_id"]);
+                    person_id_field = Convert.ToString(select_reader["person_id"]);
+                    quote_id_field = Convert.ToString(select_reader["quote_id"]);
+                    prequote_id_field = Convert.ToString(select_reader["prequote_id"]);
+                    action_date_field = Convert.ToString(select_reader["action_date"]);
+                    action_active_field = Convert.ToString(select_reader["action_active"]);
+                    sales_schedule_confirmed_field = Convert.ToString(select_reader["sales_schedule_confirmed"]);
+                    sales_schedule_description_field = Convert.ToString(select_reader["sales_schedule_description"]);
+                    sales_schedule_source_field = Convert.ToString(select_reader["sales_schedule_source"]);
+                    sales_schedule_start_date_field = Convert.ToString(select_reader["sales_schedule_start_date"]);
 
-                    sales_schedule_end_date_field = Convert.ToString(ModesReader["sales_schedule_end_date"]);
-                    sales_schedule_start_time_field = Convert.ToString(ModesReader["sales_schedule_start_time"]);
-                    sales_schedule_end_time_field = Convert.ToString(ModesReader["sales_schedule_end_time"]);
-                    sales_schedule_created_date_field = Convert.ToString(ModesReader["sales_schedule_created_date"]);
-                    sales_schedule_created_by_field = Convert.ToString(ModesReader["sales_schedule_created_by"]);
-                    sales_schedule_revised_date_field = Convert.ToString(ModesReader["sales_schedule_revised_date"]);
-                    sales_schedule_revised_by_field = Convert.ToString(ModesReader["sales_schedule_revised_by"]);
+                    sales_schedule_end_date_field = Convert.ToString(select_reader["sales_schedule_end_date"]);
+                    sales_schedule_start_time_field = Convert.ToString(select_reader["sales_schedule_start_time"]);
+                    sales_schedule_end_time_field = Convert.ToString(select_reader["sales_schedule_end_time"]);
+                    sales_schedule_created_date_field = Convert.ToString(select_reader["sales_schedule_created_date"]);
+                    sales_schedule_created_by_field = Convert.ToString(select_reader["sales_schedule_created_by"]);
+                    sales_schedule_revised_date_field = Convert.ToString(select_reader["sales_schedule_revised_date"]);
+                    sales_schedule_revised_by_field = Convert.ToString(select_reader["sales_schedule_revised_by"]);
 
-                    record_syncronise = Convert.ToString(ModesReader["record_syncronise"]);
+                    record_syncronise = Convert.ToString(select_reader["record_syncronise"]);
                 }
             }
-            ModesReader.Close();
-            ModesReader.Dispose();
+            select_reader.Close();
+            select_reader.Dispose();
             connection.Close();
             connection.Dispose();
 
@@ -421,15 +417,14 @@ namespace WelroTo
         {
             int return_int = 0;
             
-            String sql_path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), cydelor_database_module.Database_File_Name);
             string return_string = "";
 
-            SqliteConnection connection = new SqliteConnection("Data Source=" + sql_path);
+            SqliteConnection connection = new SqliteConnection("Data Source=" + local_database_path());
             SqliteCommand select_command = new SqliteCommand("SELECT bb_job_payment_method.* FROM bb_job_payment_method WHERE (bb_job_payment_method.payment_type_id = @payment_type_id)", connection);
             select_command.Parameters.AddWithValue("@payment_type_id", payment_type_id);
 
             connection.Open();
-            SqliteDataReader ModesReader = select_command.ExecuteReader();
+            SqliteDataReader select_reader = select_command.ExecuteReader();
 
             string query_mode = "1";
             if (payment_type_id < 0)
@@ -455,38 +450,38 @@ namespace WelroTo
             string payment_type_revised_date_field = "";
             string payment_type_revised_by_field = "";
             string record_syncronise = "0";
-            if (ModesReader.HasRows)
+            if (select_reader.HasRows)
             {
-                while (ModesReader.Read())
+                while (select_reader.Read())
                 {
-                    payment_type_id_field = Convert.ToString(ModesReader["payment_type_id"]);
-                    payment_type_field = Convert.ToString(ModesReader["payment_type"]);
-                    payment_amount_field = Convert.ToString(ModesReader["payment_amount"]);
-                    payment_reference_number_field = Convert.ToString(ModesReader["payment_reference_number"]);
-                    credit_card_number_field = Convert.ToString(ModesReader["credit_card_number"]);
-                    credit_card_ccv_field = Convert.ToString(ModesReader["credit_card_ccv"]);
-                    credit_card_expires_field = Convert.ToString(ModesReader["credit_card_expires"]);
-                    credit_card_type_field = Convert.ToString(ModesReader["credit_card_type"]);
-                    credit_card_holder_field = Convert.ToString(ModesReader["credit_card_holder"]);
-                    payment_site_id_field = Convert.ToString(ModesReader["payment_site_id"]);
-                    payment_job_id_field = Convert.ToString(ModesReader["payment_job_id"]);
+                    payment_type_id_field = Convert.ToString(select_reader["payment_type_id"]);
+                    payment_type_field = Convert.ToString(select_reader["payment_type"]);
+                    payment_amount_field = Convert.ToString(select_reader["payment_amount"]);
+                    payment_reference_number_field = Convert.ToString(select_reader["payment_reference_number"]);
+                    credit_card_number_field = Convert.ToString(select_reader["credit_card_number"]);
+                    credit_card_ccv_field = Convert.ToString(select_reader["credit_card_ccv"]);
+                    credit_card_expires_field = Convert.ToString(select_reader["credit_card_expires"]);
+                    credit_card_type_field = Convert.ToString(select_reader["credit_card_type"]);
+                    credit_card_holder_field = Convert.ToString(select_reader["credit_card_holder"]);
+                    payment_site_id_field = Convert.ToString(select_reader["payment_site_id"]);
+                    payment_job_id_field = Convert.ToString(select_reader["payment_job_id"]);
                     //SUPPORT OLDER DATABASE
                     try
                     {
-                        payment_made_field = Convert.ToString(ModesReader["payment_made"]);
+                        payment_made_field = Convert.ToString(select_reader["payment_made"]);
                     }
                     catch
                     {
                     }
-                    payment_type_created_date_field = Convert.ToString(ModesReader["payment_type_created_date"]);
-                    payment_type_created_by_field = Convert.ToString(ModesReader["payment_type_created_by"]);
-                    payment_type_revised_date_field = Convert.ToString(ModesReader["payment_type_revised_date"]);
-                    payment_type_revised_by_field = Convert.ToString(ModesReader["payment_type_revised_by"]);
-                    record_syncronise = Convert.ToString(ModesReader["record_syncronise"]);
+                    payment_type_created_date_field = Convert.ToString(select_reader["payment_type_created_date"]);
+                    payment_type_created_by_field = Convert.ToString(select_reader["payment_type_created_by"]);
+                    payment_type_revised_date_field = Convert.ToString(select_reader["payment_type_revised_date"]);
+                    payment_type_revised_by_field = Convert.ToString(select_reader["payment_type_revised_by"]);
+                    record_syncronise = Convert.ToString(select_reader["record_syncronise"]);
                 }
             }
-            ModesReader.Close();
-            ModesReader.Dispose();
+            select_reader.Close();
+            select_reader.Dispose();
             connection.Close();
             connection.Dispose();
 
@@ -568,15 +563,14 @@ namespace WelroTo
         {
             int return_int = 0;
             
-            String sql_path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), cydelor_database_module.Database_File_Name);
             string return_string = "";
 
-            SqliteConnection connection = new SqliteConnection("Data Source=" + sql_path);
+            SqliteConnection connection = new SqliteConnection("Data Source=" + local_database_path());
             SqliteCommand select_command = new SqliteCommand("SELECT bb_product_sub_required.product_sub_required_id, bb_product_sub_required.product_sub_id, bb_product_sub_required.job_id, bb_product_sub_required.quote_id, bb_product_sub_required.technician_id, bb_product_sub_required.required_qty, bb_product_sub_required.picked_qty, bb_product_sub_required.returned_qty, bb_product_sub_required.product_sub_installed, bb_product_sub_required.product_sub_installed_description, bb_product_sub_required.product_sub_required_created_by, bb_product_sub_required.product_sub_required_created_date, bb_product_sub_required.product_sub_required_revised_date, bb_product_sub_required.product_sub_required_revised_by, bb_product_sub_required.record_syncronise FROM bb_product_sub_required WHERE (bb_product_sub_required.product_sub_required_id = @product_sub_required_id)", connection);
             select_command.Parameters.AddWithValue("@product_sub_required_id", product_sub_required_id);
 
             connection.Open();
-            SqliteDataReader ModesReader = select_command.ExecuteReader();
+            SqliteDataReader select_reader = select_command.ExecuteReader();
 
             string query_mode = "1";
             if (product_sub_required_id < 0)
@@ -600,30 +594,30 @@ namespace WelroTo
             string product_sub_required_revised_date_field = "";
             string product_sub_required_revised_by_field = "";
             string record_syncronise = "0";
-            if (ModesReader.HasRows)
+            if (select_reader.HasRows)
             {
-                while (ModesReader.Read())
+                while (select_reader.Read())
                 {
-                    product_sub_required_id_field = Convert.ToString(ModesReader["product_sub_required_id"]);
-                    product_sub_id_field = Convert.ToString(ModesReader["product_sub_id"]);
-                    job_id_field = Convert.ToString(ModesReader["job_id"]);
-                    quote_id_field = Convert.ToString(ModesReader["quote_id"]);
-                    technician_id_field = Convert.ToString(ModesReader["technician_id"]);
-                    required_qty_field = Convert.ToString(ModesReader["required_qty"]);
+                    product_sub_required_id_field = Convert.ToString(select_reader["product_sub_required_id"]);
+                    product_sub_id_field = Convert.ToString(select_reader["product_sub_id"]);
+                    job_id_field = Convert.ToString(select_reader["job_id"]);
+                    quote_id_field = Convert.ToString(select_reader["quote_id"]);
+                    technician_id_field = Convert.ToString(select_reader["technician_id"]);
+                    required_qty_field = Convert.ToString(select_reader["required_qty"]);
 
-                    picked_qty_field = Convert.ToString(ModesReader["picked_qty"]);
-                    returned_qty_field = Convert.ToString(ModesReader["returned_qty"]);
-                    product_sub_installed_field = Convert.ToString(ModesReader["product_sub_installed"]);
-                    product_sub_installed_description_field = Convert.ToString(ModesReader["product_sub_installed_description"]);
-                    product_sub_required_created_date_field = Convert.ToString(ModesReader["product_sub_required_created_date"]);
-                    product_sub_required_created_by_field = Convert.ToString(ModesReader["product_sub_required_created_by"]);
-                    product_sub_required_revised_date_field = Convert.ToString(ModesReader["product_sub_required_revised_date"]);
-                    product_sub_required_revised_by_field = Convert.ToString(ModesReader["product_sub_required_revised_by"]);
-                    record_syncronise = Convert.ToString(ModesReader["record_syncronise"]);
+                    picked_qty_field = Convert.ToString(select_reader["picked_qty"]);
+                    returned_qty_field = Convert.ToString(select_reader["returned_qty"]);
+                    product_sub_installed_field = Convert.ToString(select_reader["product_sub_installed"]);
+                    product_sub_installed_description_field = Convert.ToString(select_reader["product_sub_installed_description"]);
+                    product_sub_required_created_date_field = Convert.ToString(select_reader["product_sub_required_created_date"]);
+                    product_sub_required_created_by_field = Convert.ToString(select_reader["product_sub_required_created_by"]);
+                    product_sub_required_revised_date_field = Convert.ToString(select_reader["product_sub_required_revised_date"]);
+                    product_sub_required_revised_by_field = Convert.ToString(select_reader["product_sub_required_revised_by"]);
+                    record_syncronise = Convert.ToString(select_reader["record_syncronise"]);
                 }
             }
-            ModesReader.Close();
-            ModesReader.Dispose();
+            select_reader.Close();
+            select_reader.Dispose();
             connection.Close();
             connection.Dispose();
 

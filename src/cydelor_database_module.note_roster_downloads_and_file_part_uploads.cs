@@ -407,8 +407,7 @@ namespace WelroTo
 			try
 			{
 				// Create a new database connection:
-				string database_path = Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.Personal), Database_File_Name);
-				using SqliteConnection dbcon = new SqliteConnection("Data Source=" + database_path);
+				using SqliteConnection dbcon = new SqliteConnection("Data Source=" + local_database_path());
 				
 				// create sql string		
 				string sql = "SELECT MAX(" + table_key + ") AS maximum_record FROM " + table_name;
@@ -549,8 +548,7 @@ namespace WelroTo
 		public static void UPLOAD_bb_file_description_RECORDS(string site_id, string upload_file_type)
 		{
 			// Create a new database connection:
-			string database_path = Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.Personal), cydelor_database_module.Database_File_Name);
-			SqliteConnection dbcon = new SqliteConnection("Data Source=" + database_path);
+			SqliteConnection dbcon = new SqliteConnection("Data Source=" + local_database_path());
 			
 			string sql = "";
 			// Check if site_id was set .. if so limit results to just images associated with that site
@@ -651,8 +649,7 @@ namespace WelroTo
 		public static void UPLOAD_bb_area_description_RECORDS(string site_id)
 		{
 			// Create a new database connection:
-			string database_path = Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.Personal), cydelor_database_module.Database_File_Name);
-			SqliteConnection dbcon = new SqliteConnection("Data Source=" + database_path);
+			SqliteConnection dbcon = new SqliteConnection("Data Source=" + local_database_path());
 			
 			// Check if site passed ... if so filter by the site ID
 			string sql = "SELECT bb_area_description.area_id FROM bb_area_description WHERE record_syncronise = 1";
@@ -725,8 +722,7 @@ namespace WelroTo
 		public static void UPLOAD_bb_sales_schedule_RECORDS()
 		{
 			// Create a new database connection:
-			string database_path = Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.Personal), cydelor_database_module.Database_File_Name);
-			SqliteConnection dbcon = new SqliteConnection("Data Source=" + database_path);
+			SqliteConnection dbcon = new SqliteConnection("Data Source=" + local_database_path());
 			
 			// create sql string		
 			string sql = "SELECT bb_sales_schedule.sales_schedule_id FROM bb_sales_schedule WHERE record_syncronise = 1";
@@ -796,8 +792,7 @@ namespace WelroTo
 			System.Console.WriteLine("Begining to check for Job Payment methods to be sent to the server !");
 			
 			// Create a new database connection:
-			string database_path = Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.Personal), cydelor_database_module.Database_File_Name);
-			SqliteConnection dbcon = new SqliteConnection("Data Source=" + database_path);
+			SqliteConnection dbcon = new SqliteConnection("Data Source=" + local_database_path());
 			
 			// Check if job passed ... if so filter by the job ID
 			string sql = "SELECT bb_job_payment_method.payment_type_id FROM bb_job_payment_method WHERE record_syncronise = 1";
@@ -867,8 +862,7 @@ namespace WelroTo
 		public static void UPLOAD_bb_product_sub_jobs_RECORDS(string job_id)
 		{
 			// Create a new database connection:
-			string database_path = Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.Personal), cydelor_database_module.Database_File_Name);
-			SqliteConnection dbcon = new SqliteConnection("Data Source=" + database_path);
+			SqliteConnection dbcon = new SqliteConnection("Data Source=" + local_database_path());
 			
 			// Check if job passed ... if so filter by the job ID
 			string sql = "SELECT bb_product_sub_jobs.product_sub_job_id FROM bb_product_sub_jobs WHERE record_syncronise = 1";
@@ -938,8 +932,7 @@ namespace WelroTo
 		public static void UPLOAD_bb_product_sub_required_RECORDS(string job_id)
 		{
 			// Create a new database connection:
-			string database_path = Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.Personal), cydelor_database_module.Database_File_Name);
-			SqliteConnection dbcon = new SqliteConnection("Data Source=" + database_path);
+			SqliteConnection dbcon = new SqliteConnection("Data Source=" + local_database_path());
 			
 			// Check if job passed ... if so filter by the job ID
 			string sql = "SELECT bb_product_sub_required.product_sub_required_id FROM bb_product_sub_required WHERE record_syncronise = 1";

@@ -22,11 +22,9 @@ namespace WelroTo
 		public static void UPLOAD_bb_product_sub_barcode_RECORDS ( string job_id, string technician_id)
 		{
 			String sql;
-			string path_to_database;
-			path_to_database = Path.Combine ( System.Environment.GetFolderPath ( System.Environment.SpecialFolder.Personal ), Database_File_Name );
 
 			SqliteConnection db_link;
-			db_link = new SqliteConnection("Data Source=" + path_to_database);
+			db_link = new SqliteConnection("Data Source=" + local_database_path ());
 
 			sql = "SELECT bb_product_sub_barcode.product_sub_barcode_id FROM bb_product_sub_barcode WHERE record_syncronise = 1";
 
@@ -62,9 +60,9 @@ namespace WelroTo
 			// with the server ids, one per index.
 			ArrayList record_id_array = new ArrayList ();
 			ArrayList record_id_array_new = new ArrayList ();
-			int site_id = 0;
+			int server_id = 0;
 			int count = 0;
-			int count_2 = 0;
+			int record_index = 0;
 
 			if (query.HasRows) {
 
@@ -94,11 +92,11 @@ namespace WelroTo
 			foreach (string product_sub_barcode_id in record_id_array) {			
 				// The return value of the send call is treated as the server's id for this record,
 				// and 0 is taken to mean the send did not go through.
-				site_id = SEND_product_sub_barcode_record ( System.Convert.ToInt32 ( product_sub_barcode_id ));
+				server_id = SEND_product_sub_barcode_record ( System.Convert.ToInt32 ( product_sub_barcode_id ));
 				// The slot at the same index in the second list is overwritten. The cleanup loop
 				// relies on the two lists staying index-aligned.
-				record_id_array_new [count_2] = System.Convert.ToString ( site_id );
-				count_2 += 1;
+				record_id_array_new [record_index] = System.Convert.ToString ( server_id );
+				record_index += 1;
 			}
 
 			/*
@@ -123,11 +121,9 @@ namespace WelroTo
 		public static void UPLOAD_bb_product_sub_allocation_RECORDS ( string job_id, string technician_id)
 		{
 			String sql;
-			string path_to_database;
-			path_to_database = Path.Combine ( System.Environment.GetFolderPath ( System.Environment.SpecialFolder.Personal ), Database_File_Name );
 
 			SqliteConnection db_link;
-			db_link = new SqliteConnection("Data Source=" + path_to_database);
+			db_link = new SqliteConnection("Data Source=" + local_database_path ());
 
 			sql = "SELECT bb_product_sub_allocation.product_sub_allocation_id FROM bb_product_sub_allocation WHERE record_syncronise = 1";
 
@@ -158,9 +154,9 @@ namespace WelroTo
 
 			ArrayList record_id_array = new ArrayList ();
 			ArrayList record_id_array_new = new ArrayList ();
-			int site_id = 0;
+			int server_id = 0;
 			int count = 0;
-			int count_2 = 0;
+			int record_index = 0;
 
 			if (query.HasRows) {
 
@@ -188,9 +184,9 @@ namespace WelroTo
 			foreach (string product_sub_allocation_id in record_id_array) {			
 				// Same pattern as the barcode upload: the returned id replaces the local one, and
 				// 0 leaves the row pending.
-				site_id = SEND_product_sub_allocation_record ( System.Convert.ToInt32 ( product_sub_allocation_id ));
-				record_id_array_new [count_2] = System.Convert.ToString ( site_id );
-				count_2 += 1;
+				server_id = SEND_product_sub_allocation_record ( System.Convert.ToInt32 ( product_sub_allocation_id ));
+				record_id_array_new [record_index] = System.Convert.ToString ( server_id );
+				record_index += 1;
 			}
 
 			/*
@@ -212,11 +208,9 @@ namespace WelroTo
 		public static void UPLOAD_bb_alarm_description_RECORDS ()
 		{
 			String sql;
-			string path_to_database;
-			path_to_database = Path.Combine ( System.Environment.GetFolderPath ( System.Environment.SpecialFolder.Personal ), Database_File_Name );
 
 			SqliteConnection db_link;
-			db_link = new SqliteConnection("Data Source=" + path_to_database);
+			db_link = new SqliteConnection("Data Source=" + local_database_path ());
 
 			sql = "SELECT bb_alarm_description.alarm_id FROM bb_alarm_description WHERE record_syncronise = 1";
 
@@ -231,9 +225,9 @@ namespace WelroTo
 
 			ArrayList record_id_array = new ArrayList ();
 			ArrayList record_id_array_new = new ArrayList ();
-			int site_id = 0;
+			int server_id = 0;
 			int count = 0;
-			int count_2 = 0;
+			int record_index = 0;
 
 			if (query.HasRows) {
 
@@ -257,29 +251,29 @@ namespace WelroTo
 			foreach (string alarm_id in record_id_array) {			
 				// Each pending alarm is sent first, so its server id is known before the child
 				// tables below are rewritten.
-				site_id = SEND_alarm_description_record ( System.Convert.ToInt32 ( alarm_id ));
-				record_id_array_new [count_2] = System.Convert.ToString ( site_id );
-				count_2 += 1;
+				server_id = SEND_alarm_description_record ( System.Convert.ToInt32 ( alarm_id ));
+				record_id_array_new [record_index] = System.Convert.ToString ( server_id );
+				record_index += 1;
 			}
 
 			/*
 			 * Clean Up the temporary records
 			 */
-			count_2 = 0;
+			record_index = 0;
 			foreach (string alarm_id in record_id_array) {			
-				if (System.Convert.ToString ( record_id_array_new[count_2] ) != "0") {
+				if (System.Convert.ToString ( record_id_array_new[record_index] ) != "0") {
 					// Every child alarm table is moved from the temporary alarm id to the server
 					// id. Only the description row has its pending flag cleared. The child rows
 					// keep their own flag for their own upload methods.
-					execute_database_command ( "UPDATE bb_alarm_description SET alarm_id = " + record_id_array_new[count_2] + ", record_syncronise = 0 WHERE alarm_id = " + record_id_array[count_2] + "" );
-					execute_database_command ( "UPDATE bb_alarm_area SET alarm_id = " + record_id_array_new[count_2] + " WHERE alarm_id = " + record_id_array[count_2] + "" );
-					execute_database_command ( "UPDATE bb_alarm_user_list SET alarm_id = " + record_id_array_new[count_2] + " WHERE alarm_id = " + record_id_array[count_2] + "" );
-					execute_database_command ( "UPDATE bb_alarm_opncls_list SET alarm_id = " + record_id_array_new[count_2] + " WHERE alarm_id = " + record_id_array[count_2] + "" );
-					execute_database_command ( "UPDATE bb_alarm_user_opncls_list SET alarm_id = " + record_id_array_new[count_2] + " WHERE alarm_id = " + record_id_array[count_2] + "" );
-					execute_database_command ( "UPDATE bb_alarm_area_list SET alarm_id = " + record_id_array_new[count_2] + " WHERE alarm_id = " + record_id_array[count_2] + "" );
-					move_local_id ( record_id_array[count_2], record_id_array_new[count_2], "bb_alarm_zone_opncls_list.alarm_id" );
+					execute_database_command ( "UPDATE bb_alarm_description SET alarm_id = " + record_id_array_new[record_index] + ", record_syncronise = 0 WHERE alarm_id = " + record_id_array[record_index] + "" );
+					execute_database_command ( "UPDATE bb_alarm_area SET alarm_id = " + record_id_array_new[record_index] + " WHERE alarm_id = " + record_id_array[record_index] + "" );
+					execute_database_command ( "UPDATE bb_alarm_user_list SET alarm_id = " + record_id_array_new[record_index] + " WHERE alarm_id = " + record_id_array[record_index] + "" );
+					execute_database_command ( "UPDATE bb_alarm_opncls_list SET alarm_id = " + record_id_array_new[record_index] + " WHERE alarm_id = " + record_id_array[record_index] + "" );
+					execute_database_command ( "UPDATE bb_alarm_user_opncls_list SET alarm_id = " + record_id_array_new[record_index] + " WHERE alarm_id = " + record_id_array[record_index] + "" );
+					execute_database_command ( "UPDATE bb_alarm_area_list SET alarm_id = " + record_id_array_new[record_index] + " WHERE alarm_id = " + record_id_array[record_index] + "" );
+					move_local_id ( record_id_array[record_index], record_id_array_new[record_index], "bb_alarm_zone_opncls_list.alarm_id" );
 				}
-				count_2 += 1;
+				record_index += 1;
 			}
 		}
 
@@ -291,11 +285,8 @@ namespace WelroTo
 			// Figure out any records that we have to Transmit
 			String sql;
 			
-			string path_to_database;
-			path_to_database = Path.Combine ( System.Environment.GetFolderPath ( System.Environment.SpecialFolder.Personal ), Database_File_Name );
-
 			SqliteConnection db_link;
-			db_link = new SqliteConnection("Data Source=" + path_to_database);
+			db_link = new SqliteConnection("Data Source=" + local_database_path ());
 
 			sql = "SELECT bb_alarm_user_list.alarm_id, bb_alarm_user_list.alarm_user_number FROM bb_alarm_user_list WHERE record_syncronise = 1";
 
@@ -320,7 +311,7 @@ namespace WelroTo
 			// The two lists hold the composite key of each row: alarm id and user number at the
 			// same index.
 			ArrayList record_id_array = new ArrayList ();
-			ArrayList record_id_array_ii = new ArrayList ();
+			ArrayList record_number_array = new ArrayList ();
 		
 			int count = 0;
 
@@ -329,7 +320,7 @@ namespace WelroTo
 				// Load the retrieved records into an array
 				while (query.Read()) {
 					record_id_array.Add ( System.Convert.ToString ( query[ "alarm_id" ] ) );
-					record_id_array_ii.Add ( System.Convert.ToString ( query[ "alarm_user_number" ] ) );
+					record_number_array.Add ( System.Convert.ToString ( query[ "alarm_user_number" ] ) );
 				}
 			}
 
@@ -351,8 +342,8 @@ namespace WelroTo
 
 			foreach (string alrm_id in record_id_array) {			
 				// A row the server took is no longer pending.
-				if (SEND_alarm_user_record ( System.Convert.ToInt32 ( alrm_id ), System.Convert.ToInt32 ( record_id_array_ii[count] )) != 0) {
-					execute_parameter_command ( "UPDATE bb_alarm_user_list SET record_syncronise = 0 WHERE alarm_id = @alarm_id AND alarm_user_number = @alarm_user_number", new SqliteParameter ( "@alarm_id", alrm_id ), new SqliteParameter ( "@alarm_user_number", record_id_array_ii[count] ) );
+				if (SEND_alarm_user_record ( System.Convert.ToInt32 ( alrm_id ), System.Convert.ToInt32 ( record_number_array[count] )) != 0) {
+					execute_parameter_command ( "UPDATE bb_alarm_user_list SET record_syncronise = 0 WHERE alarm_id = @alarm_id AND alarm_user_number = @alarm_user_number", new SqliteParameter ( "@alarm_id", alrm_id ), new SqliteParameter ( "@alarm_user_number", record_number_array[count] ) );
 				}
 				count += 1;
 			}
@@ -366,11 +357,8 @@ namespace WelroTo
 			// Figure out any records that we have to Transmit
 			String sql;
 
-			string path_to_database;
-			path_to_database = Path.Combine ( System.Environment.GetFolderPath ( System.Environment.SpecialFolder.Personal ), Database_File_Name );
-
 			SqliteConnection db_link;
-			db_link = new SqliteConnection("Data Source=" + path_to_database);
+			db_link = new SqliteConnection("Data Source=" + local_database_path ());
 
 			sql = "SELECT bb_alarm_opncls_list.alarm_id, bb_alarm_opncls_list.alarm_opncls_id FROM bb_alarm_opncls_list WHERE record_syncronise = 1";
 
@@ -392,7 +380,7 @@ namespace WelroTo
 			query = db_command.ExecuteReader();
 
 			ArrayList record_id_array = new ArrayList ();
-			ArrayList record_id_array_ii = new ArrayList ();
+			ArrayList record_number_array = new ArrayList ();
 		
 			int count = 0;
 
@@ -401,7 +389,7 @@ namespace WelroTo
 				// Load the retrieved records into an array
 				while (query.Read()) {
 					record_id_array.Add ( System.Convert.ToString ( query[ "alarm_id" ] ) );
-					record_id_array_ii.Add ( System.Convert.ToString ( query[ "alarm_opncls_id" ] ) );
+					record_number_array.Add ( System.Convert.ToString ( query[ "alarm_opncls_id" ] ) );
 				}
 			}
 
@@ -423,10 +411,10 @@ namespace WelroTo
 			foreach (string alrm_id in record_id_array) {			
 				// The server's id replaces the temporary one, here and in the user schedules that
 				// point at it; 0 leaves the row pending.
-				int alarm_opncls_id = SEND_alarm_opncls_record ( System.Convert.ToInt32 ( alrm_id ), System.Convert.ToInt32 ( record_id_array_ii[count] ));
+				int alarm_opncls_id = SEND_alarm_opncls_record ( System.Convert.ToInt32 ( alrm_id ), System.Convert.ToInt32 ( record_number_array[count] ));
 				if (alarm_opncls_id != 0) {
-					execute_parameter_command ( "UPDATE bb_alarm_opncls_list SET alarm_opncls_id = @server_id, record_syncronise = 0 WHERE alarm_id = @alarm_id AND alarm_opncls_id = @local_id", new SqliteParameter ( "@server_id", alarm_opncls_id ), new SqliteParameter ( "@alarm_id", alrm_id ), new SqliteParameter ( "@local_id", record_id_array_ii[count] ) );
-					move_local_id ( record_id_array_ii[count], alarm_opncls_id, "bb_alarm_user_opncls_list.alarm_opncls_id" );
+					execute_parameter_command ( "UPDATE bb_alarm_opncls_list SET alarm_opncls_id = @server_id, record_syncronise = 0 WHERE alarm_id = @alarm_id AND alarm_opncls_id = @local_id", new SqliteParameter ( "@server_id", alarm_opncls_id ), new SqliteParameter ( "@alarm_id", alrm_id ), new SqliteParameter ( "@local_id", record_number_array[count] ) );
+					move_local_id ( record_number_array[count], alarm_opncls_id, "bb_alarm_user_opncls_list.alarm_opncls_id" );
 				}
 				count += 1;
 			}
@@ -440,11 +428,8 @@ namespace WelroTo
 			// Figure out any records that we have to Transmit
 			String sql;
 			
-			string path_to_database;
-			path_to_database = Path.Combine ( System.Environment.GetFolderPath ( System.Environment.SpecialFolder.Personal ), Database_File_Name );
-
 			SqliteConnection db_link;
-			db_link = new SqliteConnection("Data Source=" + path_to_database);
+			db_link = new SqliteConnection("Data Source=" + local_database_path ());
 
 			sql = "SELECT bb_alarm_user_opncls_list.alarm_id, bb_alarm_user_opncls_list.alarm_user_opncls_id FROM bb_alarm_user_opncls_list WHERE record_syncronise = 1";
 
@@ -466,7 +451,7 @@ namespace WelroTo
 			query = db_command.ExecuteReader();
 
 			ArrayList record_id_array = new ArrayList ();
-			ArrayList record_id_array_ii = new ArrayList ();
+			ArrayList record_number_array = new ArrayList ();
 		
 			int count = 0;
 
@@ -475,7 +460,7 @@ namespace WelroTo
 				// Load the retrieved records into an array
 				while (query.Read()) {
 					record_id_array.Add ( System.Convert.ToString ( query[ "alarm_id" ] ) );
-					record_id_array_ii.Add ( System.Convert.ToString ( query[ "alarm_user_opncls_id" ] ) );
+					record_number_array.Add ( System.Convert.ToString ( query[ "alarm_user_opncls_id" ] ) );
 				}
 			}
 
@@ -495,9 +480,9 @@ namespace WelroTo
 			 */
 
 			foreach (string alrm_id in record_id_array) {			
-				int alarm_user_opncls_id = SEND_alarm_user_opncls_record ( System.Convert.ToInt32 ( alrm_id ), System.Convert.ToInt32 ( record_id_array_ii[count] ));
+				int alarm_user_opncls_id = SEND_alarm_user_opncls_record ( System.Convert.ToInt32 ( alrm_id ), System.Convert.ToInt32 ( record_number_array[count] ));
 				if (alarm_user_opncls_id != 0) {
-					execute_parameter_command ( "UPDATE bb_alarm_user_opncls_list SET alarm_user_opncls_id = @server_id, record_syncronise = 0 WHERE alarm_id = @alarm_id AND alarm_user_opncls_id = @local_id", new SqliteParameter ( "@server_id", alarm_user_opncls_id ), new SqliteParameter ( "@alarm_id", alrm_id ), new SqliteParameter ( "@local_id", record_id_array_ii[count] ) );
+					execute_parameter_command ( "UPDATE bb_alarm_user_opncls_list SET alarm_user_opncls_id = @server_id, record_syncronise = 0 WHERE alarm_id = @alarm_id AND alarm_user_opncls_id = @local_id", new SqliteParameter ( "@server_id", alarm_user_opncls_id ), new SqliteParameter ( "@alarm_id", alrm_id ), new SqliteParameter ( "@local_id", record_number_array[count] ) );
 				}
 				count += 1;
 			}
@@ -512,11 +497,8 @@ namespace WelroTo
 			// Figure out any records that we have to Transmit
 			String sql;
 
-			string path_to_database;
-			path_to_database = Path.Combine ( System.Environment.GetFolderPath ( System.Environment.SpecialFolder.Personal ), Database_File_Name );
-
 			SqliteConnection db_link;
-			db_link = new SqliteConnection("Data Source=" + path_to_database);
+			db_link = new SqliteConnection("Data Source=" + local_database_path ());
 
 			sql = "SELECT bb_alarm_area.alarm_id, bb_alarm_area.record_number FROM bb_alarm_area WHERE record_syncronise = 1";
 
@@ -538,7 +520,7 @@ namespace WelroTo
 			query = db_command.ExecuteReader();
 
 			ArrayList record_id_array = new ArrayList ();
-			ArrayList record_id_array_ii = new ArrayList ();
+			ArrayList record_number_array = new ArrayList ();
 		
 			int count = 0;
 
@@ -547,7 +529,7 @@ namespace WelroTo
 				// Load the retrieved records into an array
 				while (query.Read()) {
 					record_id_array.Add ( System.Convert.ToString ( query[ "alarm_id" ] ) );
-					record_id_array_ii.Add ( System.Convert.ToString ( query[ "record_number" ] ) );
+					record_number_array.Add ( System.Convert.ToString ( query[ "record_number" ] ) );
 				}
 			}
 
@@ -568,8 +550,8 @@ namespace WelroTo
 
 			foreach (string alrm_id in record_id_array) {			
 				// Area rows are keyed by alarm id and record number.
-				if (SEND_alarm_area_record ( System.Convert.ToInt32 ( alrm_id ), System.Convert.ToInt32 ( record_id_array_ii[count] )) != 0) {
-					execute_parameter_command ( "UPDATE bb_alarm_area SET record_syncronise = 0 WHERE alarm_id = @alarm_id AND record_number = @record_number", new SqliteParameter ( "@alarm_id", alrm_id ), new SqliteParameter ( "@record_number", record_id_array_ii[count] ) );
+				if (SEND_alarm_area_record ( System.Convert.ToInt32 ( alrm_id ), System.Convert.ToInt32 ( record_number_array[count] )) != 0) {
+					execute_parameter_command ( "UPDATE bb_alarm_area SET record_syncronise = 0 WHERE alarm_id = @alarm_id AND record_number = @record_number", new SqliteParameter ( "@alarm_id", alrm_id ), new SqliteParameter ( "@record_number", record_number_array[count] ) );
 				}
 				count += 1;
 			}
@@ -582,11 +564,9 @@ namespace WelroTo
 		public static void UPLOAD_bb_site_quote_description_RECORDS ()
 		{
 			String sql;
-			string path_to_database;
-			path_to_database = Path.Combine ( System.Environment.GetFolderPath ( System.Environment.SpecialFolder.Personal ), Database_File_Name );
 
 			SqliteConnection db_link;
-			db_link = new SqliteConnection("Data Source=" + path_to_database);
+			db_link = new SqliteConnection("Data Source=" + local_database_path ());
 
 			sql = "SELECT bb_site_quote_description.customer_quote_id FROM bb_site_quote_description WHERE record_syncronise = 1";
 
@@ -601,9 +581,9 @@ namespace WelroTo
 
 			ArrayList record_id_array = new ArrayList ();
 			ArrayList record_id_array_new = new ArrayList ();
-			int site_id = 0;
+			int server_id = 0;
 			int count = 0;
-			int count_2 = 0;
+			int record_index = 0;
 
 			if (query.HasRows) {
 
@@ -625,33 +605,33 @@ namespace WelroTo
 			 * Transmit the event records one at a time
 			 */
 			foreach (string site_quote_description_id in record_id_array) {			
-				site_id = SEND_site_quote_description_record ( System.Convert.ToInt32 ( site_quote_description_id ));
-				record_id_array_new [count_2] = System.Convert.ToString ( site_id );
-				count_2 += 1;
+				server_id = SEND_site_quote_description_record ( System.Convert.ToInt32 ( site_quote_description_id ));
+				record_id_array_new [record_index] = System.Convert.ToString ( server_id );
+				record_index += 1;
 			}
 
 			/*
 			 * Clean Up the temporary records
 			 */
-			count_2 = 0;
+			record_index = 0;
 			foreach (string site_quote_description_id in record_id_array) {			
-				if (System.Convert.ToString ( record_id_array_new[count_2] ) != "0") {
+				if (System.Convert.ToString ( record_id_array_new[record_index] ) != "0") {
 					// When a quote is accepted, the email-pending flag is cleared together with
 					// the sync flag.
-					execute_database_command ( "UPDATE bb_site_quote_description SET customer_quote_id = " + record_id_array_new[count_2] + ", record_syncronise = 0, to_email_quote = 0 WHERE customer_quote_id = " + record_id_array[count_2] + "" );
+					execute_database_command ( "UPDATE bb_site_quote_description SET customer_quote_id = " + record_id_array_new[record_index] + ", record_syncronise = 0, to_email_quote = 0 WHERE customer_quote_id = " + record_id_array[record_index] + "" );
 					// Product links, schedules and job issues that point at the temporary quote id
 					// are moved to the server id. This has to happen before the two uploads below,
 					// because those uploads filter on the new id.
-					execute_database_command ( "UPDATE bb_quote_product_link SET quote_id = " + record_id_array_new[count_2] + " WHERE quote_id = " + record_id_array[count_2] + "" );
-					execute_database_command ( "UPDATE bb_sales_schedule SET quote_id = " + record_id_array_new[count_2] + " WHERE quote_id = " + record_id_array[count_2] + "" );
-					execute_database_command ( "UPDATE bb_job_description_issue SET customer_quote_id = " + record_id_array_new[count_2] + " WHERE customer_quote_id = " + record_id_array[count_2] + "" );
+					execute_database_command ( "UPDATE bb_quote_product_link SET quote_id = " + record_id_array_new[record_index] + " WHERE quote_id = " + record_id_array[record_index] + "" );
+					execute_database_command ( "UPDATE bb_sales_schedule SET quote_id = " + record_id_array_new[record_index] + " WHERE quote_id = " + record_id_array[record_index] + "" );
+					execute_database_command ( "UPDATE bb_job_description_issue SET customer_quote_id = " + record_id_array_new[record_index] + " WHERE customer_quote_id = " + record_id_array[record_index] + "" );
 					// Lines and issues belonging to this quote are uploaded at once, now that they
 					// carry the server quote id.
-					UPLOAD_bb_quote_product_link_RECORDS ( System.Convert.ToString ( record_id_array_new[count_2] ) );
+					UPLOAD_bb_quote_product_link_RECORDS ( System.Convert.ToString ( record_id_array_new[record_index] ) );
 					// The empty job id turns off the job filter, so only the quote filter applies.
-					UPLOAD_bb_job_description_issue_RECORDS ( "", System.Convert.ToString ( record_id_array_new[count_2] ) );
+					UPLOAD_bb_job_description_issue_RECORDS ( "", System.Convert.ToString ( record_id_array_new[record_index] ) );
 				}
-				count_2 += 1;
+				record_index += 1;
 			}
 		}
 
@@ -666,11 +646,8 @@ namespace WelroTo
 			Byte record_success;
 			record_success = 1;
 			
-			string path_to_database;
-			path_to_database = Path.Combine ( System.Environment.GetFolderPath ( System.Environment.SpecialFolder.Personal ), Database_File_Name );
-
 			SqliteConnection db_link;
-			db_link = new SqliteConnection("Data Source=" + path_to_database);
+			db_link = new SqliteConnection("Data Source=" + local_database_path ());
 
 			sql = "SELECT bb_quote_product_link.quote_product_id FROM bb_quote_product_link WHERE record_syncronise = 1";
 
@@ -695,7 +672,7 @@ namespace WelroTo
 			ArrayList record_id_array_new = new ArrayList ();
 			int quote_product_id = 0;
 			int count = 0;
-			int count_2 = 0;
+			int record_index = 0;
 
 			if (query.HasRows) {
 
@@ -720,24 +697,24 @@ namespace WelroTo
 			 */
 			foreach (string quote_product_link_id in record_id_array) {			
 				quote_product_id = SEND_quote_product_link_record ( System.Convert.ToInt32 ( quote_product_link_id ));
-				record_id_array_new [count_2] = System.Convert.ToString ( quote_product_id );
-				count_2 += 1;
+				record_id_array_new [record_index] = System.Convert.ToString ( quote_product_id );
+				record_index += 1;
 			}
 
 			/*
 			 * Clean Up the temporary records
 			 */
-			count_2 = 0;
+			record_index = 0;
 			foreach (string quote_product_link_id in record_id_array) {			
 				// Both "0" and an empty string count as a failed send.
-				if (System.Convert.ToString ( record_id_array_new[count_2] ) != "0" && System.Convert.ToString ( record_id_array_new[count_2] ) != "") {
-					execute_database_command ( "UPDATE bb_quote_product_link SET quote_product_id = " + record_id_array_new[count_2] + ", record_syncronise = 0 WHERE quote_product_id = " + record_id_array[count_2] + "" );
+				if (System.Convert.ToString ( record_id_array_new[record_index] ) != "0" && System.Convert.ToString ( record_id_array_new[record_index] ) != "") {
+					execute_database_command ( "UPDATE bb_quote_product_link SET quote_product_id = " + record_id_array_new[record_index] + ", record_syncronise = 0 WHERE quote_product_id = " + record_id_array[record_index] + "" );
 				} else {
 					// A single failed row makes the whole call return 0. The other rows are still
 					// updated.
 					record_success = 0;
 				}
-				count_2 += 1;
+				record_index += 1;
 			}
 
 			// Returns 1 when every pending row was accepted, including when no rows were pending.
@@ -756,11 +733,8 @@ namespace WelroTo
 			Byte record_success;
 			record_success = 1;
 
-			string path_to_database;
-			path_to_database = Path.Combine ( System.Environment.GetFolderPath ( System.Environment.SpecialFolder.Personal ), Database_File_Name );
-
 			SqliteConnection db_link;
-			db_link = new SqliteConnection("Data Source=" + path_to_database);
+			db_link = new SqliteConnection("Data Source=" + local_database_path ());
 
 			sql = "SELECT bb_job_service_sub_product_link.job_service_sub_product_id FROM bb_job_service_sub_product_link WHERE record_syncronise = 1";
 
@@ -785,7 +759,7 @@ namespace WelroTo
 			ArrayList record_id_array_new = new ArrayList ();
 			int job_product_id = 0;
 			int count = 0;
-			int count_2 = 0;
+			int record_index = 0;
 
 			if (query.HasRows) {
 
@@ -810,24 +784,24 @@ namespace WelroTo
 			 */
 			foreach (string job_service_product_link_id in record_id_array) {			
 				job_product_id = SEND_job_service_sub_product_link_RECORD ( System.Convert.ToInt32 ( job_service_product_link_id ));
-				record_id_array_new [count_2] = System.Convert.ToString ( job_product_id );
-				count_2 += 1;
+				record_id_array_new [record_index] = System.Convert.ToString ( job_product_id );
+				record_index += 1;
 			}
 
 			/*
 			 * Clean Up the temporary records
 			 */
-			count_2 = 0;
+			record_index = 0;
 			foreach (string job_service_product_link_id in record_id_array) {			
 				// A failure is detected the same way as for quote product links: a result of "0"
 				// or "" marks the row as failed.
-				if (System.Convert.ToString ( record_id_array_new[count_2] ) != "0" && System.Convert.ToString ( record_id_array_new[count_2] ) != "") {
-					execute_database_command ( "UPDATE bb_job_service_sub_product_link SET job_service_sub_product_id = " + record_id_array_new[count_2] + ", record_syncronise = 0 WHERE job_service_sub_product_id = " + record_id_array[count_2] + "" );
+				if (System.Convert.ToString ( record_id_array_new[record_index] ) != "0" && System.Convert.ToString ( record_id_array_new[record_index] ) != "") {
+					execute_database_command ( "UPDATE bb_job_service_sub_product_link SET job_service_sub_product_id = " + record_id_array_new[record_index] + ", record_syncronise = 0 WHERE job_service_sub_product_id = " + record_id_array[record_index] + "" );
 				} else {
 					record_success = 0;
 				
 				}
-				count_2 += 1;
+				record_index += 1;
 			}
 
 			// Returns 1 only if no row failed. An empty result set also gives 1.
@@ -841,11 +815,9 @@ namespace WelroTo
 		public static void UPLOAD_bb_site_description_RECORDS ()
 		{
 			String sql;
-			string path_to_database;
-			path_to_database = Path.Combine ( System.Environment.GetFolderPath ( System.Environment.SpecialFolder.Personal ), Database_File_Name );
 
 			SqliteConnection db_link;
-			db_link = new SqliteConnection("Data Source=" + path_to_database);
+			db_link = new SqliteConnection("Data Source=" + local_database_path ());
 
 			sql = "SELECT bb_site_description.site_id FROM bb_site_description WHERE record_syncronise = 1";
 
@@ -860,9 +832,9 @@ namespace WelroTo
 
 			ArrayList record_id_array = new ArrayList ();
 			ArrayList record_id_array_new = new ArrayList ();
-			int site_id = 0;
+			int server_id = 0;
 			int count = 0;
-			int count_2 = 0;
+			int record_index = 0;
 
 			if (query.HasRows) {
 
@@ -884,26 +856,26 @@ namespace WelroTo
 			 * Transmit the event records one at a time
 			 */
 			foreach (string site_description_id in record_id_array) {			
-				site_id = SEND_site_description_record ( System.Convert.ToInt32 ( site_description_id ));
-				record_id_array_new [count_2] = System.Convert.ToString ( site_id );
-				count_2 += 1;
+				server_id = SEND_site_description_record ( System.Convert.ToInt32 ( site_description_id ));
+				record_id_array_new [record_index] = System.Convert.ToString ( server_id );
+				record_index += 1;
 			}
 
 			/*
 			 * Clean Up the temporary records
 			 */
-			count_2 = 0;
+			record_index = 0;
 			foreach (string site_description_id in record_id_array) {			
-				if (System.Convert.ToString ( record_id_array_new[count_2] ) != "0") {
-					execute_parameter_command ( "UPDATE bb_site_description SET site_id = @new_site_id, record_syncronise = 0 WHERE site_id = @site_id", new SqliteParameter ( "@new_site_id", record_id_array_new[count_2] ), new SqliteParameter ( "@site_id", site_description_id ) );
+				if (System.Convert.ToString ( record_id_array_new[record_index] ) != "0") {
+					execute_parameter_command ( "UPDATE bb_site_description SET site_id = @new_site_id, record_syncronise = 0 WHERE site_id = @site_id", new SqliteParameter ( "@new_site_id", record_id_array_new[record_index] ), new SqliteParameter ( "@site_id", site_description_id ) );
 					// Every local row that holds the temporary site id moves to the server id.
-					move_local_id ( site_description_id, record_id_array_new[count_2], "bb_area_description.site_id", "bb_job_description.site_id", "bb_job_description_issue.site_id",
+					move_local_id ( site_description_id, record_id_array_new[record_index], "bb_area_description.site_id", "bb_job_description.site_id", "bb_job_description_issue.site_id",
 						"bb_alarm_description.site_id", "bb_automated_alarm_message_person.site_id", "bb_file_site.site_id", "bb_generic_schedule.site_id", "bb_generic_schedule_employee.site_id",
 						"bb_incident_description.site_id", "bb_quote_invoice_methods.site_id", "bb_sales_schedule.site_id", "bb_sales_schedule_employee.site_id", "bb_site_person.site_id",
 						"bb_super_note_site.site_id", "bb_site_quote_description.customer_quote_site_id", "bb_job_payment_method.payment_site_id", "bb_quote_invoice_methods.payment_site_id",
 						"bb_site_description.invoice_site_id" );
 				}
-				count_2 += 1;
+				record_index += 1;
 			}
 		}
 
@@ -913,11 +885,9 @@ namespace WelroTo
 		public static void UPLOAD_bb_job_description_RECORDS ()
 		{
 			String sql;
-			string path_to_database;
-			path_to_database = Path.Combine ( System.Environment.GetFolderPath ( System.Environment.SpecialFolder.Personal ), Database_File_Name );
 
 			SqliteConnection db_link;
-			db_link = new SqliteConnection("Data Source=" + path_to_database);
+			db_link = new SqliteConnection("Data Source=" + local_database_path ());
 
 			sql = "SELECT bb_job_description.job_id FROM bb_job_description WHERE record_syncronise = 1";
 
@@ -934,7 +904,7 @@ namespace WelroTo
 			ArrayList record_id_array_new = new ArrayList ();
 			int job_id = 0;
 			int count = 0;
-			int count_2 = 0;
+			int record_index = 0;
 
 			if (query.HasRows) {
 
@@ -957,24 +927,24 @@ namespace WelroTo
 			 */
 			foreach (string job_description_id in record_id_array) {			
 				job_id = SEND_job_description_record ( System.Convert.ToInt32 ( job_description_id ));
-				record_id_array_new [count_2] = System.Convert.ToString ( job_id );
-				count_2 += 1;
+				record_id_array_new [record_index] = System.Convert.ToString ( job_id );
+				record_index += 1;
 			}
 
 			/*
 			 * Clean Up the temporary records
 			 */
-			count_2 = 0;
+			record_index = 0;
 			foreach (string job_description_id in record_id_array) {			
-				if (System.Convert.ToString ( record_id_array_new[count_2] ) != "0") {
-					execute_database_command ( "UPDATE bb_job_description SET job_id = " + record_id_array_new[count_2] + ", record_syncronise = 0 WHERE job_id = " + record_id_array[count_2] + "" );
+				if (System.Convert.ToString ( record_id_array_new[record_index] ) != "0") {
+					execute_database_command ( "UPDATE bb_job_description SET job_id = " + record_id_array_new[record_index] + ", record_syncronise = 0 WHERE job_id = " + record_id_array[record_index] + "" );
 					// Every local row that holds the temporary job id moves to the server id.
-					move_local_id ( job_description_id, record_id_array_new[count_2], "bb_job_description_issue.job_id", "bb_job_service_sub_product_link.job_id", "bb_product_sub_required.job_id",
+					move_local_id ( job_description_id, record_id_array_new[record_index], "bb_job_description_issue.job_id", "bb_job_service_sub_product_link.job_id", "bb_product_sub_required.job_id",
 						"bb_product_sub_jobs.job_id", "bb_product_sub_barcode.job_id", "bb_product_sub_allocation.job_id", "bb_job_schedule.job_id", "bb_job_schedule_employee.job_id",
 						"bb_file_job.job_id", "bb_super_note_job.job_id", "bb_site_quote_description.job_id", "bb_alarm_description.job_id", "bb_quote_invoice_methods.job_id",
 						"bb_job_payment_method.payment_job_id" );
 				}
-				count_2 += 1;
+				record_index += 1;
 			}
 		}
 
@@ -986,11 +956,8 @@ namespace WelroTo
 			// Figure out any records that we have to Transmit
 			String sql;
 			
-			string path_to_database;
-			path_to_database = Path.Combine ( System.Environment.GetFolderPath ( System.Environment.SpecialFolder.Personal ), Database_File_Name );
-
 			SqliteConnection db_link;
-			db_link = new SqliteConnection("Data Source=" + path_to_database);
+			db_link = new SqliteConnection("Data Source=" + local_database_path ());
 
 			sql = "SELECT bb_job_description_issue.job_issue_id FROM bb_job_description_issue WHERE record_syncronise = 1";
 
@@ -1025,7 +992,7 @@ namespace WelroTo
 			ArrayList record_id_array_new = new ArrayList ();
 			int job_issue_id = 0;
 			int count = 0;
-			int count_2 = 0;
+			int record_index = 0;
 
 			if (query.HasRows) {
 
@@ -1048,8 +1015,8 @@ namespace WelroTo
 			 */
 			foreach (string job_issue_id_txt in record_id_array) {			
 				job_issue_id = SEND_job_description_issue_record ( System.Convert.ToInt32 ( job_issue_id_txt ));
-				record_id_array_new [count_2] = System.Convert.ToString ( job_issue_id );
-				count_2 += 1;
+				record_id_array_new [record_index] = System.Convert.ToString ( job_issue_id );
+				record_index += 1;
 			}
 
 
@@ -1057,14 +1024,14 @@ namespace WelroTo
 			 * Clean Up the temporary records
 			 */
 
-			count_2 = 0;
+			record_index = 0;
 			foreach (string job_issue_id_txt in record_id_array) {			
-				if (System.Convert.ToString ( record_id_array_new[count_2] ) != "0") {
+				if (System.Convert.ToString ( record_id_array_new[record_index] ) != "0") {
 					// The issue's own id is replaced with the server id. Its job and quote
 					// references are left unchanged here.
-					execute_database_command ( "UPDATE bb_job_description_issue SET job_issue_id = " + record_id_array_new[count_2] + ", record_syncronise = 0 WHERE job_issue_id = " + record_id_array[count_2] + "" );
+					execute_database_command ( "UPDATE bb_job_description_issue SET job_issue_id = " + record_id_array_new[record_index] + ", record_syncronise = 0 WHERE job_issue_id = " + record_id_array[record_index] + "" );
 				}
-				count_2 += 1;
+				record_index += 1;
 			}
 		}
 	}

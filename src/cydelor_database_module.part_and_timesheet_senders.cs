@@ -22,11 +22,9 @@ namespace WelroTo
         {
             int mobileRetVal = 0;
 
-            string DB_FilePath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
-
             string webRetVal = "";
 
-            SQLite.SqliteConnection db_con = new SQLite.SqliteConnection("Data Source=" + DB_FilePath);
+            SQLite.SqliteConnection db_con = new SQLite.SqliteConnection("Data Source=" + local_database_path());
 
             string sqlCMD;
             sqlCMD = "SELECT bb_product_sub_jobs.product_sub_job_id, ";
@@ -93,22 +91,22 @@ namespace WelroTo
 
             try
             {
-                string URL = "";
+                string postFields = "";
 
                 // The string starts with "&" and carries only the query part.
                 // SEND_cydelor_web_request is given the script name separately.
-                URL = URL + "&query_mode=" + queryMode;
-                URL = URL + "&product_sub_job_id=" + productSubJobId;
-                URL = URL + "&product_sub_id=" + cydelor_module.check_post_string(productSubId, 0);
-                URL = URL + "&job_id=" + cydelor_module.check_post_string(jobId, 0);
-                URL = URL + "&required_qty=" + cydelor_module.check_post_string(requiredQty, 0);
-                URL = URL + "&product_sub_job_created_by=" + createdBy;
-                URL = URL + "&product_sub_job_created_date=" + createdDate;
-                URL = URL + "&product_sub_job_revised_by=" + revisedBy;
-                URL = URL + "&product_sub_job_revised_date=" + revisedDate;
-                URL = URL + "&record_syncronise=" + recordSyncronise;
+                postFields = postFields + "&query_mode=" + queryMode;
+                postFields = postFields + "&product_sub_job_id=" + productSubJobId;
+                postFields = postFields + "&product_sub_id=" + cydelor_module.check_post_string(productSubId, 0);
+                postFields = postFields + "&job_id=" + cydelor_module.check_post_string(jobId, 0);
+                postFields = postFields + "&required_qty=" + cydelor_module.check_post_string(requiredQty, 0);
+                postFields = postFields + "&product_sub_job_created_by=" + createdBy;
+                postFields = postFields + "&product_sub_job_created_date=" + createdDate;
+                postFields = postFields + "&product_sub_job_revised_by=" + revisedBy;
+                postFields = postFields + "&product_sub_job_revised_date=" + revisedDate;
+                postFields = postFields + "&record_syncronise=" + recordSyncronise;
 
-                webRetVal = SEND_cydelor_web_request("insert_sub_product_job_record_xml.php", URL, false);
+                webRetVal = SEND_cydelor_web_request("insert_sub_product_job_record_xml.php", postFields, false);
             }
             catch (System.Exception eb)
             {
@@ -127,19 +125,19 @@ namespace WelroTo
                 try
                 {
                     int i = 0;
-                    XmlDocument codeData = new XmlDocument();
+                    XmlDocument replyDoc = new XmlDocument();
 
-                    codeData.LoadXml(webRetVal);
-                    XmlNodeList codeTag = codeData.GetElementsByTagName("OK");
+                    replyDoc.LoadXml(webRetVal);
+                    XmlNodeList okNodes = replyDoc.GetElementsByTagName("OK");
 
                     // If the reply has more than one OK element, the last one wins. If it has
                     // none, 0 is returned.
-                    for (i = 0; i < codeTag.Count; i++)
+                    for (i = 0; i < okNodes.Count; i++)
                     {
                         // Line breaks are stripped before conversion because the id may arrive on
                         // its own line. Any other non-numeric text throws, and the catch below
                         // leaves the result at 0.
-                        mobileRetVal = Convert.ToInt32(codeTag[i].InnerText.Replace("\n", "").Replace("\r", ""));
+                        mobileRetVal = Convert.ToInt32(okNodes[i].InnerText.Replace("\n", "").Replace("\r", ""));
                     }
                 }
                 catch (System.Exception xe)
@@ -168,11 +166,9 @@ namespace WelroTo
         {
             int mobileRetVal = 0;
 
-            string DB_FilePath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
-
             string webRetVal = "";
 
-            SQLite.SqliteConnection db_con = new SQLite.SqliteConnection("Data Source=" + DB_FilePath);
+            SQLite.SqliteConnection db_con = new SQLite.SqliteConnection("Data Source=" + local_database_path());
 
             string sqlCMD;
             sqlCMD = "SELECT bb_product_sub_barcode.product_sub_barcode_id, ";
@@ -254,27 +250,27 @@ namespace WelroTo
 
             try
             {
-                string URL = "";
+                string postFields = "";
 
-                URL = URL + "&query_mode=" + queryMode;
-                URL = URL + "&product_sub_barcode_id=" + productSubBarcodeId;
-                URL = URL + "&product_sub_barcode=" + cydelor_module.check_post_string(productSubBarcode, 0);
-                URL = URL + "&product_sub_id=" + cydelor_module.check_post_string(productSubId, 0);
-                URL = URL + "&job_id=" + cydelor_module.check_post_string(jobId, 0);
-                URL = URL + "&person_id=" + cydelor_module.check_post_string(personId, 0);
-                URL = URL + "&alarm_id=" + cydelor_module.check_post_string(alarmId, 0);
-                URL = URL + "&order_id=" + cydelor_module.check_post_string(orderId, 0);
-                URL = URL + "&product_sub_barcode_price=" + cydelor_module.check_post_string(productSubBarcodePrice, 0);
-                URL = URL + "&product_sub_barcode_sell_price=" + cydelor_module.check_post_string(productSubBarcodeSellPrice, 0);
-                URL = URL + "&product_sub_barcode_description=" + cydelor_module.check_post_string(productSubBarcodeDescription, 0);
-                URL = URL + "&product_sub_barcode_writeoff_date=" + cydelor_module.check_post_string(productSubBarcodeWriteoffDate, 0);
-                URL = URL + "&product_sub_barcode_created_by=" + createdBy;
-                URL = URL + "&product_sub_barcode_created_date=" + createdDate;
-                URL = URL + "&product_sub_barcode_revised_by=" + revisedBy;
-                URL = URL + "&product_sub_barcode_revised_date=" + revisedDate;
-                URL = URL + "&record_syncronise=" + recordSyncronise;
+                postFields = postFields + "&query_mode=" + queryMode;
+                postFields = postFields + "&product_sub_barcode_id=" + productSubBarcodeId;
+                postFields = postFields + "&product_sub_barcode=" + cydelor_module.check_post_string(productSubBarcode, 0);
+                postFields = postFields + "&product_sub_id=" + cydelor_module.check_post_string(productSubId, 0);
+                postFields = postFields + "&job_id=" + cydelor_module.check_post_string(jobId, 0);
+                postFields = postFields + "&person_id=" + cydelor_module.check_post_string(personId, 0);
+                postFields = postFields + "&alarm_id=" + cydelor_module.check_post_string(alarmId, 0);
+                postFields = postFields + "&order_id=" + cydelor_module.check_post_string(orderId, 0);
+                postFields = postFields + "&product_sub_barcode_price=" + cydelor_module.check_post_string(productSubBarcodePrice, 0);
+                postFields = postFields + "&product_sub_barcode_sell_price=" + cydelor_module.check_post_string(productSubBarcodeSellPrice, 0);
+                postFields = postFields + "&product_sub_barcode_description=" + cydelor_module.check_post_string(productSubBarcodeDescription, 0);
+                postFields = postFields + "&product_sub_barcode_writeoff_date=" + cydelor_module.check_post_string(productSubBarcodeWriteoffDate, 0);
+                postFields = postFields + "&product_sub_barcode_created_by=" + createdBy;
+                postFields = postFields + "&product_sub_barcode_created_date=" + createdDate;
+                postFields = postFields + "&product_sub_barcode_revised_by=" + revisedBy;
+                postFields = postFields + "&product_sub_barcode_revised_date=" + revisedDate;
+                postFields = postFields + "&record_syncronise=" + recordSyncronise;
 
-                webRetVal = SEND_cydelor_web_request("insert_sub_product_barcode_record_xml.php", URL, false);
+                webRetVal = SEND_cydelor_web_request("insert_sub_product_barcode_record_xml.php", postFields, false);
             }
             catch (System.Exception eb)
             {
@@ -293,14 +289,14 @@ namespace WelroTo
                 try
                 {
                     int i = 0;
-                    XmlDocument codeData = new XmlDocument();
+                    XmlDocument replyDoc = new XmlDocument();
 
-                    codeData.LoadXml(webRetVal);
-                    XmlNodeList codeTag = codeData.GetElementsByTagName("OK");
+                    replyDoc.LoadXml(webRetVal);
+                    XmlNodeList okNodes = replyDoc.GetElementsByTagName("OK");
 
-                    for (i = 0; i < codeTag.Count; i++)
+                    for (i = 0; i < okNodes.Count; i++)
                     {
-                        mobileRetVal = Convert.ToInt32(codeTag[i].InnerText.Replace("\n", "").Replace("\r", ""));
+                        mobileRetVal = Convert.ToInt32(okNodes[i].InnerText.Replace("\n", "").Replace("\r", ""));
                     }
                 }
                 catch (System.Exception xe)
@@ -329,11 +325,9 @@ namespace WelroTo
         {
             int mobileRetVal = 0;
 
-            string DB_FilePath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
-
             string webRetVal = "";
 
-            SQLite.SqliteConnection db_con = new SQLite.SqliteConnection("Data Source=" + DB_FilePath);
+            SQLite.SqliteConnection db_con = new SQLite.SqliteConnection("Data Source=" + local_database_path());
 
             string sqlCMD;
             sqlCMD = "SELECT bb_product_sub_allocation.product_sub_allocation_id, ";
@@ -423,30 +417,30 @@ namespace WelroTo
 
             try
             {
-                string URL = "";
+                string postFields = "";
 
-                URL = URL + "&query_mode=" + queryMode;
-                URL = URL + "&product_sub_allocation_id=" + productSubAllocationId;
-                URL = URL + "&product_sub_id=" + cydelor_module.check_post_string(productSubId, 0);
-                URL = URL + "&stock_adjustment_reason=" + cydelor_module.check_post_string(stockAdjustmentReason, 0);
-                URL = URL + "&stock_adjustment=" + cydelor_module.check_post_string(stockAdjustment, 0);
-                URL = URL + "&required_adjustment=" + cydelor_module.check_post_string(requiredAdjustment, 0);
-                URL = URL + "&job_id=" + cydelor_module.check_post_string(jobId, 0);
-                URL = URL + "&purchase_id=" + cydelor_module.check_post_string(purchaseId, 0);
-                URL = URL + "&technician_id=" + cydelor_module.check_post_string(technicianId, 0);
-                URL = URL + "&stock_level_previous=" + cydelor_module.check_post_string(stockLevelPrevious, 0);
-                URL = URL + "&stock_level_new=" + cydelor_module.check_post_string(stockLevelNew, 0);
-                URL = URL + "&required_level_previous=" + cydelor_module.check_post_string(requiredLevelPrevious, 0);
-                URL = URL + "&required_level_new=" + cydelor_module.check_post_string(requiredLevelNew, 0);
-                URL = URL + "&product_sub_allocation_created_by=" + createdBy;
-                URL = URL + "&product_sub_allocation_created_date=" + createdDate;
-                URL = URL + "&product_sub_allocation_created_time=" + createdTime;
-                URL = URL + "&product_sub_allocation_revised_by=" + revisedBy;
-                URL = URL + "&product_sub_allocation_revised_date=" + revisedDate;
-                URL = URL + "&product_sub_allocation_revised_time=" + revisedTime;
-                URL = URL + "&record_syncronise=" + recordSyncronise;
+                postFields = postFields + "&query_mode=" + queryMode;
+                postFields = postFields + "&product_sub_allocation_id=" + productSubAllocationId;
+                postFields = postFields + "&product_sub_id=" + cydelor_module.check_post_string(productSubId, 0);
+                postFields = postFields + "&stock_adjustment_reason=" + cydelor_module.check_post_string(stockAdjustmentReason, 0);
+                postFields = postFields + "&stock_adjustment=" + cydelor_module.check_post_string(stockAdjustment, 0);
+                postFields = postFields + "&required_adjustment=" + cydelor_module.check_post_string(requiredAdjustment, 0);
+                postFields = postFields + "&job_id=" + cydelor_module.check_post_string(jobId, 0);
+                postFields = postFields + "&purchase_id=" + cydelor_module.check_post_string(purchaseId, 0);
+                postFields = postFields + "&technician_id=" + cydelor_module.check_post_string(technicianId, 0);
+                postFields = postFields + "&stock_level_previous=" + cydelor_module.check_post_string(stockLevelPrevious, 0);
+                postFields = postFields + "&stock_level_new=" + cydelor_module.check_post_string(stockLevelNew, 0);
+                postFields = postFields + "&required_level_previous=" + cydelor_module.check_post_string(requiredLevelPrevious, 0);
+                postFields = postFields + "&required_level_new=" + cydelor_module.check_post_string(requiredLevelNew, 0);
+                postFields = postFields + "&product_sub_allocation_created_by=" + createdBy;
+                postFields = postFields + "&product_sub_allocation_created_date=" + createdDate;
+                postFields = postFields + "&product_sub_allocation_created_time=" + createdTime;
+                postFields = postFields + "&product_sub_allocation_revised_by=" + revisedBy;
+                postFields = postFields + "&product_sub_allocation_revised_date=" + revisedDate;
+                postFields = postFields + "&product_sub_allocation_revised_time=" + revisedTime;
+                postFields = postFields + "&record_syncronise=" + recordSyncronise;
 
-                webRetVal = SEND_cydelor_web_request("insert_sub_product_allocation_record_xml.php", URL, false);
+                webRetVal = SEND_cydelor_web_request("insert_sub_product_allocation_record_xml.php", postFields, false);
             }
             catch (System.Exception eb)
             {
@@ -464,14 +458,14 @@ namespace WelroTo
                 try
                 {
                     int i = 0;
-                    XmlDocument codeData = new XmlDocument();
+                    XmlDocument replyDoc = new XmlDocument();
 
-                    codeData.LoadXml(webRetVal);
-                    XmlNodeList codeTag = codeData.GetElementsByTagName("OK");
+                    replyDoc.LoadXml(webRetVal);
+                    XmlNodeList okNodes = replyDoc.GetElementsByTagName("OK");
 
-                    for (i = 0; i < codeTag.Count; i++)
+                    for (i = 0; i < okNodes.Count; i++)
                     {
-                        mobileRetVal = Convert.ToInt32(codeTag[i].InnerText.Replace("\n", "").Replace("\r", ""));
+                        mobileRetVal = Convert.ToInt32(okNodes[i].InnerText.Replace("\n", "").Replace("\r", ""));
                     }
                 }
                 catch (System.Exception xe)
@@ -503,11 +497,9 @@ namespace WelroTo
         {
             int mobileRetVal = 0;
 
-            string DB_FilePath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
-
             string webRetVal = "";
 
-            SQLite.SqliteConnection db_con = new SQLite.SqliteConnection("Data Source=" + DB_FilePath);
+            SQLite.SqliteConnection db_con = new SQLite.SqliteConnection("Data Source=" + local_database_path());
 
             string sqlCMD;
             sqlCMD = "SELECT bb_employee_timesheet.timesheet_id, ";
@@ -593,28 +585,28 @@ namespace WelroTo
 
             try
             {
-                string URL = "";
+                string postFields = "";
 
-                URL = URL + "&query_mode=" + queryMode;
-                URL = URL + "&timesheet_id=" + timesheetId;
-                URL = URL + "&timesheet_start_time=" + cydelor_module.check_post_string(timesheetStartTime, 0);
-                URL = URL + "&timesheet_end_time=" + cydelor_module.check_post_string(timesheetEndTime, 0);
-                URL = URL + "&timesheet_date=" + cydelor_module.check_post_string(timesheetDate, 0);
-                URL = URL + "&timesheet_description=" + cydelor_module.check_post_string(timesheetDescription, 0);
-                URL = URL + "&timesheet_user_id=" + cydelor_module.check_post_string(timesheetUserId, 0);
-                URL = URL + "&timesheet_employee_id=" + cydelor_module.check_post_string(timesheetEmployeeId, 0);
-                URL = URL + "&timesheet_person_id=" + cydelor_module.check_post_string(timesheetPersonId, 0);
-                URL = URL + "&timesheet_paid=" + cydelor_module.check_post_string(timesheetPaid, 0);
-                URL = URL + "&timesheet_hours=" + cydelor_module.check_post_string(timesheetHours, 0);
-                URL = URL + "&timesheet_end_date=" + cydelor_module.check_post_string(timesheetEndDate, 0);
-                URL = URL + "&timesheet_catagory=" + cydelor_module.check_post_string(timesheetCatagory, 0);
-                URL = URL + "&timesheet_created_by=" + timesheetCreatedBy;
-                URL = URL + "&timesheet_created_date=" + timesheetCreatedDate;
-                URL = URL + "&timesheet_revised_by=" + timesheetRevisedBy;
-                URL = URL + "&timesheet_revised_date=" + timesheetRevisedDate;
-                URL = URL + "&record_syncronise=" + recordSyncronise;
+                postFields = postFields + "&query_mode=" + queryMode;
+                postFields = postFields + "&timesheet_id=" + timesheetId;
+                postFields = postFields + "&timesheet_start_time=" + cydelor_module.check_post_string(timesheetStartTime, 0);
+                postFields = postFields + "&timesheet_end_time=" + cydelor_module.check_post_string(timesheetEndTime, 0);
+                postFields = postFields + "&timesheet_date=" + cydelor_module.check_post_string(timesheetDate, 0);
+                postFields = postFields + "&timesheet_description=" + cydelor_module.check_post_string(timesheetDescription, 0);
+                postFields = postFields + "&timesheet_user_id=" + cydelor_module.check_post_string(timesheetUserId, 0);
+                postFields = postFields + "&timesheet_employee_id=" + cydelor_module.check_post_string(timesheetEmployeeId, 0);
+                postFields = postFields + "&timesheet_person_id=" + cydelor_module.check_post_string(timesheetPersonId, 0);
+                postFields = postFields + "&timesheet_paid=" + cydelor_module.check_post_string(timesheetPaid, 0);
+                postFields = postFields + "&timesheet_hours=" + cydelor_module.check_post_string(timesheetHours, 0);
+                postFields = postFields + "&timesheet_end_date=" + cydelor_module.check_post_string(timesheetEndDate, 0);
+                postFields = postFields + "&timesheet_catagory=" + cydelor_module.check_post_string(timesheetCatagory, 0);
+                postFields = postFields + "&timesheet_created_by=" + timesheetCreatedBy;
+                postFields = postFields + "&timesheet_created_date=" + timesheetCreatedDate;
+                postFields = postFields + "&timesheet_revised_by=" + timesheetRevisedBy;
+                postFields = postFields + "&timesheet_revised_date=" + timesheetRevisedDate;
+                postFields = postFields + "&record_syncronise=" + recordSyncronise;
 
-                webRetVal = SEND_cydelor_web_request("insert_timesheet_record_xml.php", URL, false);
+                webRetVal = SEND_cydelor_web_request("insert_timesheet_record_xml.php", postFields, false);
             }
             catch (System.Exception eb)
             {
@@ -632,14 +624,14 @@ namespace WelroTo
                 try
                 {
                     int i = 0;
-                    XmlDocument codeData = new XmlDocument();
+                    XmlDocument replyDoc = new XmlDocument();
 
-                    codeData.LoadXml(webRetVal);
-                    XmlNodeList codeTag = codeData.GetElementsByTagName("OK");
+                    replyDoc.LoadXml(webRetVal);
+                    XmlNodeList okNodes = replyDoc.GetElementsByTagName("OK");
 
-                    for (i = 0; i < codeTag.Count; i++)
+                    for (i = 0; i < okNodes.Count; i++)
                     {
-                        mobileRetVal = Convert.ToInt32(codeTag[i].InnerText.Replace("\n", "").Replace("\r", ""));
+                        mobileRetVal = Convert.ToInt32(okNodes[i].InnerText.Replace("\n", "").Replace("\r", ""));
                     }
                 }
                 catch (System.Exception xe)

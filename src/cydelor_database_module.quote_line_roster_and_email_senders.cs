@@ -29,10 +29,9 @@ namespace WelroTo
       {
 
          int return_value = 0;
-         string db_location = Path.Combine (System.Environment.GetFolderPath (System.Environment.SpecialFolder.Personal), Database_File_Name);
 
          string webpage_response = "";
-         SqliteConnection db_connection = new SqliteConnection ("Data Source=" + db_location);
+         SqliteConnection db_connection = new SqliteConnection ("Data Source=" + local_database_path ());
          SqliteCommand db_command = new SqliteCommand ("SELECT bb_quote_product_link.quote_product_id, bb_quote_product_link.quote_id, bb_quote_product_link.product_id, bb_quote_product_link.quote_product_qty, bb_quote_product_link.quote_product_price, bb_quote_product_link.quote_product_label, bb_quote_product_link.quote_product_created_date, bb_quote_product_link.quote_product_created_by, bb_quote_product_link.quote_product_revised_date, bb_quote_product_link.quote_product_revised_by, bb_quote_product_link.record_syncronise " +
                                                        "FROM bb_quote_product_link " +
                                                        "WHERE bb_quote_product_link.quote_product_id = " + Convert.ToString (quote_product_id), db_connection); 
@@ -47,7 +46,7 @@ namespace WelroTo
             query_mode = "1"; // insert new row into the database
          } else {  query_mode = "2"; } // update a existing row in the database
 
-         string quote_product_id1 = "";
+         string quote_product_id_text = "";
          string quote_id = "";
          string product_id = "";
          string quote_product_qty = "";
@@ -64,7 +63,7 @@ namespace WelroTo
          // last one read would win because each pass overwrites the fields.
          if (db_reader.HasRows) {
             while (db_reader.Read ( )) {
-                  quote_product_id1 = Convert.ToString (db_reader ["quote_product_id"]); 
+                  quote_product_id_text = Convert.ToString (db_reader ["quote_product_id"]); 
                   quote_id = Convert.ToString (db_reader ["quote_id"]); 
                   product_id = Convert.ToString (db_reader ["product_id"]); 
                   quote_product_qty = Convert.ToString (db_reader ["quote_product_qty"]); 
@@ -94,7 +93,7 @@ namespace WelroTo
             StringPost = StringPost + "&query_mode=" + query_mode;
             StringPost = StringPost + "&quote_id=" + quote_id;
             StringPost = StringPost + "&product_id=" + product_id; 
-            StringPost = StringPost + "&quote_product_id=" + quote_product_id1;
+            StringPost = StringPost + "&quote_product_id=" + quote_product_id_text;
             // The free-text and numeric fields go through check_post_string with mode 0 before
             // they are added to the post body.
             StringPost = StringPost + "&product_quantity=" + cydelor_module.check_post_string (quote_product_qty, 0); 
@@ -163,10 +162,9 @@ namespace WelroTo
       {
 
          int return_value = 0;
-         string db_location = Path.Combine (System.Environment.GetFolderPath (System.Environment.SpecialFolder.Personal), Database_File_Name);
 
          string webpage_response = "";
-         SqliteConnection db_connection = new SqliteConnection ("Data Source=" + db_location);
+         SqliteConnection db_connection = new SqliteConnection ("Data Source=" + local_database_path ());
          SqliteCommand db_command = new SqliteCommand ("SELECT bb_job_service_sub_product_link.job_service_sub_product_id, bb_job_service_sub_product_link.job_id, bb_job_service_sub_product_link.sub_product_id, bb_job_service_sub_product_link.job_service_sub_product_qty, bb_job_service_sub_product_link.job_service_sub_product_price, bb_job_service_sub_product_link.job_service_sub_product_label, bb_job_service_sub_product_link.job_service_sub_product_created_date, bb_job_service_sub_product_link.job_service_sub_product_created_by, bb_job_service_sub_product_link.job_service_sub_product_revised_date, bb_job_service_sub_product_link.job_service_sub_product_revised_by, bb_job_service_sub_product_link.record_syncronise " +
                                                        "FROM bb_job_service_sub_product_link " +
                                                        "WHERE bb_job_service_sub_product_link.job_service_sub_product_id = " + Convert.ToString (job_service_sub_product_id), db_connection); 
@@ -183,7 +181,7 @@ namespace WelroTo
          }
          else { query_mode = "2"; } // update a existing row in the database
 
-         string job_service_sub_product_id1 = "";
+         string job_service_sub_product_id_text = "";
          string job_id = "";
          string sub_product_id = "";
          string job_service_sub_product_qty = "";
@@ -200,7 +198,7 @@ namespace WelroTo
          {
             while (db_reader.Read())
             {
-               job_service_sub_product_id1 = Convert.ToString(db_reader["job_service_sub_product_id"]); 
+               job_service_sub_product_id_text = Convert.ToString(db_reader["job_service_sub_product_id"]); 
                job_id = Convert.ToString(db_reader["job_id"]); 
                sub_product_id = Convert.ToString(db_reader["sub_product_id"]); 
                job_service_sub_product_qty = Convert.ToString(db_reader["job_service_sub_product_qty"]); 
@@ -227,7 +225,7 @@ namespace WelroTo
             StringPost = StringPost + "&query_mode=" + query_mode;
             StringPost = StringPost + "&job_id=" + job_id;
             StringPost = StringPost + "&sub_product_id=" + sub_product_id;
-            StringPost = StringPost + "&job_service_sub_product_id=" + job_service_sub_product_id1;
+            StringPost = StringPost + "&job_service_sub_product_id=" + job_service_sub_product_id_text;
             StringPost = StringPost + "&job_service_sub_product_quantity=" + cydelor_module.check_post_string(job_service_sub_product_qty, 0);  
             StringPost = StringPost + "&job_service_sub_product_price=" + cydelor_module.check_post_string(job_service_sub_product_price, 0);  
             StringPost = StringPost + "&job_service_sub_product_label=" + cydelor_module.check_post_string(job_service_sub_product_label, 0);              
@@ -306,10 +304,9 @@ namespace WelroTo
       {
 
          int return_value = 0;
-         string db_location = Path.Combine (System.Environment.GetFolderPath (System.Environment.SpecialFolder.Personal), Database_File_Name);
 
          string webpage_response = "";
-         SqliteConnection db_connection = new SqliteConnection ("Data Source=" + db_location);
+         SqliteConnection db_connection = new SqliteConnection ("Data Source=" + local_database_path ());
          SqliteCommand db_command = new SqliteCommand ("SELECT bb_generic_schedule_employee.generic_schedule_employee_id, bb_generic_schedule_employee.person_id, bb_generic_schedule_employee.generic_schedule_id, bb_generic_schedule_employee.generic_schedule_employee_start_time, bb_generic_schedule_employee.generic_schedule_employee_end_time, bb_generic_schedule_employee.generic_schedule_employee_created_date, bb_generic_schedule_employee.generic_schedule_employee_created_by, bb_generic_schedule_employee.generic_schedule_employee_revised_date, bb_generic_schedule_employee.generic_schedule_employee_revised_by, bb_generic_schedule_employee.record_syncronise " +
                                                        "FROM bb_generic_schedule_employee " +
                                                        "WHERE bb_generic_schedule_employee.generic_schedule_employee_id = " + Convert.ToString (generic_schedule_employee_id), db_connection); 
@@ -323,7 +320,7 @@ namespace WelroTo
             query_mode = "1"; // insert new row into the database
          } else {  query_mode = "2"; } // update a existing row in the database
 
-         string generic_schedule_employee_id1 = "";
+         string generic_schedule_employee_id_text = "";
          string person_id = "";
          string generic_schedule_id = "";
          string generic_schedule_employee_start_time = "";
@@ -336,7 +333,7 @@ namespace WelroTo
          // The last matching row read supplies the values.
          if (db_reader.HasRows) {
             while (db_reader.Read ( )) {
-                  generic_schedule_employee_id1 = Convert.ToString (db_reader ["generic_schedule_employee_id"]); 
+                  generic_schedule_employee_id_text = Convert.ToString (db_reader ["generic_schedule_employee_id"]); 
                   person_id = Convert.ToString (db_reader ["person_id"]); 
                   generic_schedule_id = Convert.ToString (db_reader ["generic_schedule_id"]); 
                   generic_schedule_employee_start_time = Convert.ToString (db_reader ["generic_schedule_employee_start_time"]); 
@@ -359,7 +356,7 @@ namespace WelroTo
             /*  take the amendements and post them to the webserver for database insertion   */
             string StringPost = "";
             StringPost = StringPost + "&query_mode=" + query_mode;
-            StringPost = StringPost + "&generic_schedule_employee_id=" + generic_schedule_employee_id1;
+            StringPost = StringPost + "&generic_schedule_employee_id=" + generic_schedule_employee_id_text;
             StringPost = StringPost + "&person_id=" + person_id;
             StringPost = StringPost + "&generic_schedule_id=" + generic_schedule_id;
             StringPost = StringPost + "&generic_schedule_employee_start_time=" + cydelor_module.check_post_string (generic_schedule_employee_start_time, 0); 
@@ -422,10 +419,9 @@ namespace WelroTo
       {
 
          int return_value = 0;
-         string db_location = Path.Combine (System.Environment.GetFolderPath (System.Environment.SpecialFolder.Personal), Database_File_Name);
 
          string webpage_response = "";
-         SqliteConnection db_connection = new SqliteConnection ("Data Source=" + db_location);
+         SqliteConnection db_connection = new SqliteConnection ("Data Source=" + local_database_path ());
          SqliteCommand db_command = new SqliteCommand ("SELECT bb_job_schedule_employee.job_schedule_employee_id, bb_job_schedule_employee.person_id, bb_job_schedule_employee.job_schedule_id, bb_job_schedule_employee.job_id, bb_job_schedule_employee.job_schedule_employee_gps_longitude, bb_job_schedule_employee.job_schedule_employee_gps_latitude, bb_job_schedule_employee.job_schedule_employee_start_time, bb_job_schedule_employee.job_schedule_employee_end_time, bb_job_schedule_employee.job_schedule_date, bb_job_schedule_employee.job_schedule_employee_created_date, bb_job_schedule_employee.job_schedule_employee_created_by, bb_job_schedule_employee.job_schedule_employee_revised_date, bb_job_schedule_employee.job_schedule_employee_revised_by, bb_job_schedule_employee.record_syncronise " +
                                                        "FROM bb_job_schedule_employee " +
                                                        "WHERE bb_job_schedule_employee.job_schedule_employee_id = " + Convert.ToString (job_schedule_employee_id), db_connection); 
@@ -440,7 +436,7 @@ namespace WelroTo
             query_mode = "1"; // insert new row into the database
          } else {  query_mode = "2"; } // update a existing row in the database
 
-         string job_schedule_employee_id1 = "";
+         string job_schedule_employee_id_text = "";
          string person_id = "";
          string job_schedule_id = "";
          string job_id = "";
@@ -457,7 +453,7 @@ namespace WelroTo
          // The last matching row read supplies the values.
          if (db_reader.HasRows) {
             while (db_reader.Read ( )) {
-                  job_schedule_employee_id1 = Convert.ToString (db_reader ["job_schedule_employee_id"]); 
+                  job_schedule_employee_id_text = Convert.ToString (db_reader ["job_schedule_employee_id"]); 
                   person_id = Convert.ToString (db_reader ["person_id"]); 
                   job_schedule_id = Convert.ToString (db_reader ["job_schedule_id"]); 
                   job_id = Convert.ToString (db_reader ["job_id"]); 
@@ -484,7 +480,7 @@ namespace WelroTo
             /*  take the amendements and post them to the webserver for database insertion   */
             string StringPost = "";
             StringPost = StringPost + "&query_mode=" + query_mode;
-            StringPost = StringPost + "&job_schedule_employee_id=" + job_schedule_employee_id1;
+            StringPost = StringPost + "&job_schedule_employee_id=" + job_schedule_employee_id_text;
             StringPost = StringPost + "&person_id=" + person_id;
             StringPost = StringPost + "&job_schedule_id=" + job_schedule_id;
             StringPost = StringPost + "&job_id=" + job_id;
@@ -554,10 +550,9 @@ namespace WelroTo
       {
 
          int return_value = 0;
-         string db_location = Path.Combine (System.Environment.GetFolderPath (System.Environment.SpecialFolder.Personal), Database_File_Name);
 
          string webpage_response = "";
-         SqliteConnection db_connection = new SqliteConnection ("Data Source=" + db_location);
+         SqliteConnection db_connection = new SqliteConnection ("Data Source=" + local_database_path ());
          SqliteCommand db_command = new SqliteCommand ("SELECT bb_job_schedule.job_schedule_id, bb_job_schedule.job_id, bb_job_schedule.job_schedule_start_date, bb_job_schedule.job_schedule_end_date, bb_job_schedule.job_schedule_start_time, bb_job_schedule.job_schedule_end_time, bb_job_schedule.job_schedule_description, bb_job_schedule.job_schedule_confirmed, bb_job_schedule.job_schedule_created_date, bb_job_schedule.job_schedule_created_by, bb_job_schedule.job_schedule_revised_date, bb_job_schedule.job_schedule_revised_by, bb_job_schedule.record_syncronise " +
                                                        "FROM bb_job_schedule " +
                                                        "WHERE bb_job_schedule.job_schedule_id = " + Convert.ToString (job_schedule_id), db_connection); 
@@ -571,7 +566,7 @@ namespace WelroTo
             query_mode = "1"; // insert new row into the database
          } else {  query_mode = "2"; } // update a existing row in the database
 
-         string job_schedule_id1 = "";
+         string job_schedule_id_text = "";
          string job_id = "";
          string job_schedule_start_date = "";
          string job_schedule_end_date = "";
@@ -587,7 +582,7 @@ namespace WelroTo
          // The last matching row read supplies the values.
          if (db_reader.HasRows) {
             while (db_reader.Read ( )) {
-                  job_schedule_id1 = Convert.ToString (db_reader ["job_schedule_id"]); 
+                  job_schedule_id_text = Convert.ToString (db_reader ["job_schedule_id"]); 
                   job_id = Convert.ToString (db_reader ["job_id"]); 
                   job_schedule_start_date = Convert.ToString (db_reader ["job_schedule_start_date"]); 
                   job_schedule_end_date = Convert.ToString (db_reader ["job_schedule_end_date"]); 
@@ -613,7 +608,7 @@ namespace WelroTo
             /*  take the amendements and post them to the webserver for database insertion   */
             string StringPost = "";
             StringPost = StringPost + "&query_mode=" + query_mode;
-            StringPost = StringPost + "&roster_id=" + job_schedule_id1;
+            StringPost = StringPost + "&roster_id=" + job_schedule_id_text;
             StringPost = StringPost + "&job_id=" + job_id;
             StringPost = StringPost + "&roster_start_date=" + job_schedule_start_date;
             StringPost = StringPost + "&roster_end_date=" + job_schedule_end_date;

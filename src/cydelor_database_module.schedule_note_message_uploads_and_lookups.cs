@@ -14,8 +14,6 @@ public static void UPLOAD_bb_job_schedule_RECORDS()
     int count = 0;
     int counter = 0;
 
-    string path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
-
     Mono.Data.Sqlite.SqliteConnection sql_con;
     Mono.Data.Sqlite.SqliteCommand sql_cmd;
     Mono.Data.Sqlite.SqliteDataReader dbReader;
@@ -37,7 +35,7 @@ public static void UPLOAD_bb_job_schedule_RECORDS()
     sql = sql + " FROM bb_job_schedule ";
     sql = sql + " WHERE record_syncronise = 1";
 
-    sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + path);
+    sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + local_database_path());
     sql_cmd = new Mono.Data.Sqlite.SqliteCommand(sql, sql_con);
 
     sql_con.Open();
@@ -127,8 +125,6 @@ public static bool UPLOAD_bb_job_schedule_employee_RECORDS()
     int count = 0;
     int counter = 0;
 
-    string path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
-
     Mono.Data.Sqlite.SqliteConnection sql_con;
     Mono.Data.Sqlite.SqliteCommand sql_cmd;
     Mono.Data.Sqlite.SqliteDataReader dbReader;
@@ -147,7 +143,7 @@ public static bool UPLOAD_bb_job_schedule_employee_RECORDS()
     sql = sql + " FROM bb_job_schedule_employee ";
     sql = sql + " WHERE record_syncronise = 1";
 
-    sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + path);
+    sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + local_database_path());
     sql_cmd = new Mono.Data.Sqlite.SqliteCommand(sql, sql_con);
 
     sql_con.Open();
@@ -231,8 +227,6 @@ public static void UPLOAD_bb_employee_timesheet_RECORDS()
     int count = 0;
     int counter = 0;
 
-    string path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
-
     Mono.Data.Sqlite.SqliteConnection sql_con;
     Mono.Data.Sqlite.SqliteCommand sql_cmd;
     Mono.Data.Sqlite.SqliteDataReader dbReader;
@@ -251,7 +245,7 @@ public static void UPLOAD_bb_employee_timesheet_RECORDS()
     sql = sql + " FROM bb_employee_timesheet ";
     sql = sql + " WHERE record_syncronise = 1";
 
-    sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + path);
+    sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + local_database_path());
     sql_cmd = new Mono.Data.Sqlite.SqliteCommand(sql, sql_con);
 
     sql_con.Open();
@@ -326,8 +320,6 @@ public static void UPLOAD_bb_super_note_description_RECORDS()
     int count = 0;
     int counter = 0;
 
-    string path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
-
     Mono.Data.Sqlite.SqliteConnection sql_con;
     Mono.Data.Sqlite.SqliteCommand sql_cmd;
     Mono.Data.Sqlite.SqliteDataReader dbReader;
@@ -346,7 +338,7 @@ public static void UPLOAD_bb_super_note_description_RECORDS()
     sql = sql + " FROM bb_super_note_description ";
     sql = sql + " WHERE record_syncronise = 1";
 
-    sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + path);
+    sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + local_database_path());
     sql_cmd = new Mono.Data.Sqlite.SqliteCommand(sql, sql_con);
 
     sql_con.Open();
@@ -388,7 +380,7 @@ public static void UPLOAD_bb_super_note_description_RECORDS()
 
     counter = 0;
     // Holds the id returned by each SEND_super_note_..._records; 0 means nothing is written back.
-    int supernoteSite = 0;
+    int link_id = 0;
     foreach (var record in record_array)
     {
         sql = "";
@@ -431,28 +423,28 @@ public static void UPLOAD_bb_super_note_description_RECORDS()
              execute_database_command(sql);
 
             // The server id, not the local one, is passed to the SEND_ calls.
-            supernoteSite = SEND_super_note_site_records(System.Convert.ToInt32(record_array_return[counter]));
-            if(supernoteSite != 0){
+            link_id = SEND_super_note_site_records(System.Convert.ToInt32(record_array_return[counter]));
+            if(link_id != 0){
                 sql = "";
                 sql = sql + "UPDATE bb_super_note_site SET ";
-                sql = sql + "super_note_site_id = " + supernoteSite;
+                sql = sql + "super_note_site_id = " + link_id;
                 sql = sql + " WHERE super_note_id = " + record_array_return[counter] + "";
 
                  execute_database_command(sql);
 			}
            
 
-            supernoteSite = SEND_super_note_person_records(System.Convert.ToInt32(record_array_return[counter]));
-            if (supernoteSite != 0)
-                execute_parameter_command("UPDATE bb_super_note_person SET super_note_person_id = @link_id WHERE super_note_id = @super_note_id", new Mono.Data.Sqlite.SqliteParameter("@link_id", supernoteSite), new Mono.Data.Sqlite.SqliteParameter("@super_note_id", record_array_return[counter]));
+            link_id = SEND_super_note_person_records(System.Convert.ToInt32(record_array_return[counter]));
+            if (link_id != 0)
+                execute_parameter_command("UPDATE bb_super_note_person SET super_note_person_id = @link_id WHERE super_note_id = @super_note_id", new Mono.Data.Sqlite.SqliteParameter("@link_id", link_id), new Mono.Data.Sqlite.SqliteParameter("@super_note_id", record_array_return[counter]));
 
-            supernoteSite = SEND_super_note_job_records(System.Convert.ToInt32(record_array_return[counter]));
-            if (supernoteSite != 0)
-                execute_parameter_command("UPDATE bb_super_note_job SET super_note_job_id = @link_id WHERE super_note_id = @super_note_id", new Mono.Data.Sqlite.SqliteParameter("@link_id", supernoteSite), new Mono.Data.Sqlite.SqliteParameter("@super_note_id", record_array_return[counter]));
+            link_id = SEND_super_note_job_records(System.Convert.ToInt32(record_array_return[counter]));
+            if (link_id != 0)
+                execute_parameter_command("UPDATE bb_super_note_job SET super_note_job_id = @link_id WHERE super_note_id = @super_note_id", new Mono.Data.Sqlite.SqliteParameter("@link_id", link_id), new Mono.Data.Sqlite.SqliteParameter("@super_note_id", record_array_return[counter]));
 
-            supernoteSite = SEND_super_note_sales_schedule_records(System.Convert.ToInt32(record_array_return[counter]));
-            if (supernoteSite != 0)
-                execute_parameter_command("UPDATE bb_super_note_sales_schedule SET super_note_sales_schedule_id = @link_id WHERE super_note_id = @super_note_id", new Mono.Data.Sqlite.SqliteParameter("@link_id", supernoteSite), new Mono.Data.Sqlite.SqliteParameter("@super_note_id", record_array_return[counter]));
+            link_id = SEND_super_note_sales_schedule_records(System.Convert.ToInt32(record_array_return[counter]));
+            if (link_id != 0)
+                execute_parameter_command("UPDATE bb_super_note_sales_schedule SET super_note_sales_schedule_id = @link_id WHERE super_note_id = @super_note_id", new Mono.Data.Sqlite.SqliteParameter("@link_id", link_id), new Mono.Data.Sqlite.SqliteParameter("@super_note_id", record_array_return[counter]));
         }
 
         counter = counter + 1;
@@ -474,8 +466,6 @@ public static void UPLOAD_bb_privmsgs_RECORDS()
     int count = 0;
     int counter = 0;
 
-    string path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
-
     Mono.Data.Sqlite.SqliteConnection sql_con;
     Mono.Data.Sqlite.SqliteCommand sql_cmd;
     Mono.Data.Sqlite.SqliteDataReader dbReader;
@@ -494,7 +484,7 @@ public static void UPLOAD_bb_privmsgs_RECORDS()
     sql = sql + " FROM bb_privmsgs ";
     sql = sql + " WHERE record_syncronise = 1";
 
-    sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + path);
+    sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + local_database_path());
     sql_cmd = new Mono.Data.Sqlite.SqliteCommand(sql, sql_con);
 
     sql_con.Open();
@@ -567,7 +557,6 @@ public static void UPLOAD_bb_privmsgs_RECORDS()
 /// </summary>
 public static int obtain_last_operation_record(string alarm_id)
 {
-    string path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
     int return_record = 0;
 
     Mono.Data.Sqlite.SqliteConnection sql_con;
@@ -580,7 +569,7 @@ public static int obtain_last_operation_record(string alarm_id)
     sql = sql + "SELECT MAX(event_number) AS operation_id from bb_operations ";
     sql = sql + "WHERE alarm_id = @alarm_id";
 
-    sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + path);
+    sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + local_database_path());
     sql_cmd = new Mono.Data.Sqlite.SqliteCommand(sql, sql_con);
     sql_cmd.Parameters.AddWithValue("@alarm_id", alarm_id);
 
@@ -619,13 +608,12 @@ public static int obtain_site_panel_count(string site_id)
     int return_record = 0;
     if (site_id != "" || site_id == " ")
     {
-        string path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
 
         Mono.Data.Sqlite.SqliteConnection sql_con;
         Mono.Data.Sqlite.SqliteCommand sql_cmd;
         Mono.Data.Sqlite.SqliteDataReader dbReader;
 
-        sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + path);
+        sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + local_database_path());
 
         String sql = "";
         sql = sql + "SELECT COUNT(alarm_id) AS record_count from bb_alarm_description ";
@@ -676,14 +664,12 @@ public static int obtain_site_panel_count(string site_id)
 public static int obtain_record_id(string execute_sql_string)
 {
 
-    string path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
-
     int return_record = 0;
     try
     {
 
 
-        using Mono.Data.Sqlite.SqliteConnection sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + path);
+        using Mono.Data.Sqlite.SqliteConnection sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + local_database_path());
         using Mono.Data.Sqlite.SqliteCommand sql_cmd = new Mono.Data.Sqlite.SqliteCommand(execute_sql_string, sql_con);
 
         sql_con.Open();
@@ -722,14 +708,12 @@ public static int obtain_record_id(string execute_sql_string)
 public static string obtain_record_string(string execute_sql_string)
 {
 
-    string path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
-
     String return_record = "";
     try
     {
 
 
-        using Mono.Data.Sqlite.SqliteConnection sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + path);
+        using Mono.Data.Sqlite.SqliteConnection sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + local_database_path());
         using Mono.Data.Sqlite.SqliteCommand sql_cmd = new Mono.Data.Sqlite.SqliteCommand(execute_sql_string, sql_con);
 
         sql_con.Open();
@@ -767,7 +751,6 @@ public static string obtain_record_string(string execute_sql_string)
 /// </summary>
 public static int obtain_contact_site_count(string person_id, string site_id)
 {
-    string path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
 
     Mono.Data.Sqlite.SqliteConnection sql_con;
     Mono.Data.Sqlite.SqliteCommand sql_cmd;
@@ -795,7 +778,7 @@ public static int obtain_contact_site_count(string person_id, string site_id)
         sql = sql + "site_id = @site_id";
     }
 
-    sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + path);
+    sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + local_database_path());
     sql_cmd = new Mono.Data.Sqlite.SqliteCommand(sql, sql_con);
 
     // Parameters are added under the same conditions as their placeholders, so the two always
@@ -838,10 +821,9 @@ public static int obtain_contact_site_count(string person_id, string site_id)
 /// </summary>
 public static int obtain_max_alarm_zone_record_number(string alarm_id_value)
 {
-    string path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
 
     Mono.Data.Sqlite.SqliteConnection sql_con;
-    sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + path);
+    sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + local_database_path());
 
     int return_record = 0;
     Mono.Data.Sqlite.SqliteCommand sql_cmd;
@@ -892,10 +874,9 @@ public static int obtain_max_alarm_zone_record_number(string alarm_id_value)
 /// </summary>
 public static int obtain_max_alarm_area_record_number(string alarm_id_value)
 {
-    string path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
 
     Mono.Data.Sqlite.SqliteConnection sql_con;
-    sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + path);
+    sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + local_database_path());
 
     int return_record = 0;
     Mono.Data.Sqlite.SqliteCommand sql_cmd;
@@ -945,10 +926,9 @@ public static int obtain_max_alarm_area_record_number(string alarm_id_value)
 /// </summary>
 public static int obtain_max_alarm_user_record_number(string alarm_id_value)
 {
-    string path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
 
     Mono.Data.Sqlite.SqliteConnection sql_con;
-    sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + path);
+    sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + local_database_path());
 
     int return_record = 0;
     Mono.Data.Sqlite.SqliteCommand sql_cmd;
@@ -999,10 +979,9 @@ public static int obtain_max_alarm_user_record_number(string alarm_id_value)
 /// </summary>
 public static int obtain_alarm_user_opncls_record_number(string alarm_id_value, string alarm_opncls_id_value, string alarm_user_number_value)
 {
-    string path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
 
     Mono.Data.Sqlite.SqliteConnection sql_con;
-    sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + path);
+    sql_con = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + local_database_path());
 
     int return_record = 0;
     Mono.Data.Sqlite.SqliteCommand sql_cmd;
@@ -1058,7 +1037,7 @@ public static int CHECK_area_description_record_exists(string site_id, string ar
 {
     int return_record = 0;
 
-    string path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
+    string path = local_database_path();
 
     Mono.Data.Sqlite.SqliteConnection sql_con;
     Mono.Data.Sqlite.SqliteCommand sql_cmd;
