@@ -71,10 +71,10 @@ namespace WelroTo
 						//Get the file details
 						try
 						{
-							string download_server_path = "";
-							download_server_path += "&product_id=" + Convert.ToString(product_id);
-							download_server_path += "&product_file_id=" + Convert.ToString(product_file_id);
-							downloaded_data = SEND_cydelor_web_request("product_file_description.php", download_server_path, false);
+							string post_fields = "";
+							post_fields += "&product_id=" + Convert.ToString(product_id);
+							post_fields += "&product_file_id=" + Convert.ToString(product_file_id);
+							downloaded_data = SEND_cydelor_web_request("product_file_description.php", post_fields, false);
 						}
 						catch (Exception GET_product_file_description_record_end2)
 						{
@@ -110,11 +110,10 @@ namespace WelroTo
 							return_value = 0;
 							for (int counter = 0; counter < xml_file_id.Count; counter = counter + 1)
 							{
-								string database_path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
 
 								try
 								{
-									using SqliteConnection database_connection = new SqliteConnection("Data Source=" + database_path);
+									using SqliteConnection database_connection = new SqliteConnection("Data Source=" + local_database_path());
 									using SqliteCommand database_command = database_connection.CreateCommand();
 									// Create all the fields
 									database_command.CommandText =
@@ -136,17 +135,17 @@ namespace WelroTo
 									database_command.Parameters.Add("@product_file_data", DbType.Object);
 									database_command.Parameters["@product_file_data"].Value = downloaded_file_data;
 									database_command.Parameters.Add("@product_file_name", DbType.String);
-									database_command.Parameters["@product_file_name"].Value = Convert.ToString(xml_file_name[counter].InnerText);
+									database_command.Parameters["@product_file_name"].Value = xml_file_name[counter].InnerText;
 									database_command.Parameters.Add("@product_file_type", DbType.String);
-									database_command.Parameters["@product_file_type"].Value = Convert.ToString(xml_file_type[counter].InnerText);
+									database_command.Parameters["@product_file_type"].Value = xml_file_type[counter].InnerText;
 									database_command.Parameters.Add("@product_file_data_name", DbType.String);
-									database_command.Parameters["@product_file_data_name"].Value = Convert.ToString(xml_file_data_name[counter].InnerText);
+									database_command.Parameters["@product_file_data_name"].Value = xml_file_data_name[counter].InnerText;
 									database_command.Parameters.Add("@product_file_description", DbType.String);
-									database_command.Parameters["@product_file_description"].Value = Convert.ToString(xml_file_description[counter].InnerText);
+									database_command.Parameters["@product_file_description"].Value = xml_file_description[counter].InnerText;
 									database_command.Parameters.Add("@product_file_size", DbType.Int32);
 									database_command.Parameters["@product_file_size"].Value = Convert.ToInt32(xml_file_size[counter].InnerText);
 									database_command.Parameters.Add("@product_file_data_type", DbType.String);
-									database_command.Parameters["@product_file_data_type"].Value = Convert.ToString(xml_file_data_type[counter].InnerText);
+									database_command.Parameters["@product_file_data_type"].Value = xml_file_data_type[counter].InnerText;
 									database_command.Parameters.Add("@product_file_created_date", DbType.Int32);
 									database_command.Parameters["@product_file_created_date"].Value = Convert.ToInt32(xml_file_created_date[counter].InnerText);
 									database_command.Parameters.Add("@product_file_created_by", DbType.Int32);
@@ -189,12 +188,12 @@ namespace WelroTo
 			
 			//Declare variables for counters
 			int counter = 0;
-			int counter2 = 0;
+			int stored_counter = 0;
 			int max_sync_date = 0;
 			byte file_sync_status = 0; //0 - Insert, 1 - Up to date, 2 - Replace
 
 			//Attempt to sync all the database records
-			string database_path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
+			string database_path = local_database_path();
 
 			SqliteConnection database_connection = new SqliteConnection("Data Source=" + database_path);
 
@@ -238,11 +237,11 @@ namespace WelroTo
 			{
 				try
 				{
-					string download_server_path = "";
-					download_server_path += "&site_id=" + Convert.ToString(site_id);
-					download_server_path += "&sync_date=" + Convert.ToString(max_sync_date);
-					download_server_path += "&only_images=1";
-					downloaded_data = SEND_cydelor_web_request("sync_site_files_xml.php", download_server_path, false);
+					string post_fields = "";
+					post_fields += "&site_id=" + Convert.ToString(site_id);
+					post_fields += "&sync_date=" + Convert.ToString(max_sync_date);
+					post_fields += "&only_images=1";
+					downloaded_data = SEND_cydelor_web_request("sync_site_files_xml.php", post_fields, false);
 				}
 				catch (Exception GET_site_file_description_record_end2)
 				{
@@ -281,18 +280,18 @@ namespace WelroTo
 					for (counter = 0; counter < xml_site_file_id.Count; counter = counter + 1)
 					{
 						// 0 - Insert, 1 - Up to date, 2 - Replace
-						counter2 = 0;
+						stored_counter = 0;
 						file_sync_status = 0;
-						for (counter2 = 0; counter2 < arrList_file_id.Count; counter2 = counter2 + 1)
+						for (stored_counter = 0; stored_counter < arrList_file_id.Count; stored_counter = stored_counter + 1)
 						{
-							if (Convert.ToString(arrList_file_id[counter2]) == Convert.ToString(xml_file_id[counter].InnerText))
+							if (Convert.ToString(arrList_file_id[stored_counter]) == xml_file_id[counter].InnerText)
 							{
 								file_sync_status = 2;
-								if (Convert.ToString(arrList_file_revised_date[counter2]) == Convert.ToString(xml_file_revised_date[counter].InnerText) && Convert.ToInt32(arrList_file_revised_date[counter2]) != max_sync_date)
+								if (Convert.ToString(arrList_file_revised_date[stored_counter]) == xml_file_revised_date[counter].InnerText && Convert.ToInt32(arrList_file_revised_date[stored_counter]) != max_sync_date)
 								{
 									file_sync_status = 1;
 								}
-								counter2 = arrList_file_id.Count;
+								stored_counter = arrList_file_id.Count;
 							}
 						}
 
@@ -301,7 +300,7 @@ namespace WelroTo
 							try
 							{
 								//Get the file
-								byte[] downloaded_file = SEND_cydelor_file_request("file_download.php", "&file_id=" + Convert.ToString(xml_file_id[counter].InnerText));
+								byte[] downloaded_file = SEND_cydelor_file_request("file_download.php", "&file_id=" + xml_file_id[counter].InnerText);
 
 								//Is this an update or insert? The old copy goes only once the new one is here.
 								if (file_sync_status == 2)
@@ -312,8 +311,8 @@ namespace WelroTo
 								if (System.IO.File.Exists(database_path))
 								{
 									//Insert the file
-									SqliteCommand check_database_exists_command = database_connection.CreateCommand();
-									check_database_exists_command.CommandText =
+									SqliteCommand insert_file_command = database_connection.CreateCommand();
+									insert_file_command.CommandText =
 									"INSERT INTO bb_file_description " + 
 									"( file_id, file_description, file_name, file_type, file_title, file_size, file_data, file_hidden, file_usage, file_created_date, file_created_by, file_revised_date, file_revised_by, file_created_time, file_revised_time, record_syncronise) " + 
 									" VALUES( " + 
@@ -325,38 +324,38 @@ namespace WelroTo
 									" @file_created_time, @file_revised_time, 0)";
 
 									// Add the parameters
-									check_database_exists_command.Parameters.Add("@file_id", DbType.Int32);
-									check_database_exists_command.Parameters["@file_id"].Value = Convert.ToInt32(xml_file_id[counter].InnerText);
-									check_database_exists_command.Parameters.Add("@file_description", DbType.String);
-									check_database_exists_command.Parameters["@file_description"].Value = Convert.ToString(xml_file_description[counter].InnerText);
-									check_database_exists_command.Parameters.Add("@file_name", DbType.String);
-									check_database_exists_command.Parameters["@file_name"].Value = Convert.ToString(xml_file_name[counter].InnerText);
-									check_database_exists_command.Parameters.Add("@file_type", DbType.String);
-									check_database_exists_command.Parameters["@file_type"].Value = Convert.ToString(xml_file_type[counter].InnerText);
-									check_database_exists_command.Parameters.Add("@file_title", DbType.String);
-									check_database_exists_command.Parameters["@file_title"].Value = Convert.ToString(xml_file_title[counter].InnerText);
-									check_database_exists_command.Parameters.Add("@file_size", DbType.Int32);
-									check_database_exists_command.Parameters["@file_size"].Value = Convert.ToInt32(xml_file_size[counter].InnerText);
-									check_database_exists_command.Parameters.Add("@file_data", DbType.Object);
-									check_database_exists_command.Parameters["@file_data"].Value = downloaded_file;
-									check_database_exists_command.Parameters.Add("@file_hidden", DbType.Int32);
-									check_database_exists_command.Parameters["@file_hidden"].Value = Convert.ToInt32(xml_file_hidden[counter].InnerText);
-									check_database_exists_command.Parameters.Add("@file_usage", DbType.String);
-									check_database_exists_command.Parameters["@file_usage"].Value = Convert.ToString(xml_file_usage[counter].InnerText);
-									check_database_exists_command.Parameters.Add("@file_created_date", DbType.Int32);
-									check_database_exists_command.Parameters["@file_created_date"].Value = Convert.ToInt32(xml_file_created_date[counter].InnerText);
-									check_database_exists_command.Parameters.Add("@file_created_by", DbType.Int32);
-									check_database_exists_command.Parameters["@file_created_by"].Value = Convert.ToInt32(xml_file_created_by[counter].InnerText);
-									check_database_exists_command.Parameters.Add("@file_created_time", DbType.String);
-									check_database_exists_command.Parameters["@file_created_time"].Value = Convert.ToString(xml_file_created_time[counter].InnerText);
-									check_database_exists_command.Parameters.Add("@file_revised_date", DbType.Int32);
-									check_database_exists_command.Parameters["@file_revised_date"].Value = Convert.ToInt32(xml_file_revised_date[counter].InnerText);
-									check_database_exists_command.Parameters.Add("@file_revised_by", DbType.Int32);
-									check_database_exists_command.Parameters["@file_revised_by"].Value = Convert.ToInt32(xml_file_revised_by[counter].InnerText);
-									check_database_exists_command.Parameters.Add("@file_revised_time", DbType.String);
-									check_database_exists_command.Parameters["@file_revised_time"].Value = Convert.ToString(xml_file_revised_time[counter].InnerText);
+									insert_file_command.Parameters.Add("@file_id", DbType.Int32);
+									insert_file_command.Parameters["@file_id"].Value = Convert.ToInt32(xml_file_id[counter].InnerText);
+									insert_file_command.Parameters.Add("@file_description", DbType.String);
+									insert_file_command.Parameters["@file_description"].Value = xml_file_description[counter].InnerText;
+									insert_file_command.Parameters.Add("@file_name", DbType.String);
+									insert_file_command.Parameters["@file_name"].Value = xml_file_name[counter].InnerText;
+									insert_file_command.Parameters.Add("@file_type", DbType.String);
+									insert_file_command.Parameters["@file_type"].Value = xml_file_type[counter].InnerText;
+									insert_file_command.Parameters.Add("@file_title", DbType.String);
+									insert_file_command.Parameters["@file_title"].Value = xml_file_title[counter].InnerText;
+									insert_file_command.Parameters.Add("@file_size", DbType.Int32);
+									insert_file_command.Parameters["@file_size"].Value = Convert.ToInt32(xml_file_size[counter].InnerText);
+									insert_file_command.Parameters.Add("@file_data", DbType.Object);
+									insert_file_command.Parameters["@file_data"].Value = downloaded_file;
+									insert_file_command.Parameters.Add("@file_hidden", DbType.Int32);
+									insert_file_command.Parameters["@file_hidden"].Value = Convert.ToInt32(xml_file_hidden[counter].InnerText);
+									insert_file_command.Parameters.Add("@file_usage", DbType.String);
+									insert_file_command.Parameters["@file_usage"].Value = xml_file_usage[counter].InnerText;
+									insert_file_command.Parameters.Add("@file_created_date", DbType.Int32);
+									insert_file_command.Parameters["@file_created_date"].Value = Convert.ToInt32(xml_file_created_date[counter].InnerText);
+									insert_file_command.Parameters.Add("@file_created_by", DbType.Int32);
+									insert_file_command.Parameters["@file_created_by"].Value = Convert.ToInt32(xml_file_created_by[counter].InnerText);
+									insert_file_command.Parameters.Add("@file_created_time", DbType.String);
+									insert_file_command.Parameters["@file_created_time"].Value = xml_file_created_time[counter].InnerText;
+									insert_file_command.Parameters.Add("@file_revised_date", DbType.Int32);
+									insert_file_command.Parameters["@file_revised_date"].Value = Convert.ToInt32(xml_file_revised_date[counter].InnerText);
+									insert_file_command.Parameters.Add("@file_revised_by", DbType.Int32);
+									insert_file_command.Parameters["@file_revised_by"].Value = Convert.ToInt32(xml_file_revised_by[counter].InnerText);
+									insert_file_command.Parameters.Add("@file_revised_time", DbType.String);
+									insert_file_command.Parameters["@file_revised_time"].Value = xml_file_revised_time[counter].InnerText;
 									database_connection.Open();
-									check_database_exists_command.ExecuteNonQuery();
+									insert_file_command.ExecuteNonQuery();
 									database_connection.Close();
 									database_connection.Dispose();
 
@@ -368,7 +367,7 @@ namespace WelroTo
 									sql_number(xml_file_id[counter].InnerText) + ") ");
 
 									//Also get any quote details
-									if (Convert.ToString(xml_file_quote_id[counter].InnerText) != "" && Convert.ToString(xml_file_quote_id[counter].InnerText) != "0")
+									if (xml_file_quote_id[counter].InnerText != "" && xml_file_quote_id[counter].InnerText != "0")
 									{
 										execute_database_command("INSERT INTO bb_file_quote (file_quote_id, quote_id, file_id, email_file_quote) VALUES (" + 
 										sql_number(xml_file_quote_id[counter].InnerText) + ", " + 
@@ -378,7 +377,7 @@ namespace WelroTo
 									}
 
 									//Also get any job details
-									if (Convert.ToString(xml_file_job_id[counter].InnerText) != "" && Convert.ToString(xml_file_job_id[counter].InnerText) != "0")
+									if (xml_file_job_id[counter].InnerText != "" && xml_file_job_id[counter].InnerText != "0")
 									{
 										execute_database_command("INSERT INTO bb_file_job (file_job_id, job_id, file_id, email_file_job) VALUES (" + 
 										sql_number(xml_file_job_id[counter].InnerText) + ", " + 
@@ -421,10 +420,10 @@ namespace WelroTo
 			//Get the data from the server
 			try
 			{
-				string download_server_path = "";
-				download_server_path += "&job_id=" + Convert.ToString(job_id);
-				download_server_path += "&technician_id=" + Convert.ToString(technician_id);
-				downloaded_data = SEND_cydelor_web_request("sync_product_sub_required_xml.php", download_server_path, false);
+				string post_fields = "";
+				post_fields += "&job_id=" + Convert.ToString(job_id);
+				post_fields += "&technician_id=" + Convert.ToString(technician_id);
+				downloaded_data = SEND_cydelor_web_request("sync_product_sub_required_xml.php", post_fields, false);
 			}
 			catch (Exception GET_product_sub_required_records_end2)
 			{
@@ -532,10 +531,10 @@ namespace WelroTo
 			//Get the data from the server
 			try
 			{
-				string download_server_path = "";
-				download_server_path += "&job_id=" + Convert.ToString(job_id);
-				download_server_path += "&technician_id=" + Convert.ToString(technician_id);
-				downloaded_data = SEND_cydelor_web_request("sync_product_sub_allocation_xml.php", download_server_path, false);
+				string post_fields = "";
+				post_fields += "&job_id=" + Convert.ToString(job_id);
+				post_fields += "&technician_id=" + Convert.ToString(technician_id);
+				downloaded_data = SEND_cydelor_web_request("sync_product_sub_allocation_xml.php", post_fields, false);
 			}
 			catch (Exception GET_product_sub_allocation_records_end2)
 			{
@@ -657,9 +656,9 @@ namespace WelroTo
 
 			try
 			{
-				string download_server_path = "";
-				download_server_path += "&sync_date=" + sync_date;
-				downloaded_data = SEND_cydelor_web_request("quote_text_description_records_xml.php", download_server_path, false);
+				string post_fields = "";
+				post_fields += "&sync_date=" + sync_date;
+				downloaded_data = SEND_cydelor_web_request("quote_text_description_records_xml.php", post_fields, false);
 			}
 			catch (Exception GET_quote_text_description_records_end2)
 			{

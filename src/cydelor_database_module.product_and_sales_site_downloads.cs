@@ -31,8 +31,7 @@ namespace WelroTo
 
                 // The database file sits in the app's personal folder, the same place the other
                 // methods in this class read from, so all of them see the same data.
-                string Database_Combine_Path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
-                Mono.Data.Sqlite.SqliteConnection Database_Connection = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + Database_Combine_Path);
+                Mono.Data.Sqlite.SqliteConnection Database_Connection = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + local_database_path());
                
                 // The name is inherited from the insert methods; this text only ever holds a
                 // SELECT.
@@ -101,10 +100,9 @@ namespace WelroTo
             //1) Get a list of all the site descriptions with a schedule date between now and next year.
 
             //Create a link to the datahbase
-            string Database_Combine_Path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Database_File_Name);
             // This connection is closed before any per-site download starts, so the GET_ calls
             // below can open their own connections without this one still being held open.
-            Mono.Data.Sqlite.SqliteConnection Database_Connection = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + Database_Combine_Path);
+            Mono.Data.Sqlite.SqliteConnection Database_Connection = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + local_database_path());
 
             //execute the query that list all the site_id's 
             Mono.Data.Sqlite.SqliteCommand Insert_Site_Data = new Mono.Data.Sqlite.SqliteCommand("SELECT bb_sales_schedule.site_id " + 
@@ -940,7 +938,7 @@ namespace WelroTo
                     // Stored as quoted text in product_sub_barcode_sell_price.
                     XmlNodeList Comms_barcode_sell_price = Comms_XML.GetElementsByTagName("sp");
                     // Stored as quoted text in product_sub_barcode_description.
-                    XmlNodeList Comms_barcode_descriptio = Comms_XML.GetElementsByTagName("de");
+                    XmlNodeList Comms_barcode_description = Comms_XML.GetElementsByTagName("de");
                     // Stored through sql_numeric_value in product_sub_barcode_writeoff_date.
                     XmlNodeList Comms_barcode_writeoff_date = Comms_XML.GetElementsByTagName("wd");
 
@@ -979,7 +977,7 @@ namespace WelroTo
                              " order_id = " + sql_numeric_value(Comms_order_id[Description_Records_Downloaded].InnerText) + ", " +
                              " product_sub_barcode_price = '" + cydelor_module.check_sql_string(Comms_barcode_price[Description_Records_Downloaded].InnerText) + "', " +
                              " product_sub_barcode_sell_price = '" + cydelor_module.check_sql_string(Comms_barcode_sell_price[Description_Records_Downloaded].InnerText) + "', " +
-                             " product_sub_barcode_description = '" + cydelor_module.check_sql_string(Comms_barcode_descriptio[Description_Records_Downloaded].InnerText) + "', " +
+                             " product_sub_barcode_description = '" + cydelor_module.check_sql_string(Comms_barcode_description[Description_Records_Downloaded].InnerText) + "', " +
                              " product_sub_barcode_writeoff_date = " + sql_numeric_value(Comms_barcode_writeoff_date[Description_Records_Downloaded].InnerText) + ", " +
                              " product_sub_barcode_revised_date = " + sql_numeric_value(Comms_revised_date[Description_Records_Downloaded].InnerText) + ", " +
                              " product_sub_barcode_revised_by = " + sql_numeric_value(Comms_revised_by[Description_Records_Downloaded].InnerText) + ", " +
@@ -1022,7 +1020,7 @@ namespace WelroTo
                              sql_numeric_value(Comms_order_id[Description_Records_Downloaded].InnerText) + ", " +
                              "'" + cydelor_module.check_sql_string(Comms_barcode_price[Description_Records_Downloaded].InnerText) + "', " +
                              "'" + cydelor_module.check_sql_string(Comms_barcode_sell_price[Description_Records_Downloaded].InnerText) + "', " +
-                             "'" + cydelor_module.check_sql_string(Comms_barcode_descriptio[Description_Records_Downloaded].InnerText) + "', " +
+                             "'" + cydelor_module.check_sql_string(Comms_barcode_description[Description_Records_Downloaded].InnerText) + "', " +
                              sql_numeric_value(Comms_barcode_writeoff_date[Description_Records_Downloaded].InnerText) + ", " +
                              sql_numeric_value(Comms_created_date[Description_Records_Downloaded].InnerText) + ", " +
                              sql_numeric_value(Comms_created_by[Description_Records_Downloaded].InnerText) + ", " +

@@ -615,9 +615,8 @@ namespace WelroTo
 		public static int GET_job_description_schedule_records(int start_date, int end_date, int sync_person_id)
 		{
 			// get the documents folder
-			var docFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), Database_File_Name);
 
-			var conn = new SqliteConnection("Data Source=" + docFolder);
+			var conn = new SqliteConnection("Data Source=" + local_database_path());
 			var sql = "SELECT bb_job_schedule.job_id FROM bb_job_schedule";
 			sql += " WHERE bb_job_schedule.job_schedule_start_date >= " + Convert.ToString(start_date);
 			sql += " AND bb_job_schedule.job_schedule_end_date <= " + Convert.ToString(end_date);
@@ -703,9 +702,8 @@ namespace WelroTo
 		public static int GET_site_description_job_schedule_records(int start_date, int end_date, int sync_person_id)
 		{
 			// get the documents folder
-			var docFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), Database_File_Name);
 
-			var conn = new SqliteConnection("Data Source=" + docFolder);
+			var conn = new SqliteConnection("Data Source=" + local_database_path());
 			var sql = "SELECT bb_job_description.site_id FROM bb_job_description, bb_job_schedule";
 			sql += " WHERE bb_job_schedule.job_schedule_start_date >= " + Convert.ToString(start_date);
 			sql += " AND bb_job_schedule.job_id > 0";

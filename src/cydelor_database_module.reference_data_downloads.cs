@@ -73,7 +73,7 @@ namespace WelroTo
                 
 				j = 0;
 				//Loop and insert the new records
-                string[] sqltextv = new string[id.Count * 2];
+                string[] sqltext_batch = new string[id.Count * 2];
 				// This status text is shown while the download runs. It is cleared again before
 				// returning.
 				Syncronisation_Function_Status = "Downloading " + System.Convert.ToString(id.Count) + " Quotes\n\n";
@@ -85,7 +85,7 @@ namespace WelroTo
                         // The delete is queued ahead of the inserts, so if a later record throws,
                         // the old row stays.
                         sqltext = "DELETE FROM bb_quote_text_header WHERE quote_text_header_id = '" + id[j].InnerText + "'";
-                        sqltextv[j] = sqltext;
+                        sqltext_batch[j] = sqltext;
 					}
                     
                     
@@ -111,12 +111,12 @@ namespace WelroTo
 							  + " 0)";
                     
                     
-					sqltextv[id.Count + j] = sqltext;
+					sqltext_batch[id.Count + j] = sqltext;
                     
 				}//for j in quote text header count
                 
 				//Execute the SQL commands in a single transcation
-				cydelor_database_module.execute_database_commands(sqltextv);
+				cydelor_database_module.execute_database_commands(sqltext_batch);
 			}
 			catch(Exception Ex)
 			{
@@ -183,14 +183,14 @@ namespace WelroTo
 				j = 0;
                 
 				//Loop and insert the new records
-                string[] sqltextv = new string[id.Count * 2];
+                string[] sqltext_batch = new string[id.Count * 2];
 				for (j = 0; j < id.Count; j++)
 				{
 					//Check Has Record
 					if (cydelor_database_module.check_database_record_exists("bb_product_catagories", "product_catagory_id", "", System.Convert.ToInt32(id[j].InnerText)) == 1)
 					{
                         sqltext = "DELETE FROM bb_product_catagories WHERE product_catagory_id = '" + id[j].InnerText + "'";
-                        sqltextv[j] = sqltext;
+                        sqltext_batch[j] = sqltext;
 					}
                     sqltext = "INSERT INTO bb_product_catagories " 
 							  + "(product_catagory_id, " 
@@ -214,12 +214,12 @@ namespace WelroTo
 							  + " 0)";
                     
                     
-					sqltextv[id.Count + j] = sqltext;
+					sqltext_batch[id.Count + j] = sqltext;
                     
 				}//for j in product catagory count
                 
 				//Execute the SQL commands in a single transcation
-				cydelor_database_module.execute_database_commands(sqltextv);
+				cydelor_database_module.execute_database_commands(sqltext_batch);
                 
 			}
 			catch(Exception Ex)
@@ -274,7 +274,7 @@ namespace WelroTo
 				j = 0;
                 
 				//Loop and insert the new records
-                string[] sqltextv = new string[id.Count];
+                string[] sqltext_batch = new string[id.Count];
 				for (j = 0; j < id.Count; j++)
 				{
                     
@@ -291,7 +291,7 @@ namespace WelroTo
 							  + sql_numeric_value_strict(product_catagory_order[j].InnerText) + ") ";
                     
                     
-					sqltextv[j] = sqltext;
+					sqltext_batch[j] = sqltext;
 
 				}//for j in product catagory count
                 
@@ -300,7 +300,7 @@ namespace WelroTo
 				sqltext = "DELETE FROM bb_product_catagory_link WHERE product_catagory_link_id >= 0";
 				cydelor_database_module.execute_database_command(sqltext);     
 				//Execute the SQL commands in a single transcation
-				cydelor_database_module.execute_database_commands(sqltextv);
+				cydelor_database_module.execute_database_commands(sqltext_batch);
                 
 			}
 			catch(Exception Ex)
@@ -479,7 +479,7 @@ namespace WelroTo
 				j = 0;
                 
 				//Loop and insert the new records
-                string[] sqltextv = new string[id.Count * 2];
+                string[] sqltext_batch = new string[id.Count * 2];
 				for (j = 0; j < id.Count; j++)
 				{
 					//Check Has Record
@@ -487,7 +487,7 @@ namespace WelroTo
 					{
                         // The existing row is removed in the batch, ahead of its replacement.
                         sqltext = "DELETE FROM bb_alarm_type WHERE alarm_type_id = '" + id[j].InnerText + "'";
-                        sqltextv[j] = sqltext;
+                        sqltext_batch[j] = sqltext;
 					}
                     
                     
@@ -563,12 +563,12 @@ namespace WelroTo
 							  + " 0)";
                     
                     
-					sqltextv[id.Count + j] = sqltext;
+					sqltext_batch[id.Count + j] = sqltext;
                     
 				}//for j in alarm_type count
                 
 				//Execute the SQL commands in a single transcation
-				cydelor_database_module.execute_database_commands(sqltextv);
+				cydelor_database_module.execute_database_commands(sqltext_batch);
 			}
 			catch(Exception Ex)
 			{
@@ -642,7 +642,7 @@ namespace WelroTo
 				j = 0;
                 
 				//Loop and insert the new records
-                string[] sqltextv = new string[alarm_type.Count];
+                string[] sqltext_batch = new string[alarm_type.Count];
 				for (j = 0; j < alarm_type.Count; j++)
 				{
                     
@@ -680,12 +680,12 @@ namespace WelroTo
 							  + sql_numeric_value_strict(edit_form_label_priority[j].InnerText) + ", " 
 							  + sql_numeric_value_strict(edit_form_label_disable_simple[j].InnerText) + ")";
                     
-					sqltextv[j] = sqltext;
+					sqltext_batch[j] = sqltext;
                     
 				}//for j in alarm_type count
                 
 				//Execute the SQL commands in a single transcation
-				cydelor_database_module.execute_database_commands(sqltextv);
+				cydelor_database_module.execute_database_commands(sqltext_batch);
 			}
 			catch(Exception Ex)
 			{
@@ -743,7 +743,7 @@ namespace WelroTo
 				j = 0;
                 
 				//Loop and insert the new records
-                string[] sqltextv = new string[id.Count];
+                string[] sqltext_batch = new string[id.Count];
 				for (j = 0; j < id.Count; j++)
 				{
 					// The alarm type is stored as quoted text here, unlike the numeric
@@ -760,7 +760,7 @@ namespace WelroTo
 							  + sql_numeric_value_strict(alarm_zone_sort_order[j].InnerText) +")";
                     
                     
-					sqltextv[j] = sqltext;
+					sqltext_batch[j] = sqltext;
                     
 				}//for j in alarm_type count
                 
@@ -769,7 +769,7 @@ namespace WelroTo
 				sqltext = "DELETE FROM bb_alarm_type_form_zones";
 				cydelor_database_module.execute_database_command(sqltext);     
 				//Execute the SQL commands in a single transcation
-				cydelor_database_module.execute_database_commands(sqltextv);
+				cydelor_database_module.execute_database_commands(sqltext_batch);
                 
 			}
 			catch(Exception Ex)
@@ -840,7 +840,7 @@ namespace WelroTo
 				j = 0;
                 
 				//Loop and insert the new records
-                string[] sqltextv = new string[id.Count];
+                string[] sqltext_batch = new string[id.Count];
 				for (j = 0; j < id.Count; j++)
 				{
 					// The port fields are numeric and pass through sql_numeric_value. The phone
@@ -873,7 +873,7 @@ namespace WelroTo
 							  + sql_numeric_value_strict(receiver_revised_date[j].InnerText) + ", " 
 							  + sql_numeric_value_strict(receiver_revised_by[j].InnerText) + ", 0)";
                     
-					sqltextv[j] = sqltext;
+					sqltext_batch[j] = sqltext;
                     
 				}//for j in receiver_id count
                 
@@ -881,7 +881,7 @@ namespace WelroTo
 				sqltext = "DELETE FROM bb_receiver_details";
 				cydelor_database_module.execute_database_command(sqltext);     
 				//Execute the SQL commands in a single transcation
-				cydelor_database_module.execute_database_commands(sqltextv);
+				cydelor_database_module.execute_database_commands(sqltext_batch);
 			}
 			catch(Exception Ex)
 			{
@@ -961,7 +961,7 @@ namespace WelroTo
                 
 				//clear the old data first
 				j = 0;
-                string[] sqltextv = new string[id.Count];
+                string[] sqltext_batch = new string[id.Count];
                 
 				//Loop and insert the new records
 				for (j = 0; j < id.Count; j++)
@@ -1007,7 +1007,7 @@ namespace WelroTo
 							  + sql_numeric_value_strict(contact_id_revised_date[j].InnerText) + ", " 
 							  + sql_numeric_value_strict(contact_id_revised_by[j].InnerText) + ", 0)";
                     
-					sqltextv[j] = sqltext;
+					sqltext_batch[j] = sqltext;
 				}//for j in contact_id_code_id count
                 
 				// The whole table is cleared before the codes are inserted, so the last run always
@@ -1015,7 +1015,7 @@ namespace WelroTo
 				sqltext = "DELETE FROM bb_contact_id_codes";
 				cydelor_database_module.execute_database_command(sqltext);     
 				//Execute the SQL commands in a single transcation
-				cydelor_database_module.execute_database_commands(sqltextv);
+				cydelor_database_module.execute_database_commands(sqltext_batch);
 			}
 			catch(Exception Ex)
 			{
@@ -1082,7 +1082,7 @@ namespace WelroTo
 					try
 					{
 						string temp_post_fields = "&draw_image_id=" 
-                            + System.Convert.ToString(xmlnodelist_id[j].InnerText);
+                            + xmlnodelist_id[j].InnerText;
                         
                         // The image bytes are fetched with a separate request for each id, using
                         // the same user credentials as the list.
@@ -1090,8 +1090,7 @@ namespace WelroTo
                         // Only the image that came is replaced; the others stay.
                         execute_parameter_command("DELETE FROM bb_draw_images WHERE draw_image_id = @draw_image_id", new SqliteParameter("@draw_image_id", System.Convert.ToInt32(xmlnodelist_id[j].InnerText)));
 						
-                        string temp_db_path;
-                        temp_db_path = System.IO.Path.Combine(System.Environment.GetFolderPath (System.Environment.SpecialFolder.Personal), Database_File_Name);
+                        string temp_db_path = local_database_path();
                         // The insert only happens when the database file already exists. Otherwise
                         // the image is downloaded but silently not stored.
                         if(System.IO.File.Exists(temp_db_path))
@@ -1124,7 +1123,7 @@ namespace WelroTo
                             cmd.Parameters.Add("@draw_image_id", System.Data.DbType.Int32);
                             cmd.Parameters["@draw_image_id"].Value = System.Convert.ToInt32(xmlnodelist_id[j].InnerText); 
                             cmd.Parameters.Add("@draw_image_name", System.Data.DbType.String);
-                            cmd.Parameters["@draw_image_name"].Value = System.Convert.ToString(xmlnodelist_na[j].InnerText);
+                            cmd.Parameters["@draw_image_name"].Value = xmlnodelist_na[j].InnerText;
                             cmd.Parameters.Add("@draw_image_data", System.Data.DbType.Object);
                             cmd.Parameters["@draw_image_data"].Value = temp_image_bytes;
                             cmd.Parameters.Add("@draw_image_created_date", System.Data.DbType.Int32);
@@ -1217,7 +1216,7 @@ namespace WelroTo
                     j = 0;
                     
                     //Loop and insert the new records
-                    string[] sqltextv = new string[id.Count];
+                    string[] sqltext_batch = new string[id.Count];
                     for (j = 0; j < id.Count; j++)
                     {
 						//Show status
@@ -1239,7 +1238,7 @@ namespace WelroTo
 
                         // Inserts are only collected here and are written in one batch after the
                         // loop.
-                        sqltextv[j] = sqltext;
+                        sqltext_batch[j] = sqltext;
                         
                         //Go check person and download if we need to
                         if (cydelor_database_module.check_database_record_exists("bb_person_description", "person_id", "", System.Convert.ToInt32(person_id[j].InnerText)) == 0)
@@ -1258,7 +1257,7 @@ namespace WelroTo
                         cydelor_database_module.execute_database_command(sqltext);     
                     }
                     //Execute the SQL commands in a single transcation
-                    cydelor_database_module.execute_database_commands(sqltextv);
+                    cydelor_database_module.execute_database_commands(sqltext_batch);
                 }
                 catch(Exception Ex)
                 {
